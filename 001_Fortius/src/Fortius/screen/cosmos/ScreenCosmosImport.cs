@@ -1,0 +1,71 @@
+using ralsavik.gui;
+using Fortius.core.cosmos;
+
+namespace Fortius.screen.cosmos
+{
+	/// <summary>
+	///	Import screen for Cosmos protocol
+	/// </summary>
+	public class ScreenCosmosImport : UIScreen
+	{
+		protected ContentBox my_info;
+
+		public ScreenCosmosImport() : base()
+		{
+		}
+
+		public override bool Init ()
+		{
+			if (!Init(Language.get_text("cosmosimport.naam")))
+				return false;
+
+			PushButton l_opties_button = add_push_button(Language.get_text("cosmosimport.knop.0"));
+			l_opties_button.on_activate += new Component.ButtonActivate(on_opties);
+
+			PushButton l_programmas_button = add_push_button(Language.get_text("cosmosimport.knop.1"));
+			l_programmas_button.on_activate += new Component.ButtonActivate(on_programmas);
+
+			PushButton l_scores_button = add_push_button(Language.get_text("cosmosimport.knop.2"));
+			l_scores_button.on_activate += new Component.ButtonActivate(on_scores);
+
+			PushButton l_open_button = add_push_button(Language.get_text("cosmosimport.knop.3"));
+			l_open_button.on_activate += new Component.ButtonActivate(on_close);
+
+			my_info = new ContentBox(70, 600);
+			add_control(my_info);
+
+			my_is_init = true;
+			return true;
+		}
+
+		public override void restart()
+		{
+			base.restart();
+
+			my_info.clear_text();
+			// The free memory of the unit is read again on every restart, so the value is current
+			// each time the screen is shown.
+			my_info.add_text(Language.get_text("cosmos.info.0"), "       " + Cosmos.instance().free_memory.ToString() + "%");
+			// An empty label with blank padding is added as a second line below the memory line.
+			my_info.add_text("", "                    ");
+		}
+
+		protected void on_opties()
+		{
+			MenuApp.instance().to_screen(MenuApp.instance().my_screenmanager.my_user_import_screen);
+		}
+
+		protected void on_programmas()
+		{
+			MenuApp.instance().to_screen(MenuApp.instance().my_screenmanager.my_program_import_screen);
+		}
+
+		/// <summary>
+		/// The scores button leads to the score import screen.
+		/// </summary>
+		protected void on_scores()
+		{
+			MenuApp.instance().to_screen(MenuApp.instance().my_screenmanager.my_score_import_screen);
+		}
+	}
+}

@@ -1,0 +1,220 @@
+using System.Runtime.InteropServices;
+
+public partial class FortiusCurl_RegisterData
+{
+	public unsafe FortiusCurl_RegisterData.Unmanaged* m_Unmanaged;
+
+	public unsafe string firstname
+	{
+		get
+		{
+			// Each text field is a null-terminated byte string in a 260-byte slot; for example,
+			// insertion is at 260 and lastname at 520.
+			return new string((sbyte*)this.m_Unmanaged);
+		}
+	}
+
+	public unsafe string insertion
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 260L);
+		}
+	}
+
+	public unsafe string lastname
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 520L);
+		}
+	}
+
+	public unsafe string dataofbirth
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 780L);
+		}
+	}
+
+	public unsafe string phone
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 1040L);
+		}
+	}
+
+	public unsafe string email
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 1300L);
+		}
+	}
+
+	public unsafe string postaladdress
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 1560L);
+		}
+	}
+
+	public unsafe string city
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 1820L);
+		}
+	}
+
+	public unsafe string stateregion
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 2080L);
+		}
+	}
+
+	public unsafe string country
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 2340L);
+		}
+	}
+
+	public unsafe string serialnumber
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 2600L);
+		}
+	}
+
+	public unsafe string extrainfo
+	{
+		get
+		{
+			// The fields are not in slot order: firstregdate is at 2860, licensevaliduntil at
+			// 3120, postalcode at 3380 and extrainfo at 3640.
+			return new string((sbyte*)this.m_Unmanaged + 3640L);
+		}
+	}
+
+	public unsafe string firstregdate
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 2860L);
+		}
+	}
+
+	public unsafe string licensevaliduntil
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 3120L);
+		}
+	}
+
+	public unsafe bool lanallowed
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get
+		{
+			// The four flags are single bytes at 23640 through 23643, inside the 0x5C54-byte
+			// (23636 + 8) native block.
+			return *((byte*)this.m_Unmanaged + 23640L) != 0;
+		}
+		[param: MarshalAs(UnmanagedType.U1)]
+		set
+		{
+			*(bool*)((byte*)this.m_Unmanaged + 23640L) = value;
+		}
+	}
+
+	public unsafe bool leftrightallowed
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get
+		{
+			return *((byte*)this.m_Unmanaged + 23641L) != 0;
+		}
+		[param: MarshalAs(UnmanagedType.U1)]
+		set
+		{
+			*(bool*)((byte*)this.m_Unmanaged + 23641L) = value;
+		}
+	}
+
+	public unsafe bool googleapp
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get
+		{
+			return *((byte*)this.m_Unmanaged + 23642L) != 0;
+		}
+		[param: MarshalAs(UnmanagedType.U1)]
+		set
+		{
+			*(bool*)((byte*)this.m_Unmanaged + 23642L) = value;
+		}
+	}
+
+	public unsafe bool gender
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get
+		{
+			return *((byte*)this.m_Unmanaged + 23643L) != 0;
+		}
+		[param: MarshalAs(UnmanagedType.U1)]
+		set
+		{
+			*(bool*)((byte*)this.m_Unmanaged + 23643L) = value;
+		}
+	}
+
+	public unsafe string postalcode
+	{
+		get
+		{
+			return new string((sbyte*)this.m_Unmanaged + 3380L);
+		}
+	}
+
+	public unsafe FortiusCurl_RegisterData()
+	{
+		// Allocates the native block; on allocation failure m_Unmanaged stays null.
+		Unmanaged* ptr = (Unmanaged*)Module.@new(0x5C54);
+		Unmanaged* result;
+		bool flag = false;
+		try
+		{
+			Unmanaged* ptr2;
+			if (ptr == null)
+			{
+				ptr2 = null;
+			}
+			else
+			{
+				ptr2 = Module.ConstructRegisterData(ptr);
+				flag = true;
+			}
+			result = ptr2;
+			flag = true;
+		}
+		finally
+		{
+			// Frees the block only if ConstructRegisterData threw before the flag was set.
+			if (!flag)
+			{
+				Module.delete(ptr);
+			}
+		}
+		this.m_Unmanaged = result;
+	}
+}
