@@ -1,8 +1,17 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+public delegate void _IFortiusDebugEvents_WriteToLogEventHandler(int i1, string i2);
 
 public partial class CFortiusDebug
 {
+	// The native block is a one-byte placeholder.
+	[StructLayout(LayoutKind.Sequential, Size = 1)]
+	public struct Unmanaged
+	{
+	}
+
 	private static CFortiusDebug m_Instance;
 
 	public unsafe CFortiusDebug.Unmanaged* m_Unmanaged;

@@ -4,6 +4,13 @@ using System.Runtime.InteropServices;
 
 public partial class CFortiusRemoteServer
 {
+	// 0x50 bytes: string handles at 0, 8, 12, 20, 24, 28, 56, 60 and 64; the numbers and flags between
+	// them, up to the catalyst type byte at 68.
+	[StructLayout(LayoutKind.Sequential, Size = 0x50)]
+	public struct Unmanaged
+	{
+	}
+
 	public unsafe CFortiusRemoteServer.Unmanaged* m_Unmanaged;
 
 	public ArrayList m_PlayerArray = new ArrayList();
@@ -370,6 +377,69 @@ public partial class CFortiusRemoteServer
 		{
 			*(byte*)((IntPtr)this.m_Unmanaged + 68) = value;
 		}
+	}
+
+	/// <summary>
+	/// Takes the fields of a server from an answer of the protocol (FortiusNet): key=value lines,
+	/// one player line a rider. Keys that are not there leave their fields as they are; the
+	/// players are replaced when the answer names any.
+	/// </summary>
+	public void SetFromAnswer(string Answer)
+	{
+		bool players = false;
+		foreach (System.Collections.Generic.KeyValuePair<string, string> line in FortiusNet.ParseLines(Answer))
+		{
+			string v = line.Value;
+			switch (line.Key)
+			{
+				case "name": this.set_text(0, v); break;
+				case "mode": this.GameMode = (byte)FortiusNet.ToInt(v); break;
+				case "description": this.set_text(8, v); break;
+				case "version": this.set_text(12, v); break;
+				case "maxplayers": this.MaxPlayers = (byte)FortiusNet.ToInt(v); break;
+				case "curplayers": this.CurPlayers = (byte)FortiusNet.ToInt(v); break;
+				case "port": this.Port = (ushort)FortiusNet.ToInt(v); break;
+				case "address": this.set_text(20, v); break;
+				case "mapfile": this.set_text(24, v); break;
+				case "routefile": this.set_text(28, v); break;
+				case "gametype": this.GameType = FortiusNet.ToInt(v) != 0; break;
+				case "collision": this.Collision = FortiusNet.ToInt(v) != 0; break;
+				case "countdown": this.CountDown = FortiusNet.ToFloat(v); break;
+				case "winddirection": this.WindDirection = (byte)FortiusNet.ToInt(v); break;
+				case "windstrength": this.WindStrength = (byte)FortiusNet.ToInt(v); break;
+				case "weather": this.Weather = (byte)FortiusNet.ToInt(v); break;
+				case "finishquit": this.FinishQuit = FortiusNet.ToInt(v) != 0; break;
+				case "eddybrake": this.EddyBrakeAllowed = FortiusNet.ToInt(v) != 0; break;
+				case "motorbrake": this.MotorBrakeAllowed = FortiusNet.ToInt(v) != 0; break;
+				case "laps": this.Laps = FortiusNet.ToInt(v); break;
+				case "distance": this.Distance = FortiusNet.ToFloat(v); break;
+				case "password": this.set_text(56, v); break;
+				case "routemd5": this.set_text(60, v); break;
+				case "coursename": this.set_text(64, v); break;
+				case "catalysttype": this.CatalystType = (byte)FortiusNet.ToInt(v); break;
+				case "player":
+					if (!players)
+					{
+						this.m_PlayerArray.Clear();
+						players = true;
+					}
+					this.AddPlayer(v);
+					break;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Stores a string field as a handle of Module's string table, freeing the one it held.
+	/// </summary>
+	internal unsafe void set_text(int offset, string value)
+	{
+		uint* field = (uint*)((byte*)this.m_Unmanaged + offset);
+		if (field[0] != 0)
+		{
+			Module.FreeString(field[0]);
+		}
+		field[0] = Module.AllocString((value != null) ? value : "");
 	}
 
 	public unsafe CFortiusRemoteServer()

@@ -1,7 +1,14 @@
 using System.Runtime.InteropServices;
+using System.Text;
 
 public partial class FortiusCurl_RegisterData
 {
+	// 260-byte text slots from 0 on and the four flag bytes at 23640 to 23643.
+	[StructLayout(LayoutKind.Sequential, Size = 0x5C5C)]
+	public struct Unmanaged
+	{
+	}
+
 	public unsafe FortiusCurl_RegisterData.Unmanaged* m_Unmanaged;
 
 	public unsafe string firstname
@@ -12,6 +19,10 @@ public partial class FortiusCurl_RegisterData
 			// insertion is at 260 and lastname at 520.
 			return new string((sbyte*)this.m_Unmanaged);
 		}
+		set
+		{
+			this.set_text(0L, value);
+		}
 	}
 
 	public unsafe string insertion
@@ -19,6 +30,10 @@ public partial class FortiusCurl_RegisterData
 		get
 		{
 			return new string((sbyte*)this.m_Unmanaged + 260L);
+		}
+		set
+		{
+			this.set_text(260L, value);
 		}
 	}
 
@@ -28,6 +43,10 @@ public partial class FortiusCurl_RegisterData
 		{
 			return new string((sbyte*)this.m_Unmanaged + 520L);
 		}
+		set
+		{
+			this.set_text(520L, value);
+		}
 	}
 
 	public unsafe string dataofbirth
@@ -35,6 +54,10 @@ public partial class FortiusCurl_RegisterData
 		get
 		{
 			return new string((sbyte*)this.m_Unmanaged + 780L);
+		}
+		set
+		{
+			this.set_text(780L, value);
 		}
 	}
 
@@ -44,6 +67,10 @@ public partial class FortiusCurl_RegisterData
 		{
 			return new string((sbyte*)this.m_Unmanaged + 1040L);
 		}
+		set
+		{
+			this.set_text(1040L, value);
+		}
 	}
 
 	public unsafe string email
@@ -51,6 +78,10 @@ public partial class FortiusCurl_RegisterData
 		get
 		{
 			return new string((sbyte*)this.m_Unmanaged + 1300L);
+		}
+		set
+		{
+			this.set_text(1300L, value);
 		}
 	}
 
@@ -60,6 +91,10 @@ public partial class FortiusCurl_RegisterData
 		{
 			return new string((sbyte*)this.m_Unmanaged + 1560L);
 		}
+		set
+		{
+			this.set_text(1560L, value);
+		}
 	}
 
 	public unsafe string city
@@ -67,6 +102,10 @@ public partial class FortiusCurl_RegisterData
 		get
 		{
 			return new string((sbyte*)this.m_Unmanaged + 1820L);
+		}
+		set
+		{
+			this.set_text(1820L, value);
 		}
 	}
 
@@ -76,6 +115,10 @@ public partial class FortiusCurl_RegisterData
 		{
 			return new string((sbyte*)this.m_Unmanaged + 2080L);
 		}
+		set
+		{
+			this.set_text(2080L, value);
+		}
 	}
 
 	public unsafe string country
@@ -84,6 +127,10 @@ public partial class FortiusCurl_RegisterData
 		{
 			return new string((sbyte*)this.m_Unmanaged + 2340L);
 		}
+		set
+		{
+			this.set_text(2340L, value);
+		}
 	}
 
 	public unsafe string serialnumber
@@ -91,6 +138,10 @@ public partial class FortiusCurl_RegisterData
 		get
 		{
 			return new string((sbyte*)this.m_Unmanaged + 2600L);
+		}
+		set
+		{
+			this.set_text(2600L, value);
 		}
 	}
 
@@ -102,6 +153,10 @@ public partial class FortiusCurl_RegisterData
 			// 3120, postalcode at 3380 and extrainfo at 3640.
 			return new string((sbyte*)this.m_Unmanaged + 3640L);
 		}
+		set
+		{
+			this.set_text(3640L, value);
+		}
 	}
 
 	public unsafe string firstregdate
@@ -109,6 +164,10 @@ public partial class FortiusCurl_RegisterData
 		get
 		{
 			return new string((sbyte*)this.m_Unmanaged + 2860L);
+		}
+		set
+		{
+			this.set_text(2860L, value);
 		}
 	}
 
@@ -118,6 +177,10 @@ public partial class FortiusCurl_RegisterData
 		{
 			return new string((sbyte*)this.m_Unmanaged + 3120L);
 		}
+		set
+		{
+			this.set_text(3120L, value);
+		}
 	}
 
 	public unsafe bool lanallowed
@@ -125,7 +188,7 @@ public partial class FortiusCurl_RegisterData
 		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			// The four flags are single bytes at 23640 through 23643, inside the 0x5C54-byte
+			// The four flags are single bytes at 23640 through 23643, inside the 0x5C5C-byte
 			// (23636 + 8) native block.
 			return *((byte*)this.m_Unmanaged + 23640L) != 0;
 		}
@@ -184,12 +247,30 @@ public partial class FortiusCurl_RegisterData
 		{
 			return new string((sbyte*)this.m_Unmanaged + 3380L);
 		}
+		set
+		{
+			this.set_text(3380L, value);
+		}
+	}
+
+	private unsafe void set_text(long offset, string value)
+	{
+		// The text is kept in the default code page, cut to fit its 260-byte slot with the
+		// terminator.
+		byte[] text = Encoding.Default.GetBytes((value != null) ? value : "");
+		int length = (text.Length < 259) ? text.Length : 259;
+		sbyte* slot = (sbyte*)this.m_Unmanaged + offset;
+		for (int i = 0; i < length; i++)
+		{
+			slot[i] = (sbyte)text[i];
+		}
+		slot[length] = 0;
 	}
 
 	public unsafe FortiusCurl_RegisterData()
 	{
 		// Allocates the native block; on allocation failure m_Unmanaged stays null.
-		Unmanaged* ptr = (Unmanaged*)Module.@new(0x5C54);
+		Unmanaged* ptr = (Unmanaged*)Module.@new(0x5C5C);
 		Unmanaged* result;
 		bool flag = false;
 		try

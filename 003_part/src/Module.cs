@@ -98,10 +98,12 @@ internal partial class Module {
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "malloc")]
     public static extern unsafe void* @new(uint size);
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "free")]
     public static extern unsafe void delete(void* memory);
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
@@ -463,7 +465,7 @@ internal partial class Module {
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern unsafe int aht(void* destination, uint size, void* source);
 
-    public static unsafe void* yj(CSellevexClient.Unmanaged* self, uint flags) {
+    public static unsafe void* yj(CFortiusClient.Unmanaged* self, uint flags) {
         // Bit 0 of flags asks for the memory to be released after destruction. Without it, only
         // the object is torn down.
         if ((((uint)(flags)) & 1) != 0) {
@@ -472,7 +474,7 @@ internal partial class Module {
         return self;
     }
 
-    public static unsafe CSellevexClient.Unmanaged* yk(CSellevexClient.Unmanaged* self) {
+    public static unsafe CFortiusClient.Unmanaged* yk(CFortiusClient.Unmanaged* self) {
         ((int*)(self))[0] = ((int)(Module.agh()));
         ((int*)(self))[1] = ((int)(Module.agh()));
         ((sbyte*)(self))[8] = 1;
@@ -481,7 +483,7 @@ internal partial class Module {
         return self;
     }
 
-    public static unsafe void yl(CSellevexClient.Unmanaged* self) {
+    public static unsafe void yl(CFortiusClient.Unmanaged* self) {
     }
 
     public static unsafe ATL.CAtlException* yn(ATL.CAtlException* self, int hr) {
@@ -705,17 +707,17 @@ internal partial class Module {
         return (Module.agi(self, ((byte*)(((uint*)(var)))), ((int)(32)), true));
     }
 
-    public static unsafe void* zv(CSellevexPlayer_Name.Unmanaged* self, uint flags) {
+    public static unsafe void* zv(CFortiusPlayer_Name.Unmanaged* self, uint flags) {
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
         }
         return self;
     }
 
-    public static unsafe void zx(CSellevexPlayer_Name.Unmanaged* self) {
+    public static unsafe void zx(CFortiusPlayer_Name.Unmanaged* self) {
     }
 
-    public static unsafe void* zy(CSellevexRemoteServer.Unmanaged* self, uint flags) {
+    public static unsafe void* zy(CFortiusRemoteServer.Unmanaged* self, uint flags) {
         // The member cleanup always runs, whether or not the memory is then freed.
         aaa(self);
         if ((((uint)(flags)) & 1) != 0) {
@@ -754,47 +756,47 @@ internal partial class Module {
         return ((ATL.CComBSTR*)(self));
     }
 
-    public static unsafe void* aad(CSellevexDebug.Unmanaged* self, uint flags) {
+    public static unsafe void* aad(CFortiusDebug.Unmanaged* self, uint flags) {
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
         }
         return self;
     }
 
-    public static unsafe CSellevexDebug.Unmanaged* aae(CSellevexDebug.Unmanaged* self) {
+    public static unsafe CFortiusDebug.Unmanaged* aae(CFortiusDebug.Unmanaged* self) {
         return self;
     }
 
-    public static unsafe void aaf(CSellevexDebug.Unmanaged* self) {
+    public static unsafe void aaf(CFortiusDebug.Unmanaged* self) {
     }
 
-    public static unsafe void* aah(CSellevexCurl.Unmanaged* self, uint flags) {
+    public static unsafe void* aah(CFortiusCurl.Unmanaged* self, uint flags) {
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
         }
         return self;
     }
 
-    public static unsafe void aaj(CSellevexCurl.Unmanaged* self) {
+    public static unsafe void aaj(CFortiusCurl.Unmanaged* self) {
     }
 
     public static unsafe int my_progress(void* clientp, double dltotal, double dlnow, double ultotal, double ulnow) {
-        ((double*)((int*)(CSellevexCurl.GetInstance().m_Unmanaged) + 2))[0] = ((double)(((((double)(dlnow)) / ((double)(dltotal))) * ((double)(100)))));
+        ((double*)((int*)(CFortiusCurl.GetInstance().m_Unmanaged) + 2))[0] = ((double)(((((double)(dlnow)) / ((double)(dltotal))) * ((double)(100)))));
         // Returning zero tells libcurl to continue the transfer.
         return (0);
     }
 
-    public static unsafe void* aal(SellevexCurl_RegisterData.Unmanaged* self, uint flags) {
+    public static unsafe void* aal(FortiusCurl_RegisterData.Unmanaged* self, uint flags) {
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
         }
         return self;
     }
 
-    public static unsafe void aan(SellevexCurl_RegisterData.Unmanaged* self) {
+    public static unsafe void aan(FortiusCurl_RegisterData.Unmanaged* self) {
     }
 
-    public static unsafe void* aap(CSellevexData.Unmanaged* self, uint flags) {
+    public static unsafe void* aap(CFortiusData.Unmanaged* self, uint flags) {
         aar(self);
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
@@ -808,7 +810,7 @@ internal partial class Module {
         return self;
     }
 
-    public static unsafe void* aau(CSellevexPlayer.Unmanaged* self, uint flags) {
+    public static unsafe void* aau(CFortiusPlayer.Unmanaged* self, uint flags) {
         aaw(self);
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
@@ -816,7 +818,7 @@ internal partial class Module {
         return self;
     }
 
-    public static unsafe void aaw(CSellevexPlayer.Unmanaged* self) {
+    public static unsafe void aaw(CFortiusPlayer.Unmanaged* self) {
         Module.SysFreeString(((ushort*)(((int*)(self))[0])));
     }
 
@@ -828,40 +830,40 @@ internal partial class Module {
         return ((Microsoft.DirectX.PrivateImplementationDetails.D3DXVECTOR3*)(((float*)(self))));
     }
 
-    public static unsafe void* abc(CSellevexServer.Unmanaged* self, uint flags) {
+    public static unsafe void* abc(CFortiusServer.Unmanaged* self, uint flags) {
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
         }
         return self;
     }
 
-    public static unsafe CSellevexServer.Unmanaged* abd(CSellevexServer.Unmanaged* self) {
+    public static unsafe CFortiusServer.Unmanaged* abd(CFortiusServer.Unmanaged* self) {
         ((sbyte*)(self))[0] = 0;
         ((float*)(self))[1] = 0.0F;
         ((float*)(self))[2] = 0.0F;
         ((sbyte*)(self))[1] = 1;
         ((int*)(self))[3] = ((int)(Module.agy()));
         ((int*)(self))[4] = ((int)(Module.agy()));
-        ((sbyte*)(CSellevexReceive.GetInstance().m_Unmanaged))[0] = 1;
+        ((sbyte*)(CFortiusReceive.GetInstance().m_Unmanaged))[0] = 1;
         ((sbyte*)(self))[20] = 0;
         return self;
     }
 
-    public static unsafe void abe(CSellevexServer.Unmanaged* self) {
+    public static unsafe void abe(CFortiusServer.Unmanaged* self) {
     }
 
-    public static unsafe void* abj(CSellevexCompress.Unmanaged* self, uint flags) {
+    public static unsafe void* abj(CFortiusCompress.Unmanaged* self, uint flags) {
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
         }
         return self;
     }
 
-    public static unsafe CSellevexCompress.Unmanaged* abk(CSellevexCompress.Unmanaged* self) {
+    public static unsafe CFortiusCompress.Unmanaged* abk(CFortiusCompress.Unmanaged* self) {
         return self;
     }
 
-    public static unsafe void abl(CSellevexCompress.Unmanaged* self) {
+    public static unsafe void abl(CFortiusCompress.Unmanaged* self) {
     }
 
     public static float abn(float _X) {
@@ -916,22 +918,22 @@ internal partial class Module {
         Module.WideCharToMultiByte(0, 0, Source, (int)(-1), To, 260, (sbyte*)(null), (int*)(null));
     }
 
-    public static unsafe Sellevex_Buffer* abp(Sellevex_Buffer* self) {
+    public static unsafe Fortius_Buffer* abp(Fortius_Buffer* self) {
         ((int*)(self))[0] = 0;
         ((int*)(self))[1] = 0;
         ((int*)(self))[2] = ((int)(Module.malloc(0u)));
         return self;
     }
 
-    public static unsafe void abq(Sellevex_Buffer* self) {
+    public static unsafe void abq(Fortius_Buffer* self) {
         Module.free(((void*)(((int*)(self))[2])));
     }
 
-    public static unsafe void* abw(Sellevex_Buffer* self) {
+    public static unsafe void* abw(Fortius_Buffer* self) {
         return ((void*)(((int*)(self))[2]));
     }
 
-    public static unsafe void* abz(SellevexHash.Unmanaged* self, uint flags) {
+    public static unsafe void* abz(FortiusHash.Unmanaged* self, uint flags) {
         acb(self);
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
@@ -939,7 +941,7 @@ internal partial class Module {
         return self;
     }
 
-    public static unsafe SellevexHash.Unmanaged* aca(SellevexHash.Unmanaged* self) {
+    public static unsafe FortiusHash.Unmanaged* aca(FortiusHash.Unmanaged* self) {
         ((sbyte*)(self))[8] = 0;
         ((int*)(self))[0] = 0;
         ((int*)(self))[1] = 0;
@@ -949,7 +951,7 @@ internal partial class Module {
         return self;
     }
 
-    public static unsafe void acb(SellevexHash.Unmanaged* self) {
+    public static unsafe void acb(FortiusHash.Unmanaged* self) {
         System.IntPtr first = new System.IntPtr();
         first = new System.IntPtr(((int*)(self))[0]);
         // FreeHGlobal does nothing for a zero pointer, so fields that were never allocated are
@@ -1050,14 +1052,14 @@ internal partial class Module {
         }
     }
 
-    public static unsafe void* acr(CSellevexReceive.Unmanaged* self, uint flags) {
+    public static unsafe void* acr(CFortiusReceive.Unmanaged* self, uint flags) {
         if ((((uint)(flags)) & 1) != 0) {
             delete(self);
         }
         return self;
     }
 
-    public static unsafe void act(CSellevexReceive.Unmanaged* self) {
+    public static unsafe void act(CFortiusReceive.Unmanaged* self) {
     }
 
     public static unsafe byte* acv(RakNet.BitStream* self) {

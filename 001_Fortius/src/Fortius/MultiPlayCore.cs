@@ -7,7 +7,6 @@ using System.IO;
 using System.Security.Cryptography;
 using Microsoft.Win32;
 using ralsavik.gui;
-using Fortius.UserInterface;
 using Fortius.core;
 using Fortius.core.rlv;
 using Fortius.core.cosmos;
@@ -112,7 +111,9 @@ namespace Fortius
 			if(m_Master == null)
 			{
 				m_Master = new CFortiusCurl();
-				m_Master.SetMasterURL("http://www.master-server.example/");
+				// The setting FORTIUS_MASTER_URL points the master elsewhere (the stand-in on 127.0.0.1).
+				string master_url = Environment.GetEnvironmentVariable("FORTIUS_MASTER_URL");
+				m_Master.SetMasterURL(string.IsNullOrEmpty(master_url) ? "http://www.master-server.example/" : master_url);
 			}
 
 			if ( m_Client == null )
@@ -942,7 +943,7 @@ namespace Fortius
 				System.Threading.Interlocked.Exchange(ref usingResource, 0);
 				return result;
 			}
-			this.m_Client.ClearRemoteServers();
+			m_Client.ClearRemoteServers();
 			CFortiusReceive.GetInstance().Send_GetOfflineData();
 			while( m_Client.GetRemoteServersCount() == 0 )
 			{

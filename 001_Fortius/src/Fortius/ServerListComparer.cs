@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Collections;
-using MultiPlayCore;
 
 namespace Fortius
 {
@@ -23,7 +22,7 @@ namespace Fortius
         {
             // Swapping the operands before comparing reverses the order for every column, so
             // descending needs no separate branch per field.
-            if (MultiPlayCore.MultiPlayCore.descend)
+            if (MultiPlayCore.descend)
             {
                 System.Object dummy = x;
                 x = y;
@@ -32,25 +31,25 @@ namespace Fortius
             switch (t_num)
             {
                 case 0:
-                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.MultiPlayCore.ServerStruct)x).server_name, ((MultiPlayCore.MultiPlayCore.ServerStruct)y).server_name);
+                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.ServerStruct)x).server_name, ((MultiPlayCore.ServerStruct)y).server_name);
                 case 1:
-                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.MultiPlayCore.ServerStruct)x).world_name, ((MultiPlayCore.MultiPlayCore.ServerStruct)y).world_name);
+                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.ServerStruct)x).world_name, ((MultiPlayCore.ServerStruct)y).world_name);
                 case 2:
-                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.MultiPlayCore.ServerStruct)x).ride_name, ((MultiPlayCore.MultiPlayCore.ServerStruct)y).ride_name);
+                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.ServerStruct)x).ride_name, ((MultiPlayCore.ServerStruct)y).ride_name);
                 case 3:
-                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.MultiPlayCore.ServerStruct)x).ride_length, ((MultiPlayCore.MultiPlayCore.ServerStruct)y).ride_length);
+                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.ServerStruct)x).ride_length, ((MultiPlayCore.ServerStruct)y).ride_length);
                 case 4:
-                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.MultiPlayCore.ServerStruct)x).ride_time, ((MultiPlayCore.MultiPlayCore.ServerStruct)y).ride_time);
+                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.ServerStruct)x).ride_time, ((MultiPlayCore.ServerStruct)y).ride_time);
                 case 5:
-                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.MultiPlayCore.ServerStruct)x).max_riders, ((MultiPlayCore.MultiPlayCore.ServerStruct)y).max_riders);
+                    return (new CaseInsensitiveComparer()).Compare(((MultiPlayCore.ServerStruct)x).max_riders, ((MultiPlayCore.ServerStruct)y).max_riders);
                 case 6:
                 {
                     // Brake support is ranked as a number: eddy brake only is 0, no eddy brake is
                     // 1, eddy plus motor brake is 2. Motor brake without eddy brake still ranks 1.
                     int bx = -1;
-                    if(((MultiPlayCore.MultiPlayCore.ServerStruct)x).eddy_brake)
+                    if(((MultiPlayCore.ServerStruct)x).eddy_brake)
                     {
-                        if(((MultiPlayCore.MultiPlayCore.ServerStruct)x).motor_brake)
+                        if(((MultiPlayCore.ServerStruct)x).motor_brake)
                             bx = 2;
                         else
                             bx = 0;
@@ -59,9 +58,9 @@ namespace Fortius
                         bx = 1;
 
                     int by = -1;
-                    if(((MultiPlayCore.MultiPlayCore.ServerStruct)y).eddy_brake)
+                    if(((MultiPlayCore.ServerStruct)y).eddy_brake)
                     {
-                        if(((MultiPlayCore.MultiPlayCore.ServerStruct)y).motor_brake)
+                        if(((MultiPlayCore.ServerStruct)y).motor_brake)
                             by = 2;
                         else
                             by = 0;
@@ -76,13 +75,13 @@ namespace Fortius
                     int bx = -1;
                     // server_type is mapped to 0 or 1 so false sorts before true in ascending
                     // order.
-                    if(((MultiPlayCore.MultiPlayCore.ServerStruct)x).server_type)
+                    if(((MultiPlayCore.ServerStruct)x).server_type)
                         bx = 1;
                     else
                         bx = 0;
 
                     int by = -1;
-                    if(((MultiPlayCore.MultiPlayCore.ServerStruct)y).server_type)
+                    if(((MultiPlayCore.ServerStruct)y).server_type)
                         by = 1;
                     else
                         by = 0;

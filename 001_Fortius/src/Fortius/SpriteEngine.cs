@@ -156,6 +156,66 @@ namespace Fortius
 
 
 		/// <summary>
+		/// Queues the part src of the current texture (in texels) stretched over dest (in the
+		/// 1600x1200 virtual space) as two triangles.
+		/// </summary>
+		public void AddToBuffer(Rectangle src, Rectangle dest)
+		{
+			AddToBuffer(src,
+				new Point(dest.Left, dest.Top), new Point(dest.Right, dest.Top),
+				new Point(dest.Left, dest.Bottom), new Point(dest.Right, dest.Bottom));
+		}
+
+		/// <summary>
+		/// Queues the part src of the current texture (in texels) mapped onto the four corners
+		/// upper left, upper right, lower left and lower right (virtual space). A full buffer is
+		/// rendered first with the same texture, so a caller can never overflow it.
+		/// </summary>
+		public void AddToBuffer(Rectangle src, Point upper_left, Point upper_right, Point lower_left, Point lower_right)
+		{
+			if (m_currentindex + 6 > MaxVertices)
+			{
+				Texture texture = m_texture;
+				Render();
+				m_texture = texture;
+			}
+
+			float tex_width = 1.0f;
+			float tex_height = 1.0f;
+			if (m_texture != null)
+			{
+				SurfaceDescription desc = m_texture.GetLevelDescription(0);
+				tex_width = desc.Width;
+				tex_height = desc.Height;
+			}
+			float u1 = src.Left / tex_width;
+			float u2 = src.Right / tex_width;
+			float v1 = src.Top / tex_height;
+			float v2 = src.Bottom / tex_height;
+
+			// Clockwise in screen space, as the sprite state culls counter clockwise triangles.
+			AddVertex(upper_left, u1, v1);
+			AddVertex(upper_right, u2, v1);
+			AddVertex(lower_left, u1, v2);
+			AddVertex(upper_right, u2, v1);
+			AddVertex(lower_right, u2, v2);
+			AddVertex(lower_left, u1, v2);
+			m_ntriangles += 2;
+		}
+
+		/// <summary>
+		/// The half pixel shift lines texel centres up with pixel centres.
+		/// </summary>
+		private void AddVertex(Point virt, float u, float v)
+		{
+			m_vertexes[m_currentindex] = new Microsoft.DirectX.Direct3D.CustomVertex.TransformedColoredTextured(
+				virt.X * m_xscale + m_xbias - 0.5f,
+				virt.Y * m_yscale + m_ybias - 0.5f,
+				0.0f, 1.0f, Color.White.ToArgb(), u, v);
+			m_currentindex++;
+		}
+
+		/// <summary>
 		///  screen_space = scale*(virt_space)+bias
 		/// </summary>
 		public void SetLinearX(float xscale, float xbias)

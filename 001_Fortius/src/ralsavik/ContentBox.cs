@@ -16,6 +16,32 @@ namespace ralsavik
 			{
 				ContentBox.our_multi_texture = null;
 			}
+			/// <summary>
+			/// An empty panel at x, y that grows with add_text; it only shows text, so it never
+			/// takes the focus.
+			/// </summary>
+			public ContentBox(int x, int y)
+			{
+				if (our_multi_texture == null)
+				{
+					our_multi_texture = new TextureMultiscale(ref Resources.instance().my_image_bundle1);
+					our_multi_texture.add_x_divide(0);
+					our_multi_texture.add_x_divide(38);
+					our_multi_texture.add_x_divide(185);
+					our_multi_texture.add_x_divide(194);
+					our_multi_texture.add_x_divide(743);
+					our_multi_texture.add_x_divide(819);
+					our_multi_texture.add_y_divide(0);
+					our_multi_texture.add_y_divide(38);
+					our_multi_texture.add_y_divide(250);
+					our_multi_texture.add_y_divide(316);
+				}
+				my_font = new AimFont(Fortius.MenuApp.instance().ConsoleFont);
+				my_multi_place = new PlaceMultiscale(our_multi_texture, x, y);
+				clear_text();
+				my_screen_location = my_multi_place.get_rect();
+				set_selectable(false);
+			}
 			public void set_text_size(double s)
 			{
 				my_font.set_size(s);

@@ -28,6 +28,48 @@ namespace ralsavik
 			private int my_column_height;
 			protected AimFont my_font;
 			protected double font_size;
+
+			/// <summary>
+			/// A panel at x, y with a topic column and a text column of the given widths and
+			/// height; only a box made with has_icon shows an icon. It only shows text, so it never
+			/// takes the focus.
+			/// </summary>
+			public InfoBox(int x, int y, int left_column_width, int right_column_width, int column_height, bool has_icon)
+			{
+				if (our_multi_texture == null)
+				{
+					our_multi_texture = new TextureMultiscale(ref Resources.instance().my_image_bundle1);
+					our_multi_texture.add_x_divide(0);
+					our_multi_texture.add_x_divide(38);
+					our_multi_texture.add_x_divide(185);
+					our_multi_texture.add_x_divide(194);
+					our_multi_texture.add_x_divide(743);
+					our_multi_texture.add_x_divide(819);
+					our_multi_texture.add_y_divide(0);
+					our_multi_texture.add_y_divide(38);
+					our_multi_texture.add_y_divide(250);
+					our_multi_texture.add_y_divide(316);
+				}
+				my_font = new AimFont(Fortius.MenuApp.instance().ConsoleFont);
+				font_size = 1.0;
+				my_left_column_width = left_column_width;
+				my_right_column_width = right_column_width;
+				my_column_height = column_height;
+				my_has_icon = has_icon;
+				my_icon = -1;
+				my_icons = new Icons();
+				if (my_has_icon)
+					my_icons.init();
+				my_topic = "";
+				my_text = "";
+				my_multi_place = new PlaceMultiscale(our_multi_texture, x, y);
+				my_multi_place.set_width_at(my_left_column_width, 1);
+				my_multi_place.set_width_at(my_right_column_width, 3);
+				my_multi_place.set_height_at(my_column_height, 1);
+				my_screen_location = my_multi_place.get_rect();
+				set_selectable(false);
+			}
+
 			public void set_font_size(double f_size)
 			{
 				font_size = f_size;

@@ -28,6 +28,33 @@ public class BrarelioFile
 
     #endregion
 
+	#region Section constants
+
+	public const short BRARELIO_CATALYST_VERSION            = 100;
+
+	public const short BRARELIO_CYCLIST                     = 210;
+	public const short BRARELIO_FS_MEMO                     = 130;
+
+	public const short BRARELIO_CAT_PRG_ROUTE_SECT          = 1010;
+	public const short BRARELIO_CAT_PRG_ROUTE_ITEM          = 1020;
+
+	public const short BRARELIO_OBJECT_RLV_PRG_START        = 2010;
+	public const short BRARELIO_RLV_PRG_ROUTE_SECT          = 2040;
+	public const short BRARELIO_RLV_PRG_ROUTE_SECT_VERSION  = 100;
+
+	public const short BRARELIO_CAT_RUN_INFO                = 3010;
+	public const short BRARELIO_CAT_RUN_RUN_INFO_ITEM       = 3020;
+	public const short BRARELIO_CAT_RUN_LOG_HEADER          = 3030;
+
+	public const short BRARELIO_MULTI_START                 = 5000;
+
+	public const short BRARELIO_CAT_RUN_MULTISESSION_HEADER = 6010;
+	public const short BRARELIO_CAT_RUN_MULTISESSION_INFO   = 6020;
+
+	public const uint  RUN_FLAG_CAT_PERFORMED_RUN           = 0x00000004;
+
+	#endregion
+
     public BrarelioFile()
 		{
 		}
@@ -167,7 +194,7 @@ public class BrarelioFile
 	/// the struct layout changes the result. The writer's Unicode encoding does not affect these
 	/// bytes.
 	/// </summary>
-	private static uint CalcCRC(VrRoute route)
+	private static uint CalcCRC(core.vr.VrRoute route)
 	{
 		MemoryStream s = new MemoryStream();
 		BinaryWriter w = new BinaryWriter(s,new System.Text.UnicodeEncoding ());

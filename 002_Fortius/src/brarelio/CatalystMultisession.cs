@@ -124,7 +124,7 @@ namespace Fortius.brarelio
 
             try
             {
-                CatalystMultisession.UhStart uhstart =
+                UhStart uhstart =
                     (UhStart)read_object(readStream, typeof(UhStart));
                 if (uhstart.nType != 7000 || uhstart.nVersion != 100 || uhstart.nHObjectCount != 3)
                 {

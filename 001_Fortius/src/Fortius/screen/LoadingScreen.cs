@@ -1,8 +1,7 @@
 using System;
 
 using Fortius;
-using Fortius.core.database;
-using Log = Fortius.core.Log;
+using Log = ralsavik.Log;
 using Microsoft.DirectX.Direct3D;
 
 using ralsavik;

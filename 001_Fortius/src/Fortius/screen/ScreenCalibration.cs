@@ -62,7 +62,7 @@ namespace Fortius.screen {
 			}
 
 			//Renew timer
-			Timer.TimerCommand(DirectXTimer.TR_SCREEN_CALIBRATION);
+			Timer.TimerCommand(DirectXTimer.GetElapsedTime);
 
 			//Display the value
 			my_calibrate_button.set_value(  MenuApp.instance().get_fortius_device().GetCalValue() );
@@ -72,16 +72,16 @@ namespace Fortius.screen {
 			{
 				// The dialog text follows the device's calibration code on every frame. The final
 				// CALC_* codes stop calibration and change the dialog button's caption to OK.
-				switch(MenuApp.instance().get_fortius_device().calibration_code)
+				switch(MenuApp.instance().get_fortius_device().get_calibration_code())
 				{					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_OK: 
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_NOCAL: 
 						break;
 					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_UNKNOWNRESULT:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_WAITSTOP:
 						my_dialog.set_text( Language.get_text("kalibratie.info.1") );
 						break;
 					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALIBRATIONINPROGRESS:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_ACCELERATE:
 						if(!CoreSettings.instance().my_system_options.my_is_in_miles ) {
 							my_dialog.set_text( Language.get_text("kalibratie.info.2") + " 30 " + Language.get_text("kalibratie.info.3") + "\n\n" + Language.get_text("kalibratie.info.5") + " " + my_speed + " " + Language.get_text("kalibratie.info.3") );
 						} else {
@@ -92,19 +92,19 @@ namespace Fortius.screen {
 						}
 						break;
 
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALIBRATIONTIMEOUT:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_KICK:
 						my_dialog.set_text( Language.get_text("kalibratie.info.6") );
 						break;
 					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALIBRATIONABORT:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_STOP_PEDAL:
 						my_dialog.set_text( Language.get_text("kalibratie.info.7") );
 						break;
 					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_RESULT:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_INPROGRESS:
 						my_dialog.set_text( Language.get_text("kalibratie.info.8") );
 						break;
 					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALC_SUCCESS:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_SUCCESS:
 						// The calibration value is shown with one decimal digit. 7 is padded to
 						// "07" and shown as "0,7"; 123 is shown as "12,3".
 						String tmp = MenuApp.instance().get_fortius_device().GetCalValue().ToString();
@@ -120,25 +120,25 @@ namespace Fortius.screen {
 						my_calibration_was_success = true;
 						break;
 					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALC_TIMEOUT:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALERR_TIMEOUT:
 						my_dialog.set_text( Language.get_text("kalibratie.info.10") );
 						MenuApp.instance().get_fortius_device().StopCalibration();
 						my_dialog_ok_button.set_caption("OK");
 						break;
 					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALC_ABORT:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALERR_PEDAL:
 						my_dialog.set_text( Language.get_text("kalibratie.info.11") );
 						MenuApp.instance().get_fortius_device().StopCalibration();
 						my_dialog_ok_button.set_caption("OK");
 						break;
 					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALC_S0INCOMPLETE:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALERR_BRAKE:
 						my_dialog.set_text( Language.get_text("kalibratie.info.12") );
 						MenuApp.instance().get_fortius_device().StopCalibration();
 						my_dialog_ok_button.set_caption("OK");
 						break;
 					
-					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALC_PARAMINVAL:
+					case BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALERR_REGKEY:
 						my_dialog.set_text( Language.get_text("kalibratie.info.13") );
 						MenuApp.instance().get_fortius_device().StopCalibration();
 						my_dialog_ok_button.set_caption("OK");
@@ -146,7 +146,7 @@ namespace Fortius.screen {
 
 					default:
 						//unknown value - we should contact Brarelio Support
-						my_dialog.set_text( "Unknown value " + MenuApp.instance().get_fortius_device().calibration_code + ". Please contact Brarelio.");
+						my_dialog.set_text( "Unknown value " + MenuApp.instance().get_fortius_device().get_calibration_code() + ". Please contact Brarelio.");
 						break;					
 				}
 			}

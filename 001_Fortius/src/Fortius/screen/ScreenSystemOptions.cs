@@ -1,8 +1,5 @@
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
-using ralsavik.global;
-using ralsavik.engine;
-using ralsavik.action;
 using ralsavik.gui;
 using Fortius.core;
 using Fortius.core.vr;

@@ -22,6 +22,18 @@ namespace ralsavik.gui
 		}
 
 		/// <summary>
+		/// A 64x64 button at x, y. Each type has its own 64-wide column in the sheet, holding the
+		/// four state rows stacked (see draw).
+		/// </summary>
+		public DirectionButton(int x, int y, Type type)
+		{
+			our_buttons_texture = Resources.instance().my_image_bundle3;
+			my_type = type;
+			my_texture_rect = new Rectangle((int)type * 64, 0, 64, 4 * 64);
+			my_screen_location = new Rectangle(x, y, 64, 64);
+		}
+
+		/// <summary>
 		/// The texture strip is split into four equal rows chosen by state. A height of 100 gives
 		/// 25-pixel rows, so HIGHLIGHT (1) starts 25 pixels below the top. DISABLED (3) is the last
 		/// row.

@@ -84,6 +84,26 @@ namespace ralsavik.gui
 			my_screen_location = my_multi_place.get_rect();
 			my_caption_height = (int)my_font.get_text_extend(my_caption).Height;
 		}
+		/// <summary>
+		/// stand alone edit button zonder eigen achtergrond, voor in een paneel: de waarde staat
+		/// caption_width rechts van x
+		/// </summary>
+		public EditButton( int x, int y, string caption, string val, int caption_width )
+			: this( x, y, caption, val, caption_width, 255 )
+		{
+		}
+		/// <param name="value_width"> breedte van de editbox </param>
+		public EditButton( int x, int y, string caption, string val, int caption_width, int value_width )
+		{
+			my_caption = caption;
+			my_editbox.set_value(val);
+			my_is_stand_alone = true;
+			my_caption_width = caption_width;
+			my_value_width = value_width;
+			my_editbox.set_width(value_width);
+			my_caption_height = (int)my_font.get_text_extend(my_caption).Height;
+			my_screen_location = new Rectangle( x, y, caption_width + value_width, my_caption_height );
+		}
 		/// <param name="width"> 
 		/// breed van editbox de waarde staat in </param>
 		public void set_value_width( int width )

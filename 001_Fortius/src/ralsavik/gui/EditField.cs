@@ -1,7 +1,6 @@
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
-using Fortius.Properties;
 namespace ralsavik.gui
 {
 	/// <summary>

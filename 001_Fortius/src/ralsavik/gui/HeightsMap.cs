@@ -5,7 +5,6 @@ using Microsoft.DirectX.Direct3D;
 using ralsavik;
 
 using Fortius;
-using Fortius.core.database;
 using Fortius.core.catalyst;
 
 namespace ralsavik.gui

@@ -2,8 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using Microsoft.DirectX.Direct3D;
-using Fortius.App;
-using Fortius.core.net;
+using static Fortius.App;
 
 
 namespace ralsavik.gui {
@@ -27,6 +26,44 @@ namespace ralsavik.gui {
 			our_multi_texture = null;
 			my_shirts = null;
 		}
+		/// <summary>
+		/// A frame at x, y of the given size. The shirts are the files in fortius\shirts, named
+		/// after the file without extension and sorted by name; up to 64 opponents wear them in
+		/// turn. It only shows shirts, so it never takes the focus.
+		/// </summary>
+		public ShirtBox(int x, int y, int width, int height) {
+			if (our_multi_texture == null) {
+				our_multi_texture = new TextureMultiscale(ref Resources.instance().my_image_bundle2);
+				our_multi_texture.add_x_divide(0);
+				our_multi_texture.add_x_divide(38);
+				our_multi_texture.add_x_divide(750);
+				our_multi_texture.add_x_divide(820);
+				our_multi_texture.add_y_divide(0);
+				our_multi_texture.add_y_divide(38);
+				our_multi_texture.add_y_divide(345);
+				our_multi_texture.add_y_divide(414);
+			}
+			if (my_shirts == null) {
+				string[] files = System.IO.Directory.GetFiles("fortius\\shirts", "*.dds");
+				Array.Sort(files);
+				my_shirts = new ArrayList();
+				my_shirt_names = new ArrayList();
+				foreach (string file in files) {
+					my_shirts.Add(TextureLoader.FromFile(Fortius.MenuApp.GetDevice(), file, 0, 0, 0, Usage.None, Format.Unknown, Pool.Managed, Filter.None, Filter.Box, 0));
+					my_shirt_names.Add(System.IO.Path.GetFileNameWithoutExtension(file));
+				}
+				my_opponent_shirts = new Texture[64];
+				for (int i = 0; i < my_opponent_shirts.Length; i++) {
+					my_opponent_shirts[i] = (Texture)my_shirts[i % my_shirts.Count];
+				}
+			}
+			my_multi_place = new PlaceMultiscale(our_multi_texture, x, y);
+			my_multi_place.set_width_at(width - our_multi_texture.get_width() + our_multi_texture.get_rect_at(1, 0).Width, 1);
+			my_multi_place.set_height_at(height - our_multi_texture.get_height() + our_multi_texture.get_rect_at(0, 1).Height, 1);
+			my_screen_location = my_multi_place.get_rect();
+			set_selectable(false);
+		}
+
 		#region Overrides
 
 		/// <summary>

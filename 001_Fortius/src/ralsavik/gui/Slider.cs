@@ -4,8 +4,7 @@ using System.Drawing;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.AudioVideoPlayback;
-using Fortius.App;
-using Fortius.Util;
+using static Fortius.App;
 
 namespace ralsavik.gui
 {

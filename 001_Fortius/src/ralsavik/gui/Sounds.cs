@@ -2,8 +2,7 @@ using System;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.AudioVideoPlayback;
-using Fortius.App;
-using Fortius.Util;
+using static Fortius.App;
 using Fortius.core;
 
 namespace ralsavik.gui {

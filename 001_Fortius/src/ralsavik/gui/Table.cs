@@ -50,6 +50,43 @@ namespace ralsavik.gui
 		{
 		}
 
+		/// <summary>
+		/// The frame covers x, y, width and height; the page holds as many rows as fit the height
+		/// (see set_text_font_size), and the scroll buttons sit in the lower right corner.
+		/// </summary>
+		public Table(int x, int y, int width, int height)
+		{
+			// The frame cut and the selection bar are shared by all tables until reinit.
+			if(our_multi_texture == null)
+			{
+				our_multi_texture = new TextureMultiscale(ref Resources.instance().my_image_bundle2);
+				our_multi_texture.add_x_divide(0);
+				our_multi_texture.add_x_divide(38);
+				our_multi_texture.add_x_divide(750);
+				our_multi_texture.add_x_divide(820);
+				our_multi_texture.add_y_divide(0);
+				our_multi_texture.add_y_divide(38);
+				our_multi_texture.add_y_divide(345);
+				our_multi_texture.add_y_divide(414);
+			}
+			our_selections = Resources.instance().my_image_bundle2;
+			my_width = width;
+			my_height = height;
+			my_multi_place = new PlaceMultiscale(our_multi_texture, x, y);
+			// The middle cell takes what the borders leave of the width and height.
+			my_multi_place.set_width_at(width - our_multi_texture.get_width() + our_multi_texture.get_rect_at(1, 0).Width, 1);
+			my_multi_place.set_height_at(height - our_multi_texture.get_height() + our_multi_texture.get_rect_at(0, 1).Height, 1);
+			my_screen_location = my_multi_place.get_rect();
+			my_font = new AimFont(Fortius.MenuApp.instance().ConsoleFont);
+			set_text_font_size(FONT_TEXT_SIZE);
+
+			my_button_up = new DirectionButton(0, 0, DirectionButton.Type.UP_TABLE);
+			my_button_up.on_activate += new ButtonActivate(this.on_button_up_activate);
+			my_button_down = new DirectionButton(0, 0, DirectionButton.Type.DOWN_TABLE);
+			my_button_down.on_activate += new ButtonActivate(this.on_button_down_activate);
+			set_screen_location(new Point(x, y));
+		}
+
 		public delegate void SelectChange(int i);
 
 		public event SelectChange on_select_change;

@@ -27,7 +27,7 @@ namespace ralsavik.gui
     /// loads it again on the new device.
     /// </summary>
     protected static Texture our_background_texture = null;
-    protected static Rectangle our_background_rect;
+    protected static Rectangle our_background_rect = new Rectangle(0, 0, VIRT_WIDTH, VIRT_HEIGHT);
     protected ArrayList m_controllist; //Contains Controls
     /// <summary>
     /// Index into whichever list is active: the dialog's control list while a dialog is open,
@@ -369,7 +369,7 @@ namespace ralsavik.gui
                 {
                     over_component = true;
                     // change selection if the mouse is moving over it
-                    if (state != Component.MouseState.BUTTON_UP)
+                    if (state != Component.MouseState.UP)
                     {
                         // Only a mouse move changes focus; button events go to the controls
                         // through handle_mouse_event.
@@ -396,7 +396,7 @@ namespace ralsavik.gui
         // Releasing the button away from every control cancels a press that started on the focused
         // control.
         if ((!over_component)
-            &&(state == Component.MouseState.BUTTON_UP)
+            &&(state == Component.MouseState.UP)
             &&(GetSelectedControl().is_down()))
         {
             GetSelectedControl().activate(false);

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
-using Fortius.Programs;
 
 namespace ralsavik.gui
 {
@@ -426,7 +425,7 @@ namespace ralsavik.gui
             }
             if (!(is_over(x, y)))
                 return;
-            if (state_p == MouseState.LEFT)
+            if (state_p == MouseState.DOWN)
             {
                 activate(true);
                 Fortius.App.SEngine.Transform(my_screen_location);

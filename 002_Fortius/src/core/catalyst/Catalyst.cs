@@ -6,7 +6,6 @@ using System.Management;
 using System.Diagnostics;           // For Trace
 
 using Fortius.core.common;
-using Fortius.core.catalyst.picker;
 using Fortius.core.user;
 
 namespace Fortius.core.catalyst
@@ -505,6 +504,13 @@ namespace Fortius.core.catalyst
 		}
 
 		/// <summary>
+		/// program_no_crc += prog adds a program: the operator makes the change, so setting the
+		/// catalyst back is a no-op.
+		/// </summary>
+		public Catalyst program_no_crc { get {return this;} set {} }
+		public static Catalyst operator +(Catalyst catalyst, TrainRoute prog) { catalyst.add_program_no_crc(prog); return catalyst; }
+
+		/// <summary>
 		/// remove selected program
 		/// </summary>
 		public void remove_selected_program()
@@ -809,4 +815,26 @@ namespace Fortius.core.catalyst
 				my_active_program = 0;            
 		}
 	}	
+}
+
+namespace Fortius
+{
+	using System.Collections;
+	using Fortius.core.catalyst;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_ methods of Catalyst.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class CatalystProperties
+	{
+		extension(Catalyst catalyst)
+		{
+			public TrainRoute selected_program { get {return catalyst.get_selected_program();} }
+			public int selected_program_index { get {return catalyst.get_selected_program_index();} }
+			public int selected_program_index_in_type { get {return catalyst.get_selected_program_index_in_type();} }
+			public TrainRoute active_program { get {return catalyst.get_active_program();} }
+			public ArrayList programs { get {return catalyst.get_programs();} }
+		}
+	}
 }

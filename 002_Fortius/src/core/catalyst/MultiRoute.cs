@@ -11,7 +11,7 @@ namespace Fortius.core.catalyst
 	using StringFormatter = ralsavik.gui.StringFormatter;
 
 	using Opponent = Fortius.core.common.Opponent;
-	using CoreSettings = Fortius.core.common.CoreSettings;
+	using CoreSettings = Fortius.core.CoreSettings;
 
 	/// <summary>
 	/// A workout made of several SingleRoute programs played in order; every program shares one
@@ -359,6 +359,32 @@ namespace Fortius.core.catalyst
 			}
 
 			return retList;
+		}
+
+		/// <summary>
+		/// program += route appends a program, program -= i removes the one at i: the operators
+		/// below make the change, so setting the session back is a no-op.
+		/// </summary>
+		public MultiRoute program { get {return this;} set {} }
+		public static MultiRoute operator +(MultiRoute multi, SingleRoute route) { multi.add_program(route); return multi; }
+		public static MultiRoute operator -(MultiRoute multi, int i) { multi.remove_program(i); return multi; }
+	}
+}
+
+namespace Fortius
+{
+	using System.Collections;
+	using Fortius.core.catalyst;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_ methods of the catalyst MultiRoute.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class MultiRouteProperties
+	{
+		extension(MultiRoute multi)
+		{
+			public ArrayList programs { get {return multi.get_programs();} }
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Fortius.core.catalyst
 	using StringFormatter = ralsavik.gui.StringFormatter;
 
 	using Opponent = Fortius.core.common.Opponent;
-	using CoreSettings = Fortius.core.common.CoreSettings;
+	using CoreSettings = Fortius.core.CoreSettings;
 
 	/// <summary>
 	/// One workout program: two parallel lists hold each bar's length (meters or seconds) and its
@@ -551,6 +551,26 @@ namespace Fortius.core.catalyst
 		public ArrayList get_seperators()
 		{
 			return new ArrayList();
+		}
+	}
+}
+
+namespace Fortius
+{
+	using System.Collections;
+	using Fortius.core.catalyst;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_ methods of SingleRoute.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class SingleRouteProperties
+	{
+		extension(SingleRoute route)
+		{
+			public int duration_min { get {return route.get_duration_min();} }
+			public int duration_max { get {return route.get_duration_max();} }
+			public ArrayList cosmos_opponents { get {return route.get_cosmos_opponents();} }
 		}
 	}
 }

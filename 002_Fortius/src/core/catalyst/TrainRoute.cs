@@ -20,7 +20,10 @@ namespace Fortius.core.catalyst
 			/// </summary>
 			SLOPE,				// 0
 			WATT,				// 1
-			HEARTBEAT			// 2
+			HEARTBEAT,			// 2
+			// names the screens use for the same values
+			friendly = SLOPE, race = WATT, bhm = HEARTBEAT, RPM = HEARTBEAT,
+			NORMAL = SLOPE, REALROUTE = SLOPE, TEST = SLOPE
 		} // Type
 
 		/// <summary>
@@ -34,7 +37,8 @@ namespace Fortius.core.catalyst
 		public enum LengthType
 		{
 			DISTANCE,			// 0 Zero based...
-			TIME				// 1
+			TIME,				// 1
+			distance = DISTANCE, time = TIME, AFSTAND = DISTANCE
 		} // LengthType
 
 		/// <summary>
@@ -159,5 +163,23 @@ namespace Fortius.core.catalyst
 		}
 
 
+	}
+}
+
+namespace Fortius
+{
+	using Fortius.core.catalyst;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_ methods of TrainRoute.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class TrainRouteProperties
+	{
+		extension(TrainRoute route)
+		{
+			public TrainRoute.Type type { get {return route.get_type();} }
+			public TrainRoute.LengthType length_type { get {return route.get_length_type();} }
+		}
 	}
 }

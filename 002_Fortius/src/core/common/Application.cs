@@ -258,5 +258,32 @@ namespace Fortius.core.common
 		{
 			return my_has_virtual_opponents;
 		}
+
+		/// <summary>
+		/// selected_opponent + opp adds an opponent, selected_opponent_at -= pos removes the one
+		/// at pos: the operators below make the change, so setting the application back is a no-op.
+		/// </summary>
+		public Application selected_opponent { get {return this;} set {} }
+		public Application selected_opponent_at { get {return this;} set {} }
+		public static Application operator +(Application app, Opponent opp) { app.add_selected_opponent(opp); return app; }
+		public static Application operator -(Application app, int pos) { app.remove_selected_opponent_at(pos); return app; }
+	}
+}
+
+namespace Fortius
+{
+	using System.Collections;
+	using Fortius.core.common;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_ methods of Application.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class ApplicationProperties
+	{
+		extension(Application application)
+		{
+			public ArrayList selected_opponents { get {return application.get_selected_opponents();} }
+		}
 	}
 }

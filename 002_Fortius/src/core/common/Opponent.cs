@@ -238,3 +238,22 @@ namespace Fortius.core.common
 		}
 	}
 }
+
+namespace Fortius
+{
+	using Fortius.core.common;
+	using Fortius.core.user;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_ methods of Opponent.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class OpponentProperties
+	{
+		extension(Opponent opponent)
+		{
+			public User user { get {return opponent.get_user();} }
+			public string date_string { get {return opponent.get_date_string();} }
+		}
+	}
+}

@@ -171,3 +171,22 @@ namespace Fortius.core.common
 		}
 	}
 }
+
+namespace Fortius
+{
+	using System.Collections;
+	using Fortius.core.common;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_/set_ methods of Route.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class RouteProperties
+	{
+		extension(Route route)
+		{
+			public string name { get {return route.get_name();} set {route.set_name(value);} }
+			public ArrayList opponents { get {return route.get_opponents();} }
+		}
+	}
+}

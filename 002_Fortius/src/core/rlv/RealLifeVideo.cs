@@ -687,6 +687,15 @@ namespace Fortius.core.rlv
 		}
 
 		/// <summary>
+		/// partroute += part appends a part, partroute_at -= i removes the one at i: the operators
+		/// below make the change, so setting the route back is a no-op.
+		/// </summary>
+		public MultiRoute partroute { get {return this;} set {} }
+		public MultiRoute partroute_at { get {return this;} set {} }
+		public static MultiRoute operator +(MultiRoute multi, PartRoute part) { multi.add_partroute(part); return multi; }
+		public static MultiRoute operator -(MultiRoute multi, int i) { multi.remove_partroute_at(i); return multi; }
+
+		/// <summary>
 		/// Maps a combined bar index onto the part it falls in. For example, with parts of 3 and 4
 		/// bars, index 5 is bar 2 of the second part. An index past the end gives 0.
 		/// </summary>
@@ -838,6 +847,55 @@ namespace Fortius.core.rlv
 					my_opponents.Add(opp);
 			}
 			return inserted;
+		}
+	}
+}
+
+namespace Fortius
+{
+	using System.Collections;
+	using Fortius.core.catalyst;
+	using Fortius.core.rlv;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_/set_ methods of RealLifeVideo and
+	/// its routes.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class RealLifeVideoProperties
+	{
+		extension(RealLifeVideo rlv)
+		{
+			public ArrayList videos { get {return rlv.get_videos();} }
+			public int selected_video_index { get {return rlv.get_selected_video_index();} }
+
+			/// <summary>
+			/// A video of the list (also one given by its index) is selected by its index, any
+			/// other video, as one loaded for a multiplayer game, by its name.
+			/// </summary>
+			public VideoParcours selected_video
+			{
+				get {return rlv.get_selected_video();}
+				set {if (rlv.get_videos().Contains(value)) rlv.set_selected_video(rlv.get_videos().IndexOf(value)); else rlv.set_selected_video(value);}
+			}
+		}
+
+		extension(VideoRoute route)
+		{
+			public float begin { get {return route.get_begin();} }
+			public int scaling { get {return route.get_scaling();} set {route.set_scaling(value);} }
+		}
+
+		extension(PartRoute route)
+		{
+			public float begin { get {return route.get_begin();} set {route.set_begin(value);} }
+			public float end { get {return route.get_end();} set {route.set_end(value);} }
+			public HeightSequence height_sequence { get {return route.get_height_sequence();} }
+		}
+
+		extension(Fortius.core.rlv.MultiRoute multi)
+		{
+			public ArrayList partroutes { get {return multi.get_partroutes();} }
 		}
 	}
 }

@@ -671,6 +671,11 @@ namespace Fortius.core.rlv
 			return new ArrayList();
 		}
 
+		/// <summary>
+		/// Lets a video index be given where a video is asked, as RealLifeVideo.selected_video = i.
+		/// </summary>
+		public static implicit operator VideoParcours(int i) { return (VideoParcours)RealLifeVideo.instance().get_videos()[i]; }
+
 		protected string my_filename;
 		protected string my_video_filename;
 		protected float my_frame_rate;
@@ -679,5 +684,30 @@ namespace Fortius.core.rlv
 		protected int my_frame_offset = 0;
 		protected ArrayList my_frame_dists = new ArrayList();
 		protected ArrayList my_frame_cmds = new ArrayList();
+	}
+}
+
+namespace Fortius
+{
+	using System.Collections;
+	using Fortius.core.catalyst;
+	using Fortius.core.rlv;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_ methods of VideoParcours.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class VideoParcoursProperties
+	{
+		extension(VideoParcours video)
+		{
+			public VideoRoute selected_route { get {return video.get_selected_route();} }
+			public int selected_route_index { get {return video.get_selected_route_index();} }
+			public ArrayList routes { get {return video.get_routes();} }
+			public ArrayList partroutes { get {return video.get_partroutes();} }
+			public SingleRoute catalyst_programma { get {return video.get_catalyst_programma();} }
+			public string video_path { get {return video.get_video_path();} }
+			public ArrayList opponents { get {return video.get_opponents();} }
+		}
 	}
 }

@@ -51,3 +51,21 @@ namespace Fortius.core.user
 		public string get_shirt() { return my_shirt; }
 	}
 }
+
+namespace Fortius
+{
+	using Fortius.core.user;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_/set_ methods of Team.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class TeamProperties
+	{
+		extension(Team team)
+		{
+			public string name { get {return team.get_name();} set {team.set_name(value);} }
+			public string shirt { get {return team.get_shirt();} set {team.set_shirt(value);} }
+		}
+	}
+}

@@ -43,6 +43,10 @@ namespace Fortius.core.user
 		#endregion
 		#region constructors
 
+		public User()
+		{
+		}
+
 		public User(BrarelioUsbDllWrapper.tBrarelioUSB_User user_struct, string teamname)
 		{
 			assign(user_struct, teamname);
@@ -149,6 +153,28 @@ namespace Fortius.core.user
 			this.my_extra_info.my_notes = new_user.my_extra_info.my_notes;
 			for (int i = 0; i < 5; ++i)
 				this.my_heart_zones[i] = new_user.my_heart_zones[i];
+		}
+
+		/// <summary>
+		/// Takes over the fields a user record of the trainer holds; the extra info is kept.
+		/// </summary>
+		public void assign(BrarelioUsbDllWrapper.tBrarelioUSB_User user_struct, string teamname)
+		{
+			set_name(user_struct.szUserName);
+			set_team_name(teamname);
+			set_male(user_struct.ucGender != BrarelioUsbDllWrapper.TACXUSB_GENDER.FEMALE);
+			set_weight_in_kg(user_struct.ucWeight);
+			set_length((double) user_struct.ucHeight);
+			try {set_birthday(new System.DateTime((int) user_struct.sBirthDate.uiYear, user_struct.sBirthDate.ucMonth, user_struct.sBirthDate.ucDay));}
+			catch(Exception){}
+			set_heart_max(user_struct.ucHRMax);
+			set_heart_rest(user_struct.ucHRRest);
+			set_heart_omslag(user_struct.ucHRThresh);
+			set_heart_zone(1, user_struct.ucHR1);
+			set_heart_zone(2, user_struct.ucHR2Hi);
+			set_heart_zone(3, user_struct.ucHR3Hi);
+			set_heart_zone(4, user_struct.ucHR4Hi);
+			set_heart_zone(5, user_struct.ucHR5Hi);
 		}
 
 		public void set_name(string name)
@@ -520,6 +546,40 @@ namespace Fortius.core.user
 		{
 			User user = (User)obj;
 			return my_name.CompareTo(user.my_name);
+		}
+	}
+}
+
+namespace Fortius
+{
+	using System;
+	using Fortius.core.user;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_/set_ methods of User.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class UserProperties
+	{
+		extension(User user)
+		{
+			public string name { get {return user.get_name();} set {user.set_name(value);} }
+			public string team_name { get {return user.get_team_name();} set {user.set_team_name(value);} }
+			public Team team { get {return user.get_team();} }
+			public string email { get {return user.get_email();} set {user.set_email(value);} }
+			public string country { get {return user.get_country();} set {user.set_country(value);} }
+			public string notes { get {return user.get_notes();} set {user.set_notes(value);} }
+			public bool male { get {return user.is_male();} set {user.set_male(value);} }
+			public DateTime birthday { get {return user.get_birthday();} set {user.set_birthday(value);} }
+			public double weight { get {return user.get_weight();} set {user.set_weight(value);} }
+			public double weight_in_kg { get {return user.get_weight_in_kg();} set {user.set_weight_in_kg(value);} }
+			public double length { get {return user.get_length();} set {user.set_length(value);} }
+			public int length_in_feet { get {return user.get_length_in_feet();} }
+			public int length_in_inches { get {return user.get_length_in_inches();} }
+			public int heart_max { get {return user.get_heart_max();} set {user.set_heart_max(value);} }
+			public int heart_rest { get {return user.get_heart_rust();} set {user.set_heart_rest(value);} }
+			public int heart_rust { get {return user.get_heart_rust();} set {user.set_heart_rest(value);} }
+			public int heart_omslag { get {return user.get_heart_omslag();} set {user.set_heart_omslag(value);} }
 		}
 	}
 }

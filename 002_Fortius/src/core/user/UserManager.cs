@@ -531,3 +531,22 @@ namespace Fortius.core.user
 		protected int my_current_user_index;
 	}
 }
+
+namespace Fortius
+{
+	using System.Collections;
+	using Fortius.core.user;
+
+	/// <summary>
+	/// The members the screens use as properties, over the get_ methods of UserManager.
+	/// In namespace Fortius, so that every screen finds them, also where it names the class in full.
+	/// </summary>
+	public static class UserManagerProperties
+	{
+		extension(UserManager manager)
+		{
+			public User current_user { get {return manager.get_current_user();} }
+			public ArrayList teams { get {return manager.get_teams();} }
+		}
+	}
+}

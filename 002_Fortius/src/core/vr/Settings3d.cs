@@ -188,3 +188,20 @@ namespace Fortius.core.vr
 		}
 	}
 }
+
+namespace Fortius
+{
+	/// <summary>
+	/// The members the screens use as properties, over the methods and fields of Settings3d.
+	/// In namespace Fortius, so that the screens find them without a using of Fortius.core.vr.
+	/// </summary>
+	public static class Settings3dProperties
+	{
+		extension(Fortius.core.vr.Settings3d settings)
+		{
+			public ArrayList resolutions { get { return settings.get_resolutions(); } }
+			public ArrayList multisamples { get { return settings.get_multisamples(); } }
+			public int quality { get { return settings.Quality; } set { settings.set_quality(value); } }
+		}
+	}
+}

@@ -147,3 +147,20 @@ namespace Fortius.core.vr
 		}
 	}
 }
+
+namespace Fortius
+{
+	/// <summary>
+	/// The members the screens read as properties; each is the get_ method of VrRoute.
+	/// In namespace Fortius, so that the screens find them without a using of Fortius.core.vr.
+	/// </summary>
+	public static class VrRouteProperties
+	{
+		extension(Fortius.core.vr.VrRoute route)
+		{
+			public Fortius.brarelio.VrRoute.FsImRunHeader header { get { return route.get_header(); } }
+			public int log_items_count { get { return route.get_log_items_count(); } }
+			public double length { get { return route.get_length(); } }
+		}
+	}
+}

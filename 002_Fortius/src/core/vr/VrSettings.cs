@@ -53,3 +53,20 @@ namespace Fortius.core.vr
 
 	}
 }
+
+namespace Fortius
+{
+	/// <summary>
+	/// The switches the screens set as properties, over the methods of VrSettings.
+	/// In namespace Fortius, so that the screens find them without a using of Fortius.core.vr.
+	/// </summary>
+	public static class VrSettingsProperties
+	{
+		extension(Fortius.core.vr.VrSettings settings)
+		{
+			public bool collisions { get { return settings.has_collisions(); } set { settings.set_collisions(value); } }
+			public bool guide { get { return settings.show_guide(); } set { settings.set_guide(value); } }
+			public bool steering { get { return settings.has_steering(); } set { settings.set_steering(value); } }
+		}
+	}
+}

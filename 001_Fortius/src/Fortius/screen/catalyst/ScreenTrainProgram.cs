@@ -3,6 +3,7 @@ using System.Collections;
 using ralsavik.gui;
 using Microsoft.DirectX.Direct3D;
 using Fortius.core.catalyst;
+using ButtonActivate = ralsavik.gui.Component.ButtonActivate;
 
 namespace Fortius.screen.catalyst
 {
@@ -174,7 +175,7 @@ namespace Fortius.screen.catalyst
 						cols.Add("");
 					} else {
 						cols.Add("");
-						cols.Add(StringFormatter.format_time(seq.total_length));
+						cols.Add(StringFormatter.format_time(seq.total_length, true));
 					}
 					my_program_table.add_row(cols);
 				}

@@ -45,7 +45,7 @@ namespace Fortius.screen.cosmos
 			my_info.clear_text();
 			// The free memory of the unit is read again on every restart, so the value is current
 			// each time the screen is shown.
-			my_info.add_text(Language.get_text("cosmos.info.0"), "       " + Cosmos.instance().free_memory.ToString() + "%");
+			my_info.add_text(Language.get_text("cosmos.info.0"), "       " + Cosmos.instance().get_free_memory().ToString() + "%");
 			// An empty label with blank padding is added as a second line below the memory line.
 			my_info.add_text("", "                    ");
 		}

@@ -7,6 +7,7 @@ using ralsavik.gui;
 using Fortius.core;
 using Fortius.core.cosmos;
 using Fortius.core.catalyst;
+using ButtonActivate = ralsavik.gui.Component.ButtonActivate;
 
 namespace Fortius.screen.cosmos
 {
@@ -185,7 +186,7 @@ namespace Fortius.screen.cosmos
         {
             if (my_selection_table.get_selection() >= 0)
             {
-                Cosmos.instance().selected_program_at -= my_selection_table.get_selection();
+                Cosmos.instance().remove_selected_program_at(my_selection_table.get_selection());
                 update_selection_table();
             }
         }
@@ -255,7 +256,7 @@ namespace Fortius.screen.cosmos
         {
             my_selection_table.clear();
 
-            foreach (SingleRoute r in Cosmos.instance().selected_programs)
+            foreach (SingleRoute r in Cosmos.instance().get_selected_programs())
             {
                 ArrayList l = new ArrayList();
                 l.Add(r.name);

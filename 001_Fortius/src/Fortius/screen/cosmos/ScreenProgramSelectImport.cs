@@ -7,6 +7,7 @@ using ralsavik.gui;
 using Fortius.core;
 using Fortius.core.cosmos;
 using Fortius.core.catalyst;
+using ButtonActivate = ralsavik.gui.Component.ButtonActivate;
 
 namespace Fortius.screen.cosmos
 {
@@ -118,12 +119,12 @@ namespace Fortius.screen.cosmos
 
             direct.read_programs();
 
-            SingleRoute p = direct.selected_program;
+            SingleRoute p = direct.get_selected_program();
             // selected_program may be null after read_programs, in which case the tables keep
             // their default selection.
             if (p != null)
             {
-                int index_in_type = direct.selected_program_index_in_type;
+                int index_in_type = direct.get_selected_program_index_in_type();
                 my_type_table.set_selection((int)p.type);
                 on_type_change((int)p.type);
                 my_program_table.set_selection(index_in_type);
@@ -163,7 +164,7 @@ namespace Fortius.screen.cosmos
                         my_program_is_selected = true;
                         Cosmos direct = Cosmos.instance();
                         direct.select_program(my_program_table.get_selected(0));
-                        my_heightsmap.set_program(direct.selected_program);
+                        my_heightsmap.set_program(direct.get_selected_program());
 
                         // The list has rows but i may still be negative when none is highlighted;
                         // the preview is hidden then.
@@ -189,7 +190,7 @@ namespace Fortius.screen.cosmos
             {
                 return;
             }
-            Cosmos.instance().selected_program_at -= my_selection_table.get_selection();
+            Cosmos.instance().remove_selected_program_at(my_selection_table.get_selection());
             update_selection_table();
         }
 
@@ -199,7 +200,7 @@ namespace Fortius.screen.cosmos
             {
                 return;
             }
-            if (Cosmos.instance().add_selected_program(Cosmos.instance().selected_program))
+            if (Cosmos.instance().add_selected_program(Cosmos.instance().get_selected_program()))
             {
                 update_selection_table();
             }
@@ -244,7 +245,7 @@ namespace Fortius.screen.cosmos
         {
             my_selection_table.clear();
 
-            foreach (SingleRoute r in Cosmos.instance().selected_programs)
+            foreach (SingleRoute r in Cosmos.instance().get_selected_programs())
             {
                 ArrayList l = new ArrayList();
                 l.Add(r.name);

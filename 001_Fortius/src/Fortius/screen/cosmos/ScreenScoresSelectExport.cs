@@ -248,7 +248,7 @@ namespace Fortius.screen.cosmos
 		protected void update_selection_table()
 		{
 			my_selection_table.clear();
-			foreach(Fortius.brarelio.BrarelioUsbDllWrapper.tBrarelioUSB_TripMax sc in Cosmos.instance().opponents_for_export) {
+			foreach(Fortius.brarelio.BrarelioUsbDllWrapper.tBrarelioUSB_TripMax sc in Cosmos.instance().get_opponents_for_export()) {
 				ArrayList ar = new ArrayList();
 				ar.Add(sc.sTripHdr.sUser.szUserName);
 				ar.Add(StringFormatter.format_time((int)sc.sTripHdr.ulTripDuration, true));

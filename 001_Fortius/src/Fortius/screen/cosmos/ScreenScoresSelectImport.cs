@@ -3,7 +3,7 @@ using System.Drawing;
 using ralsavik.gui;
 using Fortius.core.cosmos;
 using Microsoft.DirectX.Direct3D;
-using Fortius.brarelio.BrarelioUsbDllWrapper;
+using static Fortius.brarelio.BrarelioUsbDllWrapper;
 using Fortius.core;
 
 
@@ -147,7 +147,7 @@ namespace Fortius.screen.cosmos
 			my_scores_table.clear();
 			my_real_index = new ArrayList();
 			int real_i = 0;
-			foreach(tBrarelioUSB_TripHdr score in Cosmos.instance().opponents) {
+			foreach(tBrarelioUSB_TripHdr score in Cosmos.instance().get_opponents()) {
 				// Selected scores are hidden from this table; real_i still advances so
 				// my_real_index stays aligned with Cosmos opponents.
 				if(!Cosmos.instance().opponent_is_selected(score)) {
@@ -159,9 +159,9 @@ namespace Fortius.screen.cosmos
 					// Program types other than these three add no cell, so that row has one column
 					// fewer and later values shift left.
 					switch(score.sProg.sHdr.ucProgType) {
-						case TACXUSB_PROGTYPE.RACE:		ar.Add(Language.get_text("trainingsprogramma.info.1")); break;
-						case TACXUSB_PROGTYPE.ERGO:		ar.Add(Language.get_text("trainingsprogramma.info.2")); break;
-						case TACXUSB_PROGTYPE.STRAINER:	ar.Add(Language.get_text("trainingsprogramma.info.3")); break;
+						case TACXUSB_PROGTYPE.SLOPE:		ar.Add(Language.get_text("trainingsprogramma.info.1")); break;
+						case TACXUSB_PROGTYPE.POWER:		ar.Add(Language.get_text("trainingsprogramma.info.2")); break;
+						case TACXUSB_PROGTYPE.HEART:	ar.Add(Language.get_text("trainingsprogramma.info.3")); break;
 					}
 					// Bit 0 of ulFlags marks an unfinished trip; "NoFin" is shown in place of the
 					// distance.
@@ -210,7 +210,7 @@ namespace Fortius.screen.cosmos
 		protected void update_selection_table()
 		{
 			my_selection_table.clear();
-			foreach(tBrarelioUSB_TripMax sc in Cosmos.instance().selected_opponents) {
+			foreach(tBrarelioUSB_TripMax sc in Cosmos.instance().get_selected_opponents()) {
 				ArrayList ar = new ArrayList();
 				ar.Add(sc.sTripHdr.sUser.szUserName);
 				ar.Add(sc.sTripHdr.sProg.sHdr.szProgName);

@@ -116,7 +116,7 @@ namespace Fortius.screen.cosmos
 		{
 			if (my_selected_table.get_size() > 0)
 			{
-				Cosmos.instance().selected_user_at -= my_selected_table.get_selection();
+				Cosmos.instance().remove_selected_user_at(my_selected_table.get_selection());
 				update_selected_table();
 			}
 		}
@@ -130,7 +130,7 @@ namespace Fortius.screen.cosmos
 
 			if (u != null)
 			{
-				Cosmos.instance().selected_user += u;
+				Cosmos.instance().add_selected_user(u);
 				update_selected_table();
 			}
 		}
@@ -159,7 +159,7 @@ namespace Fortius.screen.cosmos
 		protected void update_selected_table()
 		{
 			my_selected_table.clear();
-			foreach (User u in Cosmos.instance().selected_users)
+			foreach (User u in Cosmos.instance().get_selected_users())
 			{
 				ArrayList al = new ArrayList();
 				al.Add(u.name);

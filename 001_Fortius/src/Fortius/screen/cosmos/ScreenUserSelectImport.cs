@@ -7,6 +7,7 @@ using ralsavik.gui;
 using Fortius.core;
 using Fortius.core.cosmos;
 using Fortius.core.user;
+using ButtonActivate = ralsavik.gui.Component.ButtonActivate;
 
 namespace Fortius.screen.cosmos
 {
@@ -114,7 +115,7 @@ namespace Fortius.screen.cosmos
             direct.read_users();
             my_team_table.clear();
 
-            foreach (string s in direct.team_names)
+            foreach (string s in direct.get_team_names())
             {
                 ArrayList l = new ArrayList();
                 l.Add(s);
@@ -159,8 +160,8 @@ namespace Fortius.screen.cosmos
         {
             if (my_selection_table.get_size() > 0)
             {
-                // The -= operator on selected_user_at drops the selection entry at that index.
-                Cosmos.instance().selected_user_at -= my_selection_table.get_selection();
+                // Drops the selection entry at that index.
+                Cosmos.instance().remove_selected_user_at(my_selection_table.get_selection());
                 update_selection_table();
             }
         }
@@ -187,7 +188,7 @@ namespace Fortius.screen.cosmos
         {
             my_selection_table.clear();
 
-            foreach(User u in Cosmos.instance().selected_users)
+            foreach(User u in Cosmos.instance().get_selected_users())
             {
                 ArrayList l = new ArrayList();
                 l.Add(u.name);
@@ -270,11 +271,11 @@ namespace Fortius.screen.cosmos
             // Action is reset before the team table is refilled; otherwise the on_team_change call
             // below would reopen the dialog.
             set_no_action();
-            // The -= operator on team deletes the team by the name in the selected row.
-            Cosmos.instance().team -= my_team_table.get_selected(0);
+            // Deletes the team by the name in the selected row.
+            Cosmos.instance().remove_team(my_team_table.get_selected(0));
             my_team_table.clear();
 
-            foreach (string s in Cosmos.instance().team_names)
+            foreach (string s in Cosmos.instance().get_team_names())
             {
                 ArrayList l = new ArrayList();
                 l.Add(s);

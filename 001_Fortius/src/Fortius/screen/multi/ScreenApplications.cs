@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Diagnostics;
 using ralsavik.gui;
 using Microsoft.DirectX.Direct3D;
-using multi;
 
 namespace Fortius.screen.multi
 {

@@ -6,7 +6,6 @@ namespace Fortius.screen.multi
 	using System.Windows.Forms;
 	using System.Threading;
 	using ralsavik.gui;
-	using Fortius.menu;
 
 	/// <summary>
 	/// Lobby screen: lists remote ride sessions for the current game mode, lets the rider pick one

@@ -3,8 +3,6 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using ralsavik.gui;
 using Fortius.core.common;
-using Fortius.core.xml;
-using FortiusMultiplayer;
 using Fortius.core;
 namespace Fortius.screen.multi {
 	/// <summary>

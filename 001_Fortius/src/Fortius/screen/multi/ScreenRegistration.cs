@@ -5,6 +5,7 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
 using ralsavik.gui;
+using Component = ralsavik.gui.Component;
 
 using Fortius.core;
 using System.Diagnostics;		

@@ -16,7 +16,6 @@ using Fortius.core.common;
 using Fortius.core.vr;
 using Fortius.core.rlv;
 using Fortius.core.catalyst;
-using Fortius.core.math;
 using Fortius.screen.rlv;
 
 namespace Fortius.screen.multi
@@ -851,6 +850,47 @@ namespace Fortius.screen.multi
             }
 			MenuApp.instance().Cursor = Cursors.Default;
         }
+
+        /// <summary>
+        /// Puts the flag where the ride begins: at the first logged point of the server's route,
+        /// or at the chosen start point for a free ride, lifted onto the terrain and scaled like
+        /// the route points.
+        /// </summary>
+        protected void set_flag_pos()
+        {
+            // no terrain yet: drawVR calls this again on the next frame
+            if (my_terrain_mesh == null || my_terrain_mesh.get_mesh() == null || my_terrain == null || my_terrain.my_scale == 0)
+                return;
+
+            Vector3 flag_point;
+            if (multiplayer_route != null && multiplayer_route.log_items_count > 0)
+            {
+                Fortius.brarelio.VrRoute.FsImLogItem my_logitem = multiplayer_route.get_log_item(0);
+                flag_point = new Vector3(my_logitem.position.x, my_logitem.position.y, my_logitem.position.z);
+            }
+            else if (VirtualReality.instance().startpoint < my_terrain.startpoints.Count)
+                flag_point = ((Terrain.StartPoint)my_terrain.startpoints[VirtualReality.instance().startpoint]).position;
+            else
+                return;
+
+            // translate
+            flag_point = new Vector3(flag_point.X / my_terrain.my_scale + my_terrain.my_x_offset,
+                flag_point.Y / my_terrain.my_scale + my_terrain.my_y_offset,
+                flag_point.Z / my_terrain.my_scale + my_terrain.my_z_offset);
+
+            // find the height, as for the route points
+            IntersectInformation info = new IntersectInformation();
+            flag_point.Y -= 0.1f;
+            if (my_terrain_mesh.get_mesh().Intersect(flag_point, new Vector3(0.0f, 1.0f, 0.0f), out info))
+                flag_point.Y = flag_point.Y + info.Dist;
+            else
+                flag_point.Y += 0.1f;
+
+            flag_point *= my_terrain.my_view_scale;
+            flag_point = flag_point + new Vector3(0.0f, my_terrain.my_view_height, 0.0f);
+            my_flag_mesh.my_pos = flag_point;
+        }
+
         protected void init_rlv()
         {
             multiplayer_video = VideoParcours.load_mp(my_world.get_value(), MultiPlayCore.instance().cur_server.route_md5);

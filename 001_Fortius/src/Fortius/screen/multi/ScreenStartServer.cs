@@ -8,19 +8,19 @@ using System.Collections;
 using System.Windows.Forms;
 
 using core = Fortius.core;
-using rlv = Fortius.core.rlv;
-using vr = Fortius.core.vr;
 using brarelio = Fortius.brarelio;
 using app = Fortius.core.common;
 using gui = ralsavik.gui;
 using gfx = ralsavik.taltenex;
-using catalyst = Fortius.core.catalyst;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
 #endregion
 
 namespace Fortius.screen.multi {
+  using rlv = Fortius.core.rlv;
+  using vr = Fortius.core.vr;
+  using catalyst = Fortius.core.catalyst;
   /// <summary>
   /// Setup screen for hosting a multiplayer ride. The VR, RLV and CL game modes each fill the left
   /// table and the preview differently, and the chosen settings are written back through
@@ -522,6 +522,45 @@ namespace Fortius.screen.multi {
       }
 
       MenuApp.instance().Cursor = Cursors.Default;
+    }
+
+    /// <summary>
+    /// Puts the flag where the ride begins: at the first logged point of the selected route, or at
+    /// the chosen start point for a free ride, lifted onto the terrain and scaled like the route
+    /// points.
+    /// </summary>
+    protected void set_flag_pos() {
+      // No terrain yet: drawVR calls this again on the next frame.
+      if (my_terrain_mesh.get_mesh() == null || my_terrain == null || my_terrain.my_scale == 0) {
+        return;
+      }
+      Vector3 point;
+      vr.VrRoute route = vr.VirtualReality.instance().selected_route;
+      if (route != null && route.log_items_count > 0) {
+        brarelio.VrRoute.FsImLogItem item = route.get_log_item(0);
+        point = new Vector3(item.position.x, item.position.y, item.position.z);
+      }
+      else if (vr.VirtualReality.instance().startpoint < my_terrain.startpoints.Count) {
+        point = ((vr.Terrain.StartPoint)my_terrain.startpoints[vr.VirtualReality.instance().startpoint]).position;
+      }
+      else {
+        return;
+      }
+      point = new Vector3(point.X / my_terrain.my_scale + my_terrain.my_x_offset, point.Y / my_terrain.my_scale + my_terrain.my_y_offset,
+                          point.Z / my_terrain.my_scale + my_terrain.my_z_offset);
+
+      // Snaps the point onto the mesh surface like the route points.
+      IntersectInformation information = new IntersectInformation();
+      point.Y = point.Y - 0.1f;
+      if (my_terrain_mesh.get_mesh().Intersect(point, new Vector3(0, 1, 0), out information)) {
+        point.Y = point.Y + information.Dist;
+      }
+      else {
+        point.Y = point.Y + 0.1f;
+      }
+      point *= my_terrain.my_view_scale;
+      point += new Vector3(0, my_terrain.my_view_height, 0);
+      my_flag_mesh.my_pos = point;
     }
 
     protected void my_parcours_on_select(int i) {

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.DirectX.Direct3D;
-using Fortius.core.net;
 using ralsavik.gui;
 
 namespace Fortius.screen.multi {

@@ -150,7 +150,7 @@ namespace Fortius.screen.rlv
 					PartRoute route = (PartRoute)my_parcours.selected_route;
 					my_heightsmap.set_highlight((int)(route).begin, (int)route.end);
 				}
-				else if (my_parcours.selected_route is MultiRoute)
+				else if (my_parcours.selected_route is Fortius.core.rlv.MultiRoute)
 				{
 					my_heightsmap.set_program(my_parcours.selected_route);
 					my_heightsmap.set_highlight(0, 0);

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using Microsoft.DirectX.Direct3D;
-using ralsavik.main;
 using ralsavik.gui;
 using Fortius.core;
 using Fortius.core.catalyst;
@@ -388,7 +387,7 @@ namespace Fortius.screen.rlv
             my_dialog = null;
         }
 
-        public void set_multiroute(MultiRoute mr)
+        public void set_multiroute(Fortius.core.rlv.MultiRoute mr)
         {
             this.my_multiroute = mr;
         }

@@ -13,6 +13,8 @@ using Fortius.core;
 using Fortius.core.catalyst;
 using Fortius.core.common;
 using Fortius.core.rlv;
+using MultiRoute = Fortius.core.rlv.MultiRoute;
+using ButtonActivate = ralsavik.gui.Component.ButtonActivate;
 
 namespace Fortius.screen.rlv
 {
@@ -798,7 +800,7 @@ namespace Fortius.screen.rlv
         {
             // The same guard as for routes, checked on part routes. A video is not offered for
             // removal while its first part route is selected and other part routes exist.
-            if (RealLifeVideo.instance().selected_video.selected_partroute_index == 0 && RealLifeVideo.instance().selected_video.partroutes.Count > 1)
+            if (RealLifeVideo.instance().selected_video.get_selected_partroute_index() == 0 && RealLifeVideo.instance().selected_video.partroutes.Count > 1)
                 return;
 
             my_heightsmap.set_selectable(false);

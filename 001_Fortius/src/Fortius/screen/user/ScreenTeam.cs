@@ -3,9 +3,6 @@
 using System;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
-using ralsavik.global;
-using ralsavik.engine;
-using ralsavik.action;
 using ralsavik.gui;
 using Fortius.core;
 using Fortius.core.user;

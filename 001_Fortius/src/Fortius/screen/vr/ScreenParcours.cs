@@ -6,7 +6,6 @@ using System.Diagnostics;
 using Globalization = System.Globalization;
 
 using ralsavik.gui;
-using ralsavik.gui.d3d;
 using ralsavik.taltenex;
 using Fortius.core;
 using Fortius.core.vr;

@@ -7,7 +7,7 @@ using ralsavik.gui;
 using Fortius.core;
 using Fortius.core.common;
 using Fortius.core.vr;
-using Fortius.core.vr.Terrain;
+using static Fortius.core.vr.Terrain;
 using Fortius.core.user;
 
 namespace Fortius.screen.vr

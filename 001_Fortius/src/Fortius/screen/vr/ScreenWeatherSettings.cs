@@ -3,15 +3,12 @@ using System.Windows.Forms;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.AudioVideoPlayback;
-using DrawBuffer = Fortius.Util.DrawBuffer;
 
 using ralsavik.gui;
 
 using Fortius.core;
-using Fortius.core.net;
 using Fortius.core.vr;
 using Fortius.screen;
-using Fortius.core.vr.route;
 
 namespace Fortius.screen.vr {
 /// <summary>

@@ -1,0 +1,146 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Xml.Serialization;
+using Xunit;
+
+using Fortius.core;
+using Fortius.core.user;
+
+namespace Fortius.Tests
+{
+	/// <summary>
+	/// Tests that change the current folder or the shared settings run one at a time.
+	/// </summary>
+	[CollectionDefinition("current folder", DisableParallelization = true)]
+	public class CurrentFolderCollection {}
+
+	/// <summary>
+	/// A UserManager of its own, which reads the users folder afresh; the program's one is a singleton.
+	/// </summary>
+	class FreshUserManager : UserManager {}
+
+	[Collection("current folder")]
+	public class UserTests
+	{
+		private static User make_user(string name)
+		{
+			User user = new User();
+			user.name = name;
+			user.team_name = "Club";
+			user.email = "anna@example.org";
+			user.birthday = new DateTime(1980, 5, 17);
+			user.weight_in_kg = 62;
+			user.length = 171;
+			user.heart_max = 185;
+			user.heart_rest = 48;
+			user.heart_omslag = 168;
+			return user;
+		}
+
+		[Fact]
+		public void UserIsSavedReloadedAndRemoved()
+		{
+			string old_dir = Environment.CurrentDirectory;
+			string dir = Path.Combine(Path.GetTempPath(), "usertest_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			Environment.CurrentDirectory = dir;
+			try
+			{
+				// the files UserManager reads at its start, under the names the program gives them
+				Directory.CreateDirectory("fortius\\users");
+				using (TextWriter w = new StreamWriter("fortius\\users\\teams.xml"))
+					new XmlSerializer(typeof(ArrayList), new Type[] { typeof(Team) }).Serialize(w, new ArrayList());
+				using (TextWriter w = new StreamWriter("fortius\\users\\read_only.xml"))
+					new XmlSerializer(typeof(ArrayList), new Type[] { typeof(string) }).Serialize(w, new ArrayList());
+
+				UserManager manager = new FreshUserManager();
+				manager.add_user(make_user("Anna"));
+				Assert.True(File.Exists("fortius\\users\\Anna.usrf"));
+				// a user of a new team brings the team along
+				Assert.Equal("Brarelio", manager.get_team("Club").shirt);
+
+				User loaded = User.from_usrf_file("fortius\\users\\Anna.usrf");
+				Assert.Equal("Anna", loaded.name);
+				Assert.Equal("Club", loaded.team_name);
+				Assert.Equal("anna@example.org", loaded.email);
+				Assert.Equal(new DateTime(1980, 5, 17), loaded.birthday);
+				Assert.Equal(62, loaded.weight_in_kg);
+				Assert.Equal(171, loaded.length);
+				Assert.Equal(185, loaded.heart_max);
+				Assert.Equal(48, loaded.heart_rest);
+				Assert.Equal(168, loaded.heart_omslag);
+
+				manager.remove_user("Anna");
+				Assert.Null(manager.get_user("Anna"));
+				Assert.False(File.Exists("fortius\\users\\Anna.usrf"));
+			}
+			finally
+			{
+				Environment.CurrentDirectory = old_dir;
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void HeartRatesFollowAgeAndTurnover()
+		{
+			User user = new User();
+			user.birthday = DateTime.Today.AddYears(-40).AddDays(-1);
+			user.calc_heart_max();
+			user.calc_heart_turn();
+			user.calc_heart_zones();
+			Assert.Equal(180, user.heart_max);
+			Assert.Equal(163, user.heart_omslag);
+			Assert.Equal(163 * 65 / 100, user.get_heart_zone(1));
+			Assert.Equal(163 * 95 / 100, user.get_heart_zone(5));
+
+			user.male = false;
+			user.calc_heart_max();
+			Assert.Equal(190, user.heart_max);
+
+			// values set by hand take the other percentages; zone 1 stays on the default turnover
+			user.heart_max = 180;
+			user.heart_omslag = 170;
+			user.calc_heart_zones();
+			Assert.Equal(163 * 73 / 100, user.get_heart_zone(1));
+			Assert.Equal(170 * 86 / 100, user.get_heart_zone(2));
+
+			user.heart_max = 300;
+			Assert.Equal(230, user.heart_max);
+			user.heart_rest = 10;
+			Assert.Equal(30, user.heart_rust);
+		}
+
+		[Fact]
+		public void LengthAndWeightAreConverted()
+		{
+			User user = new User();
+			user.set_length(5, 10);
+			Assert.Equal(178, user.length);
+			user.length = 180;
+			Assert.Equal(5, user.length_in_feet);
+			Assert.Equal(10, user.length_in_inches);
+			user.length = 250;
+			Assert.Equal(230, user.length);
+
+			SysteemOpties options = CoreSettings.instance().my_system_options;
+			bool was_in_lbs = options.my_is_in_lbs;
+			try
+			{
+				options.my_is_in_lbs = true;
+				user.weight_in_kg = 75;
+				Assert.Equal(165.3, user.weight, 1);
+				user.weight = 300;
+				Assert.Equal(120, user.weight_in_kg);
+				options.my_is_in_lbs = false;
+				user.weight = 20;
+				Assert.Equal(40, user.weight);
+			}
+			finally
+			{
+				options.my_is_in_lbs = was_in_lbs;
+			}
+		}
+	}
+}
