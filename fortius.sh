@@ -11,6 +11,8 @@ iomap=$here/stubs/iomap/bin/libiomap.so
 mkdir -p "$(dirname "$iomap")"
 gcc -shared -fPIC -O2 -o "$iomap" "$here/stubs/iomap/iomap.c" -ldl
 export MONO_IOMAP=all
+# the master server and LAN discovery: the stand-ins on this machine, never the fixed outside address
+export FORTIUS_MASTER_URL=${FORTIUS_MASTER_URL:-http://127.0.0.1:8123/} FORTIUS_LAN_ADDRESS=${FORTIUS_LAN_ADDRESS:-127.0.0.1}
 case "${1:-}" in
 test)
 	LD_PRELOAD=$iomap dotnet test "$here/Fortius.sln"
@@ -19,17 +21,21 @@ start)
 	shift
 	dotnet build "$here/Fortius.sln" >/dev/null
 	recorder=$here/stubs/Recorder/bin/Debug/net48/Recorder.exe
-	# the programs the menu starts, and the desktop's opener (xdg-open, which Mono calls for URLs and documents)
-	for name in executor.exe FortiusBotServer.exe catalyst/Catalyst_Fortius.exe analyser/analyser.exe opener/xdg-open.exe; do
+	# the programs the menu starts, and the desktop's opener (xdg-open, which Mono calls for URLs and
+	# documents); the training programs only where their folder has been installed
+	for name in executor.exe FortiusBotServer.exe analyser/analyser.exe opener/xdg-open.exe catalyst/Catalyst_Fortius.exe soldetro/soldetro.exe; do
+		case $name in catalyst/*|soldetro/*) [ -d "$run/$(dirname "$name")" ] || continue ;; esac
 		mkdir -p "$run/$(dirname "$name")"
 		cp "$recorder" "$run/$name"
 	done
 	printf '#!/bin/sh\nexec mono "$(dirname "$0")/xdg-open.exe" "$@"\n' > "$run/opener/xdg-open"
 	chmod +x "$run/opener/xdg-open"
+	mkdir -p "$run/master"
+	mono "$here/stubs/MasterServer/bin/Debug/net48/MasterServer.exe" 8123 "$run/master" >"$run/master/log.txt" 2>&1 &
+	trap 'kill $! 2>/dev/null' EXIT
 	cd "$run"
 	export PATH=$run/opener:$PATH LD_PRELOAD=$iomap
-	if [ -n "${DISPLAY:-}" ]; then exec mono Fortius.exe "$@"; fi
-	exec xvfb-run -a -s "-screen 0 1280x1024x24" mono Fortius.exe "$@"
+	if [ -n "${DISPLAY:-}" ]; then mono Fortius.exe "$@"; else xvfb-run -a -s "-screen 0 1280x1024x24" mono Fortius.exe "$@"; fi
 	;;
 *)
 	echo "usage: $0 test | start [arguments]" >&2

@@ -2,6 +2,7 @@ using Xunit;
 
 namespace Fortius.Tests
 {
+	[Collection("Multiplayer")]
 	public class MultiplayerTests
 	{
 		[Fact]

@@ -26,10 +26,10 @@ public class MainClass
 			patch_for_winme();
 			patch_velodrome();
 			
-			string ch = Process.GetCurrentProcess().MainModule.FileName;
+			string ch = System.Reflection.Assembly.GetEntryAssembly().Location;
 			// Relative paths below (log.txt, data folders) resolve against the executable's
 			// folder, not the launch folder.
-			Directory.SetCurrentDirectory( ch.Substring(0,ch.LastIndexOf('\\')) );
+			Directory.SetCurrentDirectory( Path.GetDirectoryName(ch) );
 
 			try 
 			{

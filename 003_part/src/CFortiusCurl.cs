@@ -21,7 +21,7 @@ public partial class CFortiusCurl
 
 	public static CFortiusCurl GetInstance()
 	{
-		// Returns null until m_Instance is assigned; nothing shown here assigns it.
+		// The most recently constructed instance (null before the first).
 		return CFortiusCurl.m_Instance;
 	}
 

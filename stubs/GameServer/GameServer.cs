@@ -65,7 +65,7 @@ public class GameServer
 		}
 		GameServer server = new GameServer(settings);
 		server.Start();
-		Console.WriteLine("game server stand-in \"" + server.Get("name", "") + "\" on " + server.Get("bind", "") + ":" + server.Port + " (routes on " + (server.Port + 1) + ")");
+		Console.WriteLine("game server stand-in \"" + server.Get("name", "") + "\" on " + server.Get("bind", "127.0.0.1") + ":" + server.Port + " (routes on " + (server.Port + 1) + ")");
 		Thread.Sleep(Timeout.Infinite);
 		return 0;
 	}

@@ -145,7 +145,7 @@ public class MasterServer
 					StringBuilder data = new StringBuilder();
 					foreach (string key in RegisterFields)
 						data.Append(key).Append('=').Append(Escape(Get(form, key))).Append('\n');
-					File.WriteAllText(file, data.ToString(), Encoding.UTF8);
+					File.WriteAllText(file, data.ToString(), new UTF8Encoding(false));
 					Answer(context, "ok=1\n");
 				}
 				break;
@@ -166,7 +166,7 @@ public class MasterServer
 						data.Append(field.Key).Append('=').Append(Escape(field.Value)).Append('\n');
 				data.Append("address=").Append(Escape(address)).Append('\n');
 				data.Append("registered=").Append(DateTime.UtcNow.Ticks.ToString(CultureInfo.InvariantCulture)).Append('\n');
-				File.WriteAllText(ServerFile(address, Get(form, "port")), data.ToString(), Encoding.UTF8);
+				File.WriteAllText(ServerFile(address, Get(form, "port")), data.ToString(), new UTF8Encoding(false));
 				Answer(context, "ok=1\n");
 				break;
 			}
