@@ -3,10 +3,15 @@
 #   ./fortius.sh test           build everything and run the tests
 #   ./fortius.sh start [args]   build, install the stand-in programs into the run folder and start
 #                               Fortius.exe there (under Xvfb when no DISPLAY is set)
+# The run folder is the build's output, or the folder FORTIUS_RUN names (the build is copied there);
+# it also holds the program's registry (MONO_REGISTRY_PATH) and the master server stand-in's data.
+# FORTIUS_ARTIFACTS, when set, is the folder the build writes to (dotnet's --artifacts-path).
 # Both load stubs/iomap (see its top comment) so that the code's backslash paths work.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
-run=$here/001_Fortius/bin/Debug/net48
+bin() { if [ -n "${FORTIUS_ARTIFACTS:-}" ]; then echo "$FORTIUS_ARTIFACTS/bin/$2/debug"; else echo "$here/$1/bin/Debug/net48"; fi; }
+out=$(bin 001_Fortius Fortius)
+run=${FORTIUS_RUN:-$out}
 iomap=$here/stubs/iomap/bin/libiomap.so
 mkdir -p "$(dirname "$iomap")"
 gcc -shared -fPIC -O2 -o "$iomap" "$here/stubs/iomap/iomap.c" -ldl
@@ -19,8 +24,10 @@ test)
 	;;
 start)
 	shift
-	dotnet build "$here/Fortius.sln" >/dev/null
-	recorder=$here/stubs/Recorder/bin/Debug/net48/Recorder.exe
+	dotnet build "$here/Fortius.sln" ${FORTIUS_ARTIFACTS:+--artifacts-path "$FORTIUS_ARTIFACTS"} >/dev/null
+	if [ "$run" != "$out" ]; then mkdir -p "$run"; cp -r "$out/." "$run/"; fi
+	export MONO_REGISTRY_PATH=${MONO_REGISTRY_PATH:-$run/registry}
+	recorder=$(bin stubs/Recorder Recorder)/Recorder.exe
 	# the programs the menu starts, and the desktop's opener (xdg-open, which Mono calls for URLs and
 	# documents); the training programs only where their folder has been installed
 	for name in executor.exe FortiusBotServer.exe analyser/analyser.exe opener/xdg-open.exe catalyst/Catalyst_Fortius.exe soldetro/soldetro.exe; do
@@ -31,7 +38,8 @@ start)
 	printf '#!/bin/sh\nexec mono "$(dirname "$0")/xdg-open.exe" "$@"\n' > "$run/opener/xdg-open"
 	chmod +x "$run/opener/xdg-open"
 	mkdir -p "$run/master"
-	mono "$here/stubs/MasterServer/bin/Debug/net48/MasterServer.exe" 8123 "$run/master" >"$run/master/log.txt" 2>&1 &
+	port=${FORTIUS_MASTER_URL##*:}; port=${port%%/*}
+	mono "$(bin stubs/MasterServer MasterServer)/MasterServer.exe" "$port" "$run/master" >"$run/master/log.txt" 2>&1 &
 	trap 'kill $! 2>/dev/null' EXIT
 	cd "$run"
 	export PATH=$run/opener:$PATH LD_PRELOAD=$iomap

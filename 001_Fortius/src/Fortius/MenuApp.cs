@@ -261,9 +261,16 @@ namespace Fortius
 		{
 			my_device.Clear(ClearFlags.Target | ClearFlags.ZBuffer, Color.Black, 1.0f, 0);
 			my_device.BeginScene();
-			screen.draw(my_device);
-			my_device.EndScene();
-			my_device.Present();
+			try
+			{
+				screen.draw(my_device);
+			}
+			finally
+			{
+				// A screen that fails halfway still ends its scene, and what it drew is shown.
+				my_device.EndScene();
+				my_device.Present();
+			}
 		}
 
 		/// <summary>
