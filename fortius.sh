@@ -20,7 +20,9 @@ export MONO_IOMAP=all
 export FORTIUS_MASTER_URL=${FORTIUS_MASTER_URL:-http://127.0.0.1:8123/} FORTIUS_LAN_ADDRESS=${FORTIUS_LAN_ADDRESS:-127.0.0.1}
 case "${1:-}" in
 test)
-	LD_PRELOAD=$iomap dotnet test "$here/Fortius.sln"
+	# the program's window needs an X server: Xvfb when no DISPLAY is set
+	x=(); [ -n "${DISPLAY:-}" ] || x=(xvfb-run -a -s "-screen 0 1280x1024x24")
+	LD_PRELOAD=$iomap "${x[@]}" dotnet test "$here/Fortius.sln"
 	;;
 start)
 	shift

@@ -206,6 +206,11 @@ namespace Microsoft.DirectX.Direct3D
 			return mesh;
 		}
 
+		public static Mesh Sphere(Device device, float radius, int slices, int stacks)
+		{
+			return new Mesh();
+		}
+
 		public void DrawSubset(int attributeID)
 		{
 		}

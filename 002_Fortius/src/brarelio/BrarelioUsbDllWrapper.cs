@@ -1350,10 +1350,9 @@ namespace Fortius.brarelio
                     try
                     {
                         IntPtr ptr = gch.AddrOfPinnedObject();
-                        // ToInt32 truncates the pinned address, which assumes a 32-bit process.
                         // The index is not checked against the 99 steps, so PtrToStructure can
                         // read past the buffer.
-                        ptr = (IntPtr)(ptr.ToInt32() + (index * Marshal.SizeOf(typeof(tBrarelioUSB_ProgStep))));
+                        ptr = (IntPtr)(ptr.ToInt64() + (index * Marshal.SizeOf(typeof(tBrarelioUSB_ProgStep))));
                         Result = (tBrarelioUSB_ProgStep)Marshal.PtrToStructure(ptr, typeof(tBrarelioUSB_ProgStep));
                     }
                     finally
@@ -1468,8 +1467,8 @@ namespace Fortius.brarelio
                     try
                     {
                         IntPtr ptr = gch.AddrOfPinnedObject();
-                        // Same 32-bit pointer truncation and unchecked index as ProgStepList.
-                        ptr = (IntPtr)(ptr.ToInt32() + (index * Marshal.SizeOf(typeof(tBrarelioUSB_TripPoint))));
+                        // Same unchecked index as ProgStepList.
+                        ptr = (IntPtr)(ptr.ToInt64() + (index * Marshal.SizeOf(typeof(tBrarelioUSB_TripPoint))));
                         Result = (tBrarelioUSB_TripPoint)Marshal.PtrToStructure(ptr, typeof(tBrarelioUSB_TripPoint));
                     }
                     finally

@@ -47,7 +47,7 @@ namespace Fortius.core.catalyst
 		}
 
 		/// <summary>
-		/// instance, implements the Singleton pattern
+		/// instance, implements the Singleton pattern; the first call loads the programs
 		/// </summary>
 		/// <returns>the singleton instance of the class</returns>
 		public static Catalyst instance()
@@ -55,13 +55,16 @@ namespace Fortius.core.catalyst
 			if (our_singleton == null)
 			{
 				our_singleton = new Catalyst();
+				// Without a catalyst folder there is nothing to load: not installed, no programs.
+				if (Directory.Exists("catalyst\\programs\\"))
+					our_singleton.init();
 			}
 			return our_singleton;
 		}
 
 		/// <summary>
 		/// build install path and load other data
-		/// When created init() should be called first
+		/// instance() calls it when the singleton is created
 		/// </summary>
 		public void init()
 		{
@@ -259,6 +262,10 @@ namespace Fortius.core.catalyst
 				route.clear_opponents();
 			}
 			// And then load
+			if (!Directory.Exists("catalyst\\runs\\"))
+			{	// No rides yet
+				Directory.CreateDirectory("catalyst\\runs\\");
+			}
 			DirectoryInfo dir_inf = new DirectoryInfo("catalyst\\runs\\");
 			FileInfo[] files = dir_inf.GetFiles("*.caf");
 

@@ -99,13 +99,13 @@ namespace Fortius.core.vr
 					switch (i)
 					{
 						case 0:
-							my_multisamples.Add(Language.get_text("3dinstellingen.knop.6.select.0"));
+							my_multisamples.Add(Language.get_text("3dinstellingen.knop.5.select.0"));
 							break;
 						case 1:
-							my_multisamples.Add(Language.get_text("3dinstellingen.knop.6.select.1"));
+							my_multisamples.Add(Language.get_text("3dinstellingen.knop.5.select.1"));
 							break;
 						default:
-							my_multisamples.Add(i+" "+Language.get_text("3dinstellingen.knop.6.select.2"));
+							my_multisamples.Add(i+" "+Language.get_text("3dinstellingen.knop.5.select.2"));
 							break;
 					}
 				}

@@ -12,9 +12,9 @@ namespace Fortius.screen.multi
         protected Rectangle new_back_rect;
         protected Rectangle old_back_rect;
 
-        protected ImageButton vr_button = null;
-        protected ImageButton rlv_button = null;
-        protected ImageButton cl_button = null;
+        protected PushButton vr_button = null;
+        protected PushButton rlv_button = null;
+        protected PushButton cl_button = null;
 
         protected int index_click = 0;
         protected int index_over = 0;
@@ -22,6 +22,39 @@ namespace Fortius.screen.multi
 
         public ScreenApplications()
         {
+        }
+
+        /// <summary>
+        /// One button a training application (enabled when it is installed), then close. The
+        /// screen's own background is the menu's background: no other art ships.
+        /// </summary>
+        public override bool Init()
+        {
+            if (!Init(Language.get_text("applications.naam")))
+                return false;
+
+            vr_button = add_push_button(Language.get_text("joinserver.knop.4.select.0"));
+            vr_button.on_activate += new Component.ButtonActivate(on_vr);
+            vr_button.enable(Fortius.core.vr.VirtualReality.instance().is_installed());
+
+            rlv_button = add_push_button(Language.get_text("joinserver.knop.4.select.1"));
+            rlv_button.on_activate += new Component.ButtonActivate(on_rlv);
+            rlv_button.enable(Fortius.core.rlv.RealLifeVideo.instance().is_installed());
+
+            cl_button = add_push_button(Language.get_text("joinserver.knop.4.select.2"));
+            cl_button.on_activate += new Component.ButtonActivate(on_cl);
+            cl_button.enable(Fortius.core.catalyst.Catalyst.instance().is_installed());
+
+            PushButton close_button = add_push_button(Language.get_text("weblan.knop.3"));
+            close_button.on_activate += new Component.ButtonActivate(on_close);
+
+            old_back_texture = UIScreen.our_background_texture;
+            old_back_rect = UIScreen.our_background_rect;
+            new_back_texture = old_back_texture;
+            new_back_rect = old_back_rect;
+
+            my_is_init = true;
+            return true;
         }
 
         public override void restart()

@@ -56,6 +56,67 @@ namespace Fortius.screen.vr
         protected float my_texture_rotate = 0.0f;
         protected float my_texture_zoom = 1.0f;
 
+        public override bool Init()
+        {
+            if (!Init(Language.get_text("parcours.naam")))
+                return false;
+
+            // the terrains, chosen in the left table
+            my_terraintable = new Table(40, 725, 400, 400);
+            my_terraintable.add_column_width(300);
+            ArrayList row = new ArrayList();
+            row.Add(Language.get_text("parcours.info.0"));
+            my_terraintable.add_row(row);
+            foreach (Terrain terrain in VirtualReality.instance().terrains)
+            {
+                row = new ArrayList();
+                row.Add(terrain.name);
+                my_terraintable.add_row(row);
+            }
+            my_terraintable.on_select_change += new Table.SelectChange(on_terrain_change);
+            my_terraintable.on_select_highlight += new Table.SelectChange(on_terrain_change);
+            add_control(my_terraintable);
+
+            // the routes (and in free ride the start points) of the selected terrain
+            my_parcours = new Table(430, 725, 700, 400);
+            my_parcours.add_column_width(430);
+            my_parcours.add_column_width(180);
+            row = new ArrayList();
+            row.Add(Language.get_text("parcours.info.1"));
+            row.Add(Language.get_text("parcours.info.2"));
+            my_parcours.add_row(row);
+            my_parcours.on_select_change += new Table.SelectChange(my_parcours_on_select);
+            my_parcours.on_select_highlight += new Table.SelectChange(my_parcours_on_select);
+            my_parcours.on_activate += new Component.ButtonActivate(my_parcours_on_activate);
+            add_control(my_parcours);
+
+            my_weather_button = add_push_button(Language.get_text("parcours.knop.0"));
+            my_weather_button.on_activate += new Component.ButtonActivate(on_weer);
+            my_rename_button = add_push_button(Language.get_text("parcours.knop.1"));
+            my_rename_button.on_activate += new Component.ButtonActivate(on_naam);
+            my_remove_button = add_push_button(Language.get_text("parcours.knop.2"));
+            my_remove_button.on_activate += new Component.ButtonActivate(on_remove);
+            add_push_button(Language.get_text("parcours.knop.3")).on_activate += new Component.ButtonActivate(on_close);
+
+            // the minimap: terrain, start flag and route points, under a circular frame
+            Device device = MenuApp.GetDevice();
+            my_terrain_mesh = new MeshObject();
+            my_flag_mesh = new MeshObject();
+            my_sphere = Mesh.Sphere(device, SPHERE_RADIUS, 8, 8);
+            my_sphere_material = new Material();
+            my_sphere_material.Diffuse = Color.Red;
+            my_sphere_material.Ambient = Color.Red;
+            my_cirkel_texture = TextureLoader.FromFile(device, "fortius\\gfx\\cirkel.dds");
+
+            my_icons = new Icons();
+            my_icons.init();
+            my_font = new AimFont(MenuApp.instance().ConsoleFont);
+            my_font.set_size(0.7);
+
+            my_is_init = true;
+            return true;
+        }
+
         protected void init_3d_parcours()
         {
             // Without virtual reality installed, no terrain mesh or terrain is loaded. Draw then
@@ -519,7 +580,7 @@ namespace Fortius.screen.vr
             {
                 // Route index is the row plus one because route 0 is the free ride and is never
                 // listed as a row here.
-                VirtualReality.instance().route -= (selected + 1);
+                VirtualReality.instance().remove_route(selected + 1);
             }
             else 
             {
@@ -529,7 +590,7 @@ namespace Fortius.screen.vr
                     // first, row selected maps to route selected - startpoints.Count + 1. Rows
                     // that are start points remove nothing.
                     int k = selected - (my_terrain.startpoints.Count - 1);
-                    VirtualReality.instance().route -= k;
+                    VirtualReality.instance().remove_route(k);
                 }
             }
 

@@ -1,0 +1,36 @@
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Fortius;
+using Fortius.screen;
+using ralsavik.gui;
+using Xunit;
+
+namespace Fortius.Tests
+{
+	[Collection("current folder")]
+	public class StartTests
+	{
+		// The start path of MainClass.Main: the form with its device and screens, then the main
+		// screen, whose info box names the rider, the team and the connected device.
+		[Fact]
+		public void Main_screen_shows_rider_team_and_device()
+		{
+			Directory.SetCurrentDirectory(System.AppDomain.CurrentDomain.BaseDirectory);
+			MenuApp m = MenuApp.instance();
+			m.Init();
+			ScreenMain main = m.my_screenmanager.my_main_screen;
+			m.set_screen(main);
+			for (int i = 0; i < 50 && !m.get_fortius_device().interface_is_connected(); i++)
+				Thread.Sleep(100);
+			main.draw(MenuApp.GetDevice());
+
+			ContentBox info = (ContentBox)typeof(ScreenMain).GetField("my_info", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+			ArrayList texts = (ArrayList)typeof(ContentBox).GetField("my_texts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(info);
+			Assert.Equal("Rider", texts[0]);
+			Assert.Equal("Team", texts[1]);
+			Assert.Equal(" Fortius", texts[2]);
+		}
+	}
+}
