@@ -27,7 +27,8 @@ test)
 start)
 	shift
 	dotnet build "$here/Fortius.sln" ${FORTIUS_ARTIFACTS:+--artifacts-path "$FORTIUS_ARTIFACTS"} >/dev/null
-	if [ "$run" != "$out" ]; then mkdir -p "$run"; cp -r "$out/." "$run/"; fi
+	# -u: what the program saved in the run folder (users, teams, settings) is newer than the build's copy and stays
+	if [ "$run" != "$out" ]; then mkdir -p "$run"; cp -ru "$out/." "$run/"; fi
 	export MONO_REGISTRY_PATH=${MONO_REGISTRY_PATH:-$run/registry}
 	recorder=$(bin stubs/Recorder Recorder)/Recorder.exe
 	# the programs the menu starts, and the desktop's opener (xdg-open, which Mono calls for URLs and

@@ -1,3 +1,9 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
 using Xunit;
 
 namespace Fortius.Tests
@@ -39,6 +45,157 @@ namespace Fortius.Tests
 			client.ClearRemoteServers();
 			Assert.Equal(0, client.GetRemoteServersCount());
 			Assert.Null(client.GetRemoteServer(0));
+		}
+
+		// MultiPlayCore keeps its master in a static made on first use from FORTIUS_MASTER_URL: the
+		// master stand-in is started on that URL's port (set to a free one when there is none).
+		internal static MasterServer start_master(string folder)
+		{
+			string url = Environment.GetEnvironmentVariable("FORTIUS_MASTER_URL");
+			if (string.IsNullOrEmpty(url))
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+				probe.Stop();
+				Environment.SetEnvironmentVariable("FORTIUS_MASTER_URL", url);
+			}
+			MasterServer master = new MasterServer(new Uri(url).Port, folder, null);
+			master.Start();
+			return master;
+		}
+
+		[Fact]
+		public void RegistrationIsSentToTheMasterAndKeptEncryptedOnThisPc()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "fortius_mp_" + Guid.NewGuid().ToString("N"));
+			MasterServer master = start_master(folder);
+			uint serial = (uint)new Random().Next(100000, 999999);
+			string local_file = System.Windows.Forms.Application.UserAppDataPath + "\\fmp" + serial + ".rgd";
+			try
+			{
+				MultiPlayCore mp = MultiPlayCore.instance();
+				mp.set_dev_sn(serial);
+				mp.init_user();
+				Assert.Equal(MultiPlayCore.USER_TYPE.FIRST_WITH_LOCAL_N, mp.cur_user);
+
+				mp.local_user_working[0] = "Jan";
+				mp.local_user_working[2] = "Smit";
+				mp.local_user_working[3] = "12/05/1980";
+				mp.local_user_working[4] = "jan@example.org";
+				mp.local_user_working[7] = "Delft";
+				mp.local_user_working[12] = "Male";
+				Assert.True(mp.register_user());
+				string user_file = Path.Combine(folder, "users", serial + ".txt");
+				Assert.Contains("city=Delft", File.ReadAllText(user_file));
+
+				// Read back from the master and the local file, as at the next start.
+				mp.init_user();
+				Assert.Equal(MultiPlayCore.USER_TYPE.REG_WITH_LOCAL_1, mp.cur_user);
+				Assert.Equal("Smit", mp.local_user_working[2]);
+				Assert.Equal("Male", mp.local_user_working[12]);
+
+				// A changed field goes as an update, to the master and into the local file.
+				mp.local_user_working[7] = "Leiden";
+				Assert.True(mp.register_user());
+				Assert.Contains("city=Leiden", File.ReadAllText(user_file));
+				string local = File.ReadAllText(local_file.Replace('\\', Path.DirectorySeparatorChar));
+				Assert.DoesNotContain("Leiden", local);
+				using (BinaryReader reader = new BinaryReader(File.OpenRead(local_file.Replace('\\', Path.DirectorySeparatorChar))))
+					Assert.Contains("^Leiden^", Encrypter.Decrypto(reader.ReadString()));
+
+				// The master never grants a web licence.
+				Assert.False(mp.IsLicenseValid());
+			}
+			finally
+			{
+				master.Stop();
+				Directory.Delete(folder, true);
+				File.Delete(local_file.Replace('\\', Path.DirectorySeparatorChar));
+			}
+		}
+
+		[Fact]
+		public void ServerListSortsByTheChosenColumnBothWays()
+		{
+			MultiPlayCore mp = MultiPlayCore.instance();
+			mp.remote_servers.Clear();
+			foreach (string name in new string[] { "beta", "Alpha", "gamma" })
+			{
+				MultiPlayCore.ServerStruct server = new MultiPlayCore.ServerStruct();
+				server.server_name = name;
+				server.ride_name = name == "beta" ? "a.imf" : "z.imf";
+				mp.remote_servers.Add(server);
+			}
+			MultiPlayCore.descend = false;
+			mp.sort_servers(0);
+			Assert.Equal(new string[] { "Alpha", "beta", "gamma" }, names(mp.remote_servers));
+			MultiPlayCore.descend = true;
+			mp.sort_servers(0);
+			Assert.Equal(new string[] { "gamma", "beta", "Alpha" }, names(mp.remote_servers));
+			MultiPlayCore.descend = false;
+			mp.sort_servers(2);
+			Assert.Equal("beta", ((MultiPlayCore.ServerStruct)mp.remote_servers[0]).server_name);
+			mp.remote_servers.Clear();
+		}
+
+		private static string[] names(ArrayList servers)
+		{
+			string[] result = new string[servers.Count];
+			for (int i = 0; i < servers.Count; i++)
+				result[i] = ((MultiPlayCore.ServerStruct)servers[i]).server_name;
+			return result;
+		}
+	}
+
+	// Joining by IP downloads the route into the catalyst folder of the current folder.
+	[Collection("current folder")]
+	public class MultiplayerJoinTests
+	{
+		[Fact]
+		public void JoinByIpReadsTheServerAndDownloadsItsRoute()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "fortius_join_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(folder, "catalyst"));
+			byte[] route = new byte[20000];
+			new Random(5).NextBytes(route);
+			string route_file = Path.Combine(folder, "hills.xyz");
+			File.WriteAllBytes(route_file, route);
+			string md5;
+			using (MD5 hash = MD5.Create())
+				md5 = BitConverter.ToString(hash.ComputeHash(route)).Replace("-", "").ToLowerInvariant();
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			GameServer game = new GameServer(new string[] { "name=Club ride", "route=" + route_file, "port=" + port, "mode=2", "laps=2", "distance=8000", "player=Ann" });
+			game.Start();
+			string cwd = Directory.GetCurrentDirectory();
+			Directory.SetCurrentDirectory(folder);
+			try
+			{
+				MultiPlayCore mp = MultiPlayCore.instance();
+				mp.set_web(false);
+				mp.set_game_mode(MultiPlayCore.GAME_MODE.CL);
+				// A port where no game server listens fails as the screen checks it.
+				Assert.True(mp.get_server_directly("127.0.0.1", "" + (port + 7)) < 0);
+				Assert.Equal(0, mp.get_server_directly("127.0.0.1", "" + port));
+				Assert.Equal("Club ride", mp.direct_server.server_name);
+				Assert.Equal(md5, mp.direct_server.route_md5);
+				Assert.Equal(port, mp.get_port());
+
+				mp.set_direct(true);
+				Assert.True(mp.download_route());
+				mp.set_direct(false);
+				string saved = Path.Combine(folder, "catalyst", "multiplay", md5);
+				Assert.Equal(md5, CMD5Checksum.GetMD5(saved));
+			}
+			finally
+			{
+				Directory.SetCurrentDirectory(cwd);
+				game.Stop();
+				Directory.Delete(folder, true);
+			}
 		}
 	}
 }

@@ -16,9 +16,14 @@ namespace Fortius.Tests
 	public class CurrentFolderCollection {}
 
 	/// <summary>
-	/// A UserManager of its own, which reads the users folder afresh; the program's one is a singleton.
+	/// A UserManager that reads the users folder afresh, as the program's start does, and becomes the
+	/// program's one (the singleton that Team.rename and User.get_team ask).
 	/// </summary>
-	class FreshUserManager : UserManager {}
+	class FreshUserManager : UserManager
+	{
+		public static UserManager load() { the_singleton = new FreshUserManager(); return the_singleton; }
+		public static UserManager program_one { get {return the_singleton;} set {the_singleton = value;} }
+	}
 
 	[Collection("current folder")]
 	public class UserTests
@@ -28,9 +33,12 @@ namespace Fortius.Tests
 			User user = new User();
 			user.name = name;
 			user.team_name = "Club";
-			user.email = "anna@example.org";
+			user.email = name.ToLower() + "@example.org";
+			user.country = "Netherlands";
+			user.notes = "Likes hills";
+			user.male = false;
 			user.birthday = new DateTime(1980, 5, 17);
-			user.weight_in_kg = 62;
+			user.weight_in_kg = 62.5;
 			user.length = 171;
 			user.heart_max = 185;
 			user.heart_rest = 48;
@@ -39,44 +47,67 @@ namespace Fortius.Tests
 		}
 
 		[Fact]
-		public void UserIsSavedReloadedAndRemoved()
+		public void RiderIsSavedChosenReloadedAndRemoved()
 		{
 			string old_dir = Environment.CurrentDirectory;
+			UserManager program_one = FreshUserManager.program_one;
 			string dir = Path.Combine(Path.GetTempPath(), "usertest_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			Environment.CurrentDirectory = dir;
 			try
 			{
-				// the files UserManager reads at its start, under the names the program gives them
+				// the files UserManager reads at its start, under the names the program gives them;
+				// Anna is on the read-only list
 				Directory.CreateDirectory("fortius\\users");
 				using (TextWriter w = new StreamWriter("fortius\\users\\teams.xml"))
 					new XmlSerializer(typeof(ArrayList), new Type[] { typeof(Team) }).Serialize(w, new ArrayList());
 				using (TextWriter w = new StreamWriter("fortius\\users\\read_only.xml"))
-					new XmlSerializer(typeof(ArrayList), new Type[] { typeof(string) }).Serialize(w, new ArrayList());
+					new XmlSerializer(typeof(ArrayList), new Type[] { typeof(string) }).Serialize(w, new ArrayList(new string[] { "Anna" }));
 
-				UserManager manager = new FreshUserManager();
+				// as the team screen and the ID card store them
+				UserManager manager = FreshUserManager.load();
+				Team team = new Team();
+				team.name = "Club";
+				team.shirt = "Red";
+				manager.add_team(team);
+				manager.add_user(make_user("Zoe"));
 				manager.add_user(make_user("Anna"));
-				Assert.True(File.Exists("fortius\\users\\Anna.usrf"));
-				// a user of a new team brings the team along
-				Assert.Equal("Brarelio", manager.get_team("Club").shirt);
+				manager.add_user(make_user(""));
+				Assert.True(File.Exists("fortius\\users\\Zoe.usrf"));
+				Assert.False(File.Exists("fortius\\users\\.usrf"));
+				manager.set_current_user(manager.get_user("Zoe"));
 
-				User loaded = User.from_usrf_file("fortius\\users\\Anna.usrf");
-				Assert.Equal("Anna", loaded.name);
+				// the next start
+				manager = FreshUserManager.load();
+				Assert.Equal("Zoe", manager.current_user.name);
+				Assert.Equal("Red", manager.current_user.team.shirt);
+				User loaded = manager.get_user("Anna");
+				Assert.True(loaded.my_is_readonly);
 				Assert.Equal("Club", loaded.team_name);
 				Assert.Equal("anna@example.org", loaded.email);
+				Assert.Equal("Netherlands", loaded.country);
+				Assert.Equal("Likes hills", loaded.notes);
+				Assert.False(loaded.male);
 				Assert.Equal(new DateTime(1980, 5, 17), loaded.birthday);
-				Assert.Equal(62, loaded.weight_in_kg);
+				Assert.Equal(62.5, loaded.weight_in_kg);
 				Assert.Equal(171, loaded.length);
 				Assert.Equal(185, loaded.heart_max);
 				Assert.Equal(48, loaded.heart_rest);
 				Assert.Equal(168, loaded.heart_omslag);
 
+				// a read-only rider stays; the other goes with his files
 				manager.remove_user("Anna");
-				Assert.Null(manager.get_user("Anna"));
-				Assert.False(File.Exists("fortius\\users\\Anna.usrf"));
+				manager.remove_user("Zoe");
+				Assert.True(File.Exists("fortius\\users\\Anna.usrf"));
+				Assert.False(File.Exists("fortius\\users\\Zoe.usrf"));
+				Assert.False(File.Exists("fortius\\users\\Zoe.usrf.xtr"));
+				manager = FreshUserManager.load();
+				Assert.Null(manager.get_user("Zoe"));
+				Assert.Equal("Anna", manager.current_user.name);
 			}
 			finally
 			{
+				FreshUserManager.program_one = program_one;
 				Environment.CurrentDirectory = old_dir;
 				Directory.Delete(dir, true);
 			}

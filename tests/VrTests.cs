@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using Fortius.brarelio;
 using Fortius.core.vr;
@@ -59,8 +60,91 @@ namespace Fortius.Tests
 		}
 	}
 
+	/// <summary>
+	/// VirtualReality reads the current folder when it is made; this makes it afresh in a test's
+	/// folder, and writes the start's registry values as start_it does before it runs the program.
+	/// </summary>
+	class VrStart : VirtualReality
+	{
+		public static VrStart fresh() { VrStart vr = new VrStart(); our_singleton = vr; vr.init(); return vr; }
+		public static void drop() { our_singleton = null; }
+		public void write_start() { write_to_registry(""); }
+	}
+
+	[Collection("current folder")]
 	public class VrTests
 	{
+		const string HILLS = "<Terrain><my_name>Hills</my_name><my_day_map>hills</my_day_map><my_night_map></my_night_map>" +
+			"<my_startpoints><StartPoint><name>Village</name><position><X>0</X><Y>0</Y><Z>0</Z></position></StartPoint></my_startpoints></Terrain>";
+
+		// Job 9 and 10: with the VR program's data installed, a terrain and its routes are listed, a
+		// route is chosen, renamed and another removed, and the start writes the choice where the VR
+		// program (and the next start) reads it.
+		[Fact]
+		public void Terrain_and_route_are_chosen_renamed_removed_and_written_for_the_start()
+		{
+			string old_dir = Environment.CurrentDirectory;
+			string dir = Path.Combine(Path.GetTempPath(), "vrjob_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			Environment.CurrentDirectory = dir;
+			try
+			{
+				// the rider of a new installation
+				Directory.CreateDirectory("fortius\\users");
+				foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fortius", "users")))
+					File.Copy(file, Path.Combine("fortius", "users", Path.GetFileName(file)));
+				UserManagerDrop.drop();
+				Directory.CreateDirectory("fortius\\terrains");
+				File.WriteAllText("fortius\\terrains\\hills.xml", HILLS);
+				// a description whose map the VR program does not have is left out
+				File.WriteAllText("fortius\\terrains\\moon.xml", HILLS.Replace(">hills<", ">moon<"));
+				Directory.CreateDirectory("soldetro\\data\\terrains");
+				File.WriteAllText("soldetro\\data\\terrains\\hills.xml", "<map/>");
+				string routes = VirtualReality.ROUTE_DIR;
+				Directory.CreateDirectory(routes);
+				VrRouteFileWriter.write(routes + "climb.imf", "climb", "hills", 12500, 1, 3, 1);
+				VrRouteFileWriter.write(routes + "valley.imf", "valley", "hills", 8300, 1, 3, 1);
+				VrRouteFileWriter.write(routes + "coast.imf", "coast", "otherland", 5000, 1, 3, 1);
+
+				VrStart vr = VrStart.fresh();
+				Assert.True(vr.is_installed());
+				Assert.Single(vr.terrains);
+				Assert.Equal("Hills", vr.selected_terrain.get_name());
+				Assert.Equal(2, vr.routes.Count);
+
+				vr.select_route(vr.routes.IndexOf("valley") + 1);
+				Assert.Equal(8300, vr.get_lenght_of_route(vr.route));
+				vr.rename_route(vr.route, "lowland");
+				Assert.True(File.Exists(routes + "lowland.imf"));
+				Assert.False(File.Exists(routes + "valley.imf"));
+				Assert.Equal("lowland", vr.selected_route.get_name());
+
+				vr.remove_route(vr.routes.IndexOf("climb") + 1);
+				Assert.False(File.Exists(routes + "climb.imf"));
+				Assert.Equal(new ArrayList { "lowland" }, vr.routes);
+				Assert.Equal("lowland", vr.selected_route.get_name());
+
+				vr.write_start();
+				string level = "", route = "";
+				RegSettings reg = new RegSettings("soldeTro");
+				reg.Load("level", ref level);
+				reg.Load("route", ref route);
+				Assert.Equal("hills", level);
+				Assert.Equal("lowland.imf", route);
+
+				// the next start comes back with the same choice
+				vr = VrStart.fresh();
+				Assert.Equal("lowland", vr.selected_route.get_name());
+			}
+			finally
+			{
+				Environment.CurrentDirectory = old_dir;
+				VrStart.drop();
+				UserManagerDrop.drop();
+				try { Directory.Delete(dir, true); } catch { }
+			}
+		}
+
 		[Fact]
 		public void RouteLengthIsLapsTimesLapDistanceOnALapTerrain()
 		{

@@ -31,6 +31,43 @@ namespace ralsavik
 				PURPLE,
 				NONE
 			};
+			/// <summary>
+			/// A board with the talk on the left, the riders on the right and the input line below,
+			/// framed by the bundle image; set_screen_location places it.
+			/// </summary>
+			public ChatBoard()
+			{
+				if (our_multi_texture == null)
+				{
+					our_multi_texture = new TextureMultiscale(ref Resources.instance().my_image_bundle1);
+					foreach (int x in new int[] { 0, 38, 185, 194, 743, 752, 819 })
+						our_multi_texture.add_x_divide(x);
+					foreach (int y in new int[] { 0, 38, 100, 110, 200, 210, 316 })
+						our_multi_texture.add_y_divide(y);
+				}
+				my_multi_place = new PlaceMultiscale(our_multi_texture, 0, 0);
+				my_icons = new Icons();
+				my_icons.init();
+				my_font = new AimFont(Fortius.MenuApp.instance().ConsoleFont);
+				my_editbox = new EditBox();
+				my_left_column_width = 500;
+				my_right_column_width = 300;
+				my_up_column_height = 40;
+				my_mid_column_height = 300;
+				my_down_column_height = 40;
+				my_left_max_rows = 10;
+				my_right_max_rows = 10;
+				my_left_topic = "";
+				my_right_topic = "";
+				my_input_text = "";
+				my_left_text = new System.Collections.ArrayList();
+				my_right_text = new System.Collections.ArrayList();
+				my_right_icons = new System.Collections.ArrayList();
+				left_topic_font_size = right_topic_font_size = 0.7;
+				left_text_font_size = right_text_font_size = input_text_font_size = 0.5;
+				set_screen_location(new Point(0, 0));
+			}
+
 			public static new void  reinit()
 			{
 				ChatBoard.our_multi_texture = null;

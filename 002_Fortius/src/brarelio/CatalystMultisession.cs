@@ -124,6 +124,11 @@ namespace Fortius.brarelio
 
             try
             {
+                // Too short for the start marker, the header section and the header: refused.
+                if (fileStream.Length < System.Runtime.InteropServices.Marshal.SizeOf(typeof(UhStart)) + System.Runtime.InteropServices.Marshal.SizeOf(typeof(UhObject)) + System.Runtime.InteropServices.Marshal.SizeOf(typeof(HeaderMultiSect)))
+                {
+                    return null;
+                }
                 UhStart uhstart =
                     (UhStart)read_object(readStream, typeof(UhStart));
                 if (uhstart.nType != 7000 || uhstart.nVersion != 100 || uhstart.nHObjectCount != 3)
@@ -165,7 +170,13 @@ namespace Fortius.brarelio
                 catalyst.catalyst_programs = new ArrayList();
                 for (int i = 0; i < catalyst.header.nPrgCnt; i++)
                 {
-                    catalyst.catalyst_programs.Add(CatalystProgram.get_from_stream(readStream));
+                    // A program the reader refuses makes the whole multisession refused.
+                    CatalystProgram program = CatalystProgram.get_from_stream(readStream);
+                    if (program == null)
+                    {
+                        return null;
+                    }
+                    catalyst.catalyst_programs.Add(program);
                 }
             }
             finally

@@ -650,9 +650,9 @@ namespace Fortius.brarelio
                     prg.fValueDistTime          = prog_step.uiStepWidth;
                 else
                     prg.fValueDistTime          = prog_step.uiStepWidth * 2;
-                // Power targets are divided by 10. For example, 2000 becomes 200.0. Other program
-                // types keep the target unchanged.
-                if (trip.sTripHdr.sProg.sHdr.ucProgType == BrarelioUsbDllWrapper.TACXUSB_PROGTYPE.POWER)
+                // Slope targets are divided by 10 (the device keeps tenths of a percent). For
+                // example, 25 becomes 2.5. Other program types keep the target unchanged.
+                if (trip.sTripHdr.sProg.sHdr.ucProgType == BrarelioUsbDllWrapper.TACXUSB_PROGTYPE.SLOPE)
                     prg.fLevel                  = prog_step.iTargetValue / 10.0f;
                 else
                     prg.fLevel                  = prog_step.iTargetValue;
@@ -690,7 +690,7 @@ namespace Fortius.brarelio
                     prg.fValueDistTime          = prog_step.uiStepWidth;
                 else
                     prg.fValueDistTime          = prog_step.uiStepWidth * 2;
-                if (trip.sTripHdr.sProg.sHdr.ucProgType == BrarelioUsbDllWrapper.TACXUSB_PROGTYPE.POWER)
+                if (trip.sTripHdr.sProg.sHdr.ucProgType == BrarelioUsbDllWrapper.TACXUSB_PROGTYPE.SLOPE)
                     prg.fLevel                  = prog_step.iTargetValue / 10.0f;
                 else
                     prg.fLevel                  = prog_step.iTargetValue;

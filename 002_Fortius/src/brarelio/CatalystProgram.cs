@@ -118,6 +118,13 @@ namespace Fortius.brarelio
             
             FileStream          f       = new FileStream(filename, FileMode.Open, FileAccess.Read);
             BinaryReader        r       = new BinaryReader(f, System.Text.Encoding.Unicode);
+            // A file too short for the start marker, both section headers and the route header
+            // is refused before any of them is read.
+            if (!fits_in_stream(r, 1, Marshal.SizeOf(typeof(UhStart)) + 2 * Marshal.SizeOf(typeof(UhObject)) + Marshal.SizeOf(typeof(FsPrgRouteHeader))))
+            {
+                r.Close();
+                return null;
+            }
             UhStart             header_ustart = (UhStart) read_object(r, typeof(UhStart));
             // Only a standalone program with this exact marker, version and object count is
             // accepted. Anything else returns null without closing the file.

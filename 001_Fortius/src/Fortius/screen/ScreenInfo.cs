@@ -315,7 +315,7 @@ namespace Fortius.screen
     {
       try
       {
-        System.Diagnostics.Process.Start("fortius\\help\\Fortius help - " + CoreSettings.instance().my_system_options.my_language + ".pdf");
+        open("fortius\\help\\Fortius help - " + CoreSettings.instance().my_system_options.my_language + ".pdf");
       }
       catch (Exception)
       {
@@ -354,7 +354,7 @@ namespace Fortius.screen
       try
       {
         // Failures opening the readme are ignored silently.
-        System.Diagnostics.Process.Start("fortius\\readme\\Readme Fortius - " + CoreSettings.instance().my_system_options.my_language + ".rtf");
+        open("fortius\\readme\\Readme Fortius - " + CoreSettings.instance().my_system_options.my_language + ".rtf");
       }
       catch (Exception)
       {
@@ -365,7 +365,19 @@ namespace Fortius.screen
     protected void on_brarelio()
     {
       // The URL is handed to the shell, which opens it in the default browser.
-      System.Diagnostics.Process.Start("http://www.brarelio.example");
+      open("http://www.brarelio.example");
+    }
+
+    /// <summary>
+    /// Hands a document or URL to the desktop's opener. Mono's shell execute does not reach
+    /// xdg-open, so on Unix the opener is started by name (quoted, so the name stays whole).
+    /// </summary>
+    protected static void open(string name)
+    {
+      if (Environment.OSVersion.Platform == PlatformID.Unix)
+        System.Diagnostics.Process.Start("xdg-open", "\"" + name + "\"");
+      else
+        System.Diagnostics.Process.Start(name);
     }
   }
 }

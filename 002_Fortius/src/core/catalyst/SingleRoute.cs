@@ -325,9 +325,15 @@ namespace Fortius.core.catalyst
 		}
 
 
+		/// <summary>
+		/// Null when the file is not a program the reader accepts.
+		/// </summary>
 		public static SingleRoute load( string filename )
 		{
-			return new SingleRoute( CatalystProgram.load( "catalyst\\programs\\" + filename ) );
+			CatalystProgram prog = CatalystProgram.load( "catalyst\\programs\\" + filename );
+			if ( prog == null )
+				return null;
+			return new SingleRoute( prog );
 		}
 
 		public static SingleRoute load_mp( string filename )

@@ -762,8 +762,9 @@ namespace Fortius.core.cosmos
 			// stored in the list below.
 			trip.sTripHdr.sProg = prog.to_prog_struct();
 			// The user struct is built with team id 0; export_selected_opponents sets the team id
-			// again before upload.
+			// of this team again before upload.
 			trip.sTripHdr.sUser = usr.to_user_struct(0);
+			trip.sTripHdr.sTeam.szTeamName = usr.get_team_name();
 			// Contains on a boxed struct compares field values, so a trip with identical content
 			// is not added twice.
 			if ( !my_selected_opponents.Contains( trip ) )
@@ -875,7 +876,7 @@ namespace Fortius.core.cosmos
 			// foreach variables are read-only, so the struct is copied before its team id is
 			// changed.
 			Fortius.brarelio.BrarelioUsbDllWrapper.tBrarelioUSB_TripMax the_trip = trip;
-			the_trip.sTripHdr.sUser.ucTeamId = (byte) this.get_id_of_team ( the_trip.sTripHdr.sUser.szUserName );
+			the_trip.sTripHdr.sUser.ucTeamId = (byte) this.get_id_of_team ( the_trip.sTripHdr.sTeam.szTeamName );
 			 FortiusDevice.instance ().get_fortius_device ().upload_trip ( the_trip );
 		 }
 			my_selected_opponents.Clear();

@@ -29,13 +29,16 @@ namespace Fortius.core.rlv
 		}
 
 		/// <summary>
-		/// Lazily creates the single instance; there is no locking, so the first call is expected
-		/// to come from one thread.
+		/// Lazily creates the single instance and loads the videos; there is no locking, so the
+		/// first call is expected to come from one thread.
 		/// </summary>
 		public static RealLifeVideo instance()
 		{
 			if (our_singleton == null)
+			{
 				our_singleton = new RealLifeVideo();
+				our_singleton.init();
+			}
 			return our_singleton;
 		}
 

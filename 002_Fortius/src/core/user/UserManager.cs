@@ -54,8 +54,8 @@ namespace Fortius.core.user
 
 			// load users
 			DirectoryInfo dir_info = new DirectoryInfo("fortius\\users");
-			// Users from files are appended in directory order and not sorted, so the order only
-			// becomes alphabetical after the first add_user of a new name.
+			// Users from files are appended in directory order and then sorted as add_user sorts
+			// them, since the saved current user index counts in that order.
 			System.IO.FileInfo[] usrf_files = dir_info.GetFiles("*.usrf");
 			foreach (FileInfo file_info in usrf_files)
 			{
@@ -92,6 +92,7 @@ namespace Fortius.core.user
 				}
 
 			}
+			sort_users();
 			// The saved registry value is an index into my_users, so it only picks the same rider
 			// again while the user files list in the same order.
 			my_current_user_index = 0;
@@ -235,6 +236,7 @@ namespace Fortius.core.user
 			{
 				File.Delete("fortius\\users\\" + old_name + ".usrf");
 			}
+			File.Delete("fortius\\users\\" + old_name + ".usrf.xtr");
 		}
 
 		/// <summary>
@@ -249,6 +251,7 @@ namespace Fortius.core.user
 				if (user.get_name() == username)
 				{
 					File.Delete("fortius\\users\\" + user.get_name() + ".usrf");
+					File.Delete("fortius\\users\\" + user.get_name() + ".usrf.xtr");
 					my_users.Remove(user);
 					validate_current_user();
 					return;

@@ -207,9 +207,9 @@ namespace Fortius.core.vr
 		}
 
 		/// <summary>
-		/// The screens remove a route by writing route -= i (or route = route - i): the setter
-		/// removes route (route - value), so route -= i removes route i. Reading gives the
-		/// selected route number.
+		/// ScreenStartServer removes a route by writing route = route - i: the setter removes
+		/// route (route - value), so route = route - i removes route i (ScreenParcours calls
+		/// remove_route). Reading gives the selected route number.
 		/// </summary>
 		public int route
 		{

@@ -101,6 +101,87 @@ namespace Fortius.screen.multi
         private string sm;
         private string ss;
        
+        /// <summary>
+        /// The server's settings as disabled fields (the password field is the one to fill in),
+        /// the riders in the chat board, the minimap for VR and the profiles for video and
+        /// catalyst; join and close.
+        /// </summary>
+        public override bool Init()
+        {
+            if (!Init(Language.get_text("server.naam")))
+                return false;
+
+            add_push_button(Language.get_text("joinserver.knop.3")).on_activate += new Component.ButtonActivate(on_join);
+            add_push_button(Language.get_text("joinserver.knop.6")).on_activate += new Component.ButtonActivate(on_close);
+
+            our_multi_texture = new TextureMultiscale(ref Resources.instance().my_image_bundle1);
+            our_multi_texture.add_x_divide(0);
+            our_multi_texture.add_x_divide(38);
+            our_multi_texture.add_x_divide(185);
+            our_multi_texture.add_x_divide(194);
+            our_multi_texture.add_x_divide(743);
+            our_multi_texture.add_x_divide(819);
+            our_multi_texture.add_y_divide(0);
+            our_multi_texture.add_y_divide(38);
+            our_multi_texture.add_y_divide(250);
+            our_multi_texture.add_y_divide(316);
+            my_multi_place = new PlaceMultiscale(our_multi_texture, 70, 600);
+            my_multi_place.set_width_at(600, 1);
+            my_multi_place.set_width_at(400, 3);
+            my_multi_place.set_height_at(420, 1);
+
+            int x = my_multi_place.get_x() + 38;
+            int y = my_multi_place.get_y() + 70;
+            my_world = new EditButton(x, y, Language.get_text("server.knop.2"), "", 450, 550);
+            my_ride = new EditButton(x, y + 45, Language.get_text("server.knop.3"), "", 450, 550);
+            my_length = new EditButton(x, y + 90, Language.get_text("server.knop.4"), "", 450, 550);
+            my_collision = new EditButton(x, y + 135, Language.get_text("server.knop.5"), "", 450, 550);
+            my_brake = new EditButton(x, y + 180, Language.get_text("server.knop.6"), "", 450, 550);
+            my_max_riders = new EditButton(x, y + 225, Language.get_text("server.knop.7"), "", 450, 550);
+            foreach (EditButton field in new EditButton[] { my_world, my_ride, my_length, my_collision, my_brake, my_max_riders })
+            {
+                add_control(field);
+                field.enable(false);
+            }
+            my_password = new EditButton(x, y + 290, Language.get_text("server.knop.8"), "", 450, 550);
+            my_password.set_masked(true);
+            my_password.set_max_charcount(20);
+            add_control(my_password);
+
+            my_info = new InfoBox(1150, 600, 20, 380, 200, false);
+            add_control(my_info);
+
+            my_chat_board = new ChatBoard();
+            my_chat_board.set_screen_location(new Point(700, 560));
+            add_control(my_chat_board);
+
+            my_heightsmap = new HeightsMap(83, 20, true, false);
+            my_heightsmap.on_draw_video += new HeightsMap.DrawVideo(on_video_draw);
+            add_control(my_heightsmap);
+            cl_heightsmap = new HeightsMap(70, 70, false, true);
+            add_control(cl_heightsmap);
+            my_rlv_panel = new RlvPanel(new Point(875, 304));
+            my_rlv_panel.init();
+            rlv_courses = new ArrayList();
+
+            Device device = MenuApp.GetDevice();
+            SPHERE_RADIUS = 4;
+            my_terrain_mesh = new MeshObject();
+            my_flag_mesh = new MeshObject();
+            my_sphere = Mesh.Sphere(device, SPHERE_RADIUS, 8, 8);
+            my_sphere_material = new Material();
+            my_sphere_material.Diffuse = Color.Red;
+            my_sphere_material.Ambient = Color.Red;
+            my_cirkel_texture = TextureLoader.FromFile(device, "fortius\\gfx\\cirkel.dds");
+
+            my_icons = new Icons();
+            my_icons.init();
+            my_font = new AimFont(MenuApp.instance().ConsoleFont);
+
+            my_is_init = true;
+            return true;
+        }
+
         public override void restart()
         {
             

@@ -101,6 +101,132 @@ namespace Fortius.screen.multi {
       my_terrain = vr.VirtualReality.instance().selected_terrain;
     }
 
+    /// <summary>
+    /// The settings on the left (the start time is control 9, which lose_focus formats), the
+    /// terrain, video or program type table below them; restart adds the route or program table
+    /// of the game mode. Weather, start and close at the right.
+    /// </summary>
+    public override bool Init() {
+      if (!Init(Language.get_text("startserver.naam"))) {
+        return false;
+      }
+      weather_set_button = add_push_button(Language.get_text("startserver.knop.10"));
+      weather_set_button.on_activate += new gui.Component.ButtonActivate(on_weather_setting);
+      start_server_button = add_push_button(Language.get_text("startserver.knop.11"));
+      start_server_button.on_activate += new gui.Component.ButtonActivate(on_start_server);
+      add_push_button(Language.get_text("joinserver.knop.6")).on_activate += new gui.Component.ButtonActivate(on_close);
+
+      my_terraintable = new gui.Table(40, 725, 400, 400);
+      my_terraintable.add_column_width(300);
+      ArrayList row = new ArrayList();
+      row.Add(Language.get_text("parcours.info.0"));
+      my_terraintable.add_row(row);
+      my_terraintable.on_select_change += new gui.Table.SelectChange(on_terrain_change);
+      add_control(my_terraintable);
+
+      our_multi_texture = new gui.TextureMultiscale(ref gui.Resources.instance().my_image_bundle1);
+      our_multi_texture.add_x_divide(0);
+      our_multi_texture.add_x_divide(38);
+      our_multi_texture.add_x_divide(185);
+      our_multi_texture.add_x_divide(194);
+      our_multi_texture.add_x_divide(743);
+      our_multi_texture.add_x_divide(819);
+      our_multi_texture.add_y_divide(0);
+      our_multi_texture.add_y_divide(38);
+      our_multi_texture.add_y_divide(250);
+      our_multi_texture.add_y_divide(316);
+      my_multi_place = new gui.PlaceMultiscale(our_multi_texture, 20, 60);
+      my_multi_place.set_width_at(330, 1);
+      my_multi_place.set_width_at(200, 3);
+      my_multi_place.set_height_at(540, 1);
+      my_multi_place2 = new gui.PlaceMultiscale(our_multi_texture, 20, 700);
+      my_multi_place2.set_width_at(1060, 1);
+      my_multi_place2.set_width_at(200, 3);
+      my_multi_place2.set_height_at(330, 1);
+
+      int x = 58, y = 90, dy = 50, cw = 300, vw = 420;
+      my_server_name = new gui.EditButton(x, y, Language.get_text("startserver.knop.0"), "", cw, vw);
+      my_server_name.set_max_charcount(20);
+      add_control(my_server_name);
+      my_game_type = new gui.SelectButton(x, y + dy, Language.get_text("startserver.knop.1"));
+      my_game_type.add_value(Language.get_text("startserver.knop.1.select.0"));
+      my_game_type.add_value(Language.get_text("startserver.knop.1.select.1"));
+      add_control(my_game_type);
+      my_password = new gui.EditButton(x, y + 2 * dy, Language.get_text("startserver.knop.2"), "", cw, vw);
+      my_password.set_masked(true);
+      my_password.set_max_charcount(20);
+      add_control(my_password);
+      my_server_type = new gui.SelectButton(x, y + 3 * dy, Language.get_text("startserver.knop.13"));
+      my_server_type.add_value(Language.get_text("startserver.knop.13.select.0"));
+      my_server_type.add_value(Language.get_text("startserver.knop.13.select.1"));
+      add_control(my_server_type);
+      my_port = new gui.EditButton(x, y + 4 * dy, Language.get_text("startserver.knop.4"), "", cw, vw);
+      my_port.set_max_charcount(4);
+      my_port.set_filter(gui.EditButton.Filter.NUMBERS_ONLY);
+      add_control(my_port);
+      my_start_time = new gui.EditButton(x, y + 5 * dy, Language.get_text("startserver.knop.3"), "", cw, vw);
+      my_start_time.set_filter(gui.EditButton.Filter.DATETIME_ONLY);
+      add_control(my_start_time);
+      my_max_riders = new gui.ValueButton(x, y + 6 * dy, Language.get_text("startserver.knop.5"));
+      my_max_riders.set_border_values(1, 8);
+      add_control(my_max_riders);
+      my_brake_type = new gui.SelectButton(x, y + 7 * dy, Language.get_text("startserver.knop.6"));
+      for (int i = 0; i < 3; i++) {
+        my_brake_type.add_value(Language.get_text("server.knop.6.select." + i));
+      }
+      add_control(my_brake_type);
+      my_collision_setting = new gui.SelectButton(x, y + 8 * dy, Language.get_text("startserver.knop.9"));
+      my_collision_setting.add_value(Language.get_text("imagicinstellingen.knop.1.select.0"));
+      my_collision_setting.add_value(Language.get_text("imagicinstellingen.knop.1.select.1"));
+      add_control(my_collision_setting);
+      my_quit_type = new gui.SelectButton(x, y + 9 * dy, Language.get_text("startserver.knop.14"));
+      my_quit_type.add_value(Language.get_text("startserver.knop.14.select.0"));
+      my_quit_type.add_value(Language.get_text("startserver.knop.14.select.1"));
+      add_control(my_quit_type);
+      my_extra_info = new gui.EditButton(x, y + 10 * dy, Language.get_text("startserver.knop.15"), "", cw, vw);
+      my_extra_info.set_scrollable(true);
+      add_control(my_extra_info);
+      on_losefocus += new ControlLoseFocus(lose_focus);
+
+      // the routes of the terrain or the parts of the video, and the catalyst programs
+      my_parcours = new gui.Table(430, 725, 700, 400);
+      my_parcours.add_column_width(430);
+      my_parcours.add_column_width(180);
+      my_parcours.on_select_change += new gui.Table.SelectChange(my_parcours_on_select);
+      my_program_table = new gui.Table(430, 725, 700, 400);
+      my_program_table.add_column_width(430);
+      my_program_table.add_column_width(180);
+      row = new ArrayList();
+      row.Add(Language.get_text("trainingsprogramma.info.0"));
+      row.Add(Language.get_text("parcours.info.2"));
+      my_program_table.add_row(row);
+      my_program_table.on_select_change += new gui.Table.SelectChange(my_parcours_on_select);
+
+      my_heightsmap = new gui.HeightsMap(700, 20, true, false);
+      my_heightsmap.on_draw_video += new gui.HeightsMap.DrawVideo(on_video_draw);
+      my_heightsmap.on_select_change += new gui.HeightsMap.SelectChange(on_video_select_change);
+      add_control(my_heightsmap);
+      cl_heightsmap = new gui.HeightsMap(700, 70, false, true);
+      add_control(cl_heightsmap);
+      my_rlv_panel = new screen.rlv.RlvPanel(new System.Drawing.Point(875, 304));
+      my_rlv_panel.init();
+
+      Microsoft.DirectX.Direct3D.Device device = MenuApp.GetDevice();
+      my_terrain_mesh = new gfx.MeshObject();
+      my_flag_mesh = new gfx.MeshObject();
+      my_sphere = Mesh.Sphere(device, SPHERE_RADIUS, 8, 8);
+      my_sphere_material = new Material();
+      my_sphere_material.Diffuse = Color.Red;
+      my_sphere_material.Ambient = Color.Red;
+      my_cirkel_texture = TextureLoader.FromFile(device, "fortius\\gfx\\cirkel.dds");
+      my_icons = new gui.Icons();
+      my_icons.init();
+      my_font = new gui.AimFont(MenuApp.instance().ConsoleFont);
+
+      my_is_init = true;
+      return true;
+    }
+
     public override void restart() {
       base.restart();
       System.Diagnostics.Trace.Unindent();

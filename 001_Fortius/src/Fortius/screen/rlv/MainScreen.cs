@@ -366,7 +366,7 @@ namespace Fortius.screen.rlv
 			my_icons.draw(8, 850, 580 + 4*yd, 0.35);
 			my_icons.draw(2, 850, 580 + 5*yd, 0.35);
 			my_font.draw(Language.get_text("catalystenvideoinstellingen.knop.0.select." + CoreSettings.instance().my_catalyst_video), 930, 610 + 0*yd, Color.FromArgb(255, 255, 255));
-			my_font.draw(Language.get_text("catalystenvideoinstellingen.knop.2.select." + CoreSettings.instance().my_soldetro_traininginfo), 930, 610 + yd, Color.FromArgb(255, 255, 255));
+			my_font.draw(Language.get_text("catalystenvideoinstellingen.knop.2.select." + CoreSettings.instance().my_catalyst_traininginfo), 930, 610 + yd, Color.FromArgb(255, 255, 255));
 			my_font.draw(Language.get_text("catalystenvideoinstellingen.knop.3.select." + CoreSettings.instance().my_catalyst_screen), 930, 610 + 2*yd, Color.FromArgb(255, 255, 255));
 			my_font.draw(Language.get_text("catalystenvideoinstellingen.knop.4.select." + CoreSettings.instance().my_catalyst_sound), 930, 610 + 3*yd, Color.FromArgb(255, 255, 255));
 			my_font.draw(CoreSettings.instance().my_catalyst_countdown.ToString()+" sec", 930, 610 + 4*yd, Color.FromArgb(255, 255, 255));

@@ -367,12 +367,14 @@ namespace Fortius.screen.rlv
         }
 
         /// <summary>
-        /// Marks multi-part session rows with an icon drawn just left of the row.
+        /// Marks multi-part session rows with an icon drawn just left of the row. A video picked
+        /// for removal is selected before the table shows its routes, so rows past its routes get
+        /// no icon.
         /// </summary>
         protected void on_draw_item(int x, int y, int item_nr)
         {
             ArrayList arr = RealLifeVideo.instance().selected_video.routes;
-            if (arr[item_nr] is MultiRoute)
+            if (item_nr < arr.Count && arr[item_nr] is MultiRoute)
             {
                 App.SEngine.SetTexture(Resources.instance().my_image_bundle3);
                 App.SEngine.AddToBuffer(new Rectangle(547, 515, 23, 21), new Rectangle(x - 27, y + 7, 23, 21));

@@ -40,9 +40,9 @@ namespace Fortius.screen.user {
 				arraylist.Add( name );
 				my_shirts.add_row( arraylist );
 			}
-			// Shirts change both when selected and when just highlighted, so the preview follows
-			// the cursor. The table index is passed on unchanged, header row included.
-			my_shirts.on_select_change += new Table.SelectChange( on_shirt_change );
+			// The preview follows the cursor; selecting a shirt gives it to the team of the team
+			// screen. The table index is the shirt's index, the header row not counted.
+			my_shirts.on_select_change += new Table.SelectChange( on_shirt_select );
 			my_shirts.on_select_highlight += new Table.SelectChange( on_shirt_change );
 			add_control( my_shirts );
 
@@ -57,6 +57,17 @@ namespace Fortius.screen.user {
 		/// <param name="i"></param>
 		protected void on_shirt_change( int i ) {
 			my_shirtbox.select_shirt(i);
+		}
+
+		/// <summary>
+		/// Callback als een shirt gekozen wordt
+		/// </summary>
+		/// <param name="i"></param>
+		protected void on_shirt_select( int i ) {
+			on_shirt_change(i);
+			if (ScreenTeam.my_team != null && ScreenTeam.my_action != ScreenTeam.Action.VIEW) {
+				ScreenTeam.my_team.shirt = (string)ShirtBox.my_shirt_names[i];
+			}
 		}
 		
 	}

@@ -351,14 +351,10 @@ namespace Fortius.screen.user
 
       try
       {
+        // Parsed in the program's US culture, where the dot is the decimal point: "72.5" is 72.5.
         // An empty or unparsable string throws FormatException, and the weight then falls back to
         // 75 kg.
         double weight = double.Parse(double_str);
-        // The divisor is 10 to the power of the number of digits after the dot. For "72.5" that is
-        // 4 - 2 - 1 = 1, so the value is divided by 10. A trailing dot, as in "72.", skips the
-        // division.
-        if (double_str.IndexOf(".") >= 0 && double_str.IndexOf(".") != double_str.Length - 1)
-          weight /= Math.Pow(10, double_str.Length - double_str.IndexOf(".") - 1);
         my_user.weight = weight;
       }
       catch (FormatException)
@@ -714,8 +710,6 @@ namespace Fortius.screen.user
         try
         {
           double dd = double.Parse(double_str);
-          if (double_str.IndexOf(".") >= 0 && double_str.IndexOf(".") != double_str.Length - 1)
-            dd /= Math.Pow(10, double_str.Length - double_str.IndexOf(".") - 1);
           my_user.length = dd;
         }
         catch (FormatException)

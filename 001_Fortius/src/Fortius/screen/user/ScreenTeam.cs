@@ -123,7 +123,38 @@ namespace Fortius.screen.user
         //***************************************************************************
         protected void on_clothing()
         {
+            // The name typed so far stays in the box on the way back from the clothing screen.
+            my_do_reset = false;
             MenuApp.instance().to_screen(MenuApp.instance().my_screenmanager.my_outfit_screen);
+        }
+
+        //***************************************************************************
+        /// <summary>
+        /// NEW and EDIT store the typed name and the shirt; a name that another team already has
+        /// is refused with the dialog. An empty name is not stored: add_team ignores it, and an
+        /// edited team keeps its old name.
+        /// </summary>
+        protected override void on_close()
+        {
+            if (my_action != Action.VIEW)
+            {
+                string name = my_box.get_value();
+                Team other = UserManager.instance().get_team(name);
+                if (other != null && other != my_team)
+                {
+                    open_dialog();
+                    return;
+                }
+                if (name != "")
+                {
+                    if (my_action == Action.NEW)
+                        my_team.name = name;
+                    else
+                        my_team.rename(name);
+                    UserManager.instance().add_team(my_team);
+                }
+            }
+            base.on_close();
         }
 
         //***************************************************************************

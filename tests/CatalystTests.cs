@@ -1,0 +1,261 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Xml.Serialization;
+using Xunit;
+
+using Fortius.brarelio;
+using Fortius.core.catalyst;
+using Fortius.core.common;
+using Fortius.core.user;
+using W = Fortius.brarelio.BrarelioUsbDllWrapper;
+
+namespace Fortius.Tests
+{
+	/// <summary>
+	/// Catalyst and UserManager read the current folder when they are made; these drop them so a
+	/// test makes them afresh in its own folder.
+	/// </summary>
+	class CatalystDrop : Catalyst { public static void drop() { our_singleton = null; } }
+	class UserManagerDrop : UserManager { public static void drop() { the_singleton = null; } }
+
+	[Collection("current folder")]
+	public class CatalystTests
+	{
+		/// <summary>
+		/// A run folder with catalyst installed (its programs folder) and an empty users folder.
+		/// </summary>
+		private static string make_run_folder()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "catalysttest_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			Environment.CurrentDirectory = dir;
+			Directory.CreateDirectory("fortius\\users");
+			Directory.CreateDirectory("catalyst\\programs");
+			using (TextWriter w = new StreamWriter("fortius\\users\\teams.xml"))
+				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(Team) }).Serialize(w, new ArrayList());
+			using (TextWriter w = new StreamWriter("fortius\\users\\read_only.xml"))
+				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(string) }).Serialize(w, new ArrayList());
+			CatalystDrop.drop();
+			UserManagerDrop.drop();
+			return dir;
+		}
+
+		private static void leave_run_folder(string old_dir, string dir)
+		{
+			Environment.CurrentDirectory = old_dir;
+			CatalystDrop.drop();
+			UserManagerDrop.drop();
+			Directory.Delete(dir, true);
+		}
+
+		/// <summary>
+		/// A ride of a slope program over distance as the head unit records it: steps in units of
+		/// 2 m, slope in tenths of a percent, one point every 5 s.
+		/// </summary>
+		private static void save_ride(string filename, string rider, string program, params short[] width_slope)
+		{
+			W.tBrarelioUSB_TripMax trip = new W.tBrarelioUSB_TripMax();
+			W.tBrarelioUSB_Prog prog = new W.tBrarelioUSB_Prog();
+			prog.sHdr.szProgName = program;
+			prog.sHdr.ucProgType = W.TACXUSB_PROGTYPE.SLOPE;
+			prog.sHdr.ucProgStep = W.TACXUSB_PROGSTEP.DIST;
+			prog.sHdr.ucNumSteps = (byte) (width_slope.Length / 2);
+			for (int i = 0; i < width_slope.Length / 2; i++)
+			{
+				W.tBrarelioUSB_ProgStep step = new W.tBrarelioUSB_ProgStep();
+				step.uiStepWidth = (ushort) width_slope[2 * i];
+				step.iTargetValue = width_slope[2 * i + 1];
+				prog.sStep.set_step_at(i, step);
+			}
+			trip.sTripHdr.sProg = prog;
+			trip.sTripHdr.ucSampleRate = 5;
+			trip.sTripHdr.ulTripDuration = 400;
+			trip.sTripHdr.uiNumTripPoints = trip.sTripHdr.uiNumTotalPoints = 80;
+			trip.sTripHdr.sStartDate.uiYear = 2024;
+			trip.sTripHdr.sStartDate.ucMonth = 5;
+			trip.sTripHdr.sStartDate.ucDay = 17;
+			trip.sTripHdr.sUser.szUserName = rider;
+			trip.sTripHdr.sTeam.szTeamName = "Club";
+			for (int i = 0; i < 80; i++)
+			{
+				W.tBrarelioUSB_TripPoint point = new W.tBrarelioUSB_TripPoint();
+				point.uiDistIncr = 2500;	// 25 m
+				point.uiPower = 200;
+				trip.aTripPoints.set_point_at(i, point);
+			}
+			CatalystOpponent.save(filename, trip);
+		}
+
+		// Jobs 5, 6 and 7: programs made step by step and a multisession of two of them are saved
+		// and listed again with their lengths; a ride of a program is offered as its opponent and
+		// chosen.
+		[Fact]
+		public void Programs_multisession_and_opponent_are_saved_and_listed_again()
+		{
+			string old_dir = Environment.CurrentDirectory;
+			string dir = make_run_folder();
+			try
+			{
+				Catalyst catalyst = Catalyst.instance();
+
+				// as ScreenTrainProgramNew builds and saves them
+				SingleRoute intervals = new SingleRoute(TrainRoute.Type.WATT, TrainRoute.LengthType.TIME);
+				intervals.insert_new_at(0);
+				intervals.insert_new_at(1);
+				intervals.insert_new_at(2);
+				intervals.set_slope_at(0, 200.0);
+				intervals.set_duration_at(2, 180);
+				intervals.name = "Intervals";
+				intervals.save();
+				catalyst.programs.Add(intervals);
+				SingleRoute warmup = new SingleRoute(TrainRoute.Type.WATT, TrainRoute.LengthType.TIME);
+				warmup.insert_new_at(0);
+				warmup.name = "Warmup";
+				warmup.save();
+				catalyst.programs.Add(warmup);
+				SingleRoute climb = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
+				climb.add_bar(1000, 0.0);
+				climb.add_bar(1000, 2.0);
+				climb.name = "Climb";
+				climb.save();
+
+				// as MultisessionScreen builds and saves it
+				MultiRoute session = new MultiRoute();
+				session.program += intervals;
+				session.program += warmup;
+				session.program += warmup;
+				session.program -= 2;
+				session.name = "Session";
+				session.save();
+				catalyst.program_no_crc += session;
+				Assert.NotNull(catalyst.get_program("Session"));
+
+				Directory.CreateDirectory("catalyst\\runs");
+				save_ride("catalyst\\runs\\Eddy_Climb.caf", "Eddy", "Climb", 500, 0, 500, 20);
+
+				// the next start reads it all back
+				CatalystDrop.drop();
+				catalyst = Catalyst.instance();
+				ArrayList watt = catalyst.get_programs_of_type(TrainRoute.Type.WATT);
+				Assert.Equal(5, watt.Count);	// two free rides first
+				Assert.Equal(300, ((SingleRoute) catalyst.get_program("Intervals")).total_length);
+				MultiRoute loaded = (MultiRoute) catalyst.get_program("Session");
+				Assert.Equal(2, loaded.programs.Count);
+				Assert.Equal(360, loaded.total_length);
+				Assert.Equal(2000, ((SingleRoute) catalyst.get_program("Climb")).total_length);
+
+				catalyst.select_program("Climb");
+				catalyst.activate_selected();
+				ArrayList opponents = catalyst.active_program.opponents;
+				Opponent eddy = Assert.Single(opponents.ToArray()) as Opponent;
+				Assert.Equal("Eddy", eddy.user.name);
+				Assert.Equal(400, eddy.get_duration(0));
+				Assert.Empty(catalyst.get_program("Intervals").opponents);
+
+				// as ScreenOpponents chooses it
+				catalyst.selected_opponent = catalyst.selected_opponent + eddy;
+				Assert.Same(eddy, Assert.Single(catalyst.selected_opponents.ToArray()));
+				Assert.Equal("Eddy_Climb.caf", eddy.get_filename());
+			}
+			finally
+			{
+				leave_run_folder(old_dir, dir);
+			}
+		}
+
+		// A program length is the sum of its steps, in the file and in a multisession; a step
+		// distance goes to the head unit in 2 m units.
+		[Fact]
+		public void Lengths_add_up_over_steps_and_programs()
+		{
+			SingleRoute climb = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
+			climb.name = "Climb";
+			climb.add_bar(1000, 0.0);
+			climb.add_bar(600, 2.5);
+			Assert.Equal(1600.0, climb.get_brarelio_program().header.fTotalDistTime);
+			W.tBrarelioUSB_Prog prog = climb.to_prog_struct();
+			Assert.Equal(300, prog.sStep[1].uiStepWidth);
+			Assert.Equal(25, prog.sStep[1].iTargetValue);
+
+			MultiRoute session = new MultiRoute();
+			session.add_program(climb);
+			session.add_program(climb);
+			Assert.Equal(3200, session.total_length);
+			Assert.Equal(new ArrayList { 1600 }, session.seperators);
+			Assert.Equal(2.5, session.get_bar_value(3));
+		}
+
+		// A ride belongs to a program by checksum: one step changed and the ride no longer fits.
+		[Fact]
+		public void A_ride_fits_only_the_program_with_its_checksum()
+		{
+			string ride = Path.GetTempFileName();
+			try
+			{
+				save_ride(ride, "Eddy", "Climb", 500, 0, 500, 20);
+				CatalystOpponent run = CatalystOpponent.load(ride);
+				Assert.NotNull(run);
+				Assert.Equal("Eddy", run.cyclist.szName);
+				Assert.Equal(80, run.run_items.Count);
+				Assert.Equal(2000f, ((CatalystOpponent.FsCaLogItem) run.run_items[79]).position);
+
+				SingleRoute climb = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
+				climb.name = "Climb";
+				climb.add_bar(1000, 0.0);
+				climb.add_bar(1000, 2.0);
+				climb.update_crc();
+				Assert.True(climb.crc_matches(run.route_header.nCheckSum));
+				climb.set_slope_at(1, 2.5);
+				climb.update_crc();
+				Assert.False(climb.crc_matches(run.route_header.nCheckSum));
+			}
+			finally
+			{
+				File.Delete(ride);
+			}
+		}
+
+		// Files the readers do not accept are refused, and the programs beside them still list.
+		[Fact]
+		public void Wrong_or_short_files_are_refused()
+		{
+			string old_dir = Environment.CurrentDirectory;
+			string dir = make_run_folder();
+			try
+			{
+				SingleRoute warmup = new SingleRoute(TrainRoute.Type.WATT, TrainRoute.LengthType.TIME);
+				warmup.insert_new_at(0);
+				warmup.name = "Warmup";
+				warmup.save();
+				byte[] good = File.ReadAllBytes("catalyst\\programs\\Warmup.pgmf");
+				File.WriteAllBytes("catalyst\\programs\\Empty.pgmf", new byte[0]);
+				byte[] start = new byte[20];
+				Array.Copy(good, start, start.Length);
+				File.WriteAllBytes("catalyst\\programs\\Short.pgmf", start);
+				Directory.CreateDirectory("catalyst\\multisession");
+				File.WriteAllBytes("catalyst\\multisession\\Short.mpgm", new byte[10]);
+				Directory.CreateDirectory("catalyst\\runs");
+				save_ride("catalyst\\runs\\full.caf", "Eddy", "Warmup", 30, 100);
+				byte[] run = File.ReadAllBytes("catalyst\\runs\\full.caf");
+				byte[] cut = new byte[run.Length - 100];
+				Array.Copy(run, cut, cut.Length);
+				File.WriteAllBytes("catalyst\\runs\\cut.caf", cut);
+
+				Assert.Null(CatalystProgram.load("catalyst\\programs\\Short.pgmf"));
+				Assert.Null(CatalystMultisession.load("catalyst\\multisession\\Short.mpgm"));
+				Assert.Null(CatalystOpponent.load("catalyst\\runs\\cut.caf"));
+				// a program file is no run file
+				Assert.Null(CatalystOpponent.load("catalyst\\programs\\Warmup.pgmf"));
+
+				Catalyst catalyst = Catalyst.instance();
+				Assert.Equal(7, catalyst.programs.Count);	// six free rides and Warmup
+				Assert.NotNull(catalyst.get_program("Warmup"));
+			}
+			finally
+			{
+				leave_run_folder(old_dir, dir);
+			}
+		}
+	}
+}

@@ -1,0 +1,261 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Threading;
+using System.Xml.Serialization;
+using Xunit;
+
+using Fortius.brarelio;
+using Fortius.core;
+using Fortius.core.catalyst;
+using Fortius.core.cosmos;
+using Fortius.core.user;
+using W = Fortius.brarelio.BrarelioUsbDllWrapper;
+
+namespace Fortius.Tests
+{
+	/// <summary>
+	/// The singletons Cosmos works with read the current folder when they are made; these let a
+	/// test make them afresh in its own folder and drop them again afterwards.
+	/// </summary>
+	class CosmosReset : Cosmos { public static void reset() { the_singleton = null; } }
+	class CatalystReset : Catalyst { public static void reset() { our_singleton = null; } }
+	class UserManagerReset : UserManager { public static void reset() { the_singleton = null; } }
+
+	[Collection("current folder")]
+	public class CosmosTests
+	{
+		private static void reset_singletons()
+		{
+			CosmosReset.reset();
+			CatalystReset.reset();
+			UserManagerReset.reset();
+		}
+
+		/// <summary>
+		/// A run folder with cosmos and catalyst installed and an empty users folder; the device
+		/// stand-in keeps its memory in "trainer" there.
+		/// </summary>
+		private static string make_run_folder()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "cosmostest_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			Environment.CurrentDirectory = dir;
+			Directory.CreateDirectory("fortius\\users");
+			Directory.CreateDirectory("catalyst\\programs");
+			Directory.CreateDirectory("cosmos\\runs");
+			using (TextWriter w = new StreamWriter("fortius\\users\\teams.xml"))
+				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(Team) }).Serialize(w, new ArrayList());
+			using (TextWriter w = new StreamWriter("fortius\\users\\read_only.xml"))
+				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(string) }).Serialize(w, new ArrayList());
+			return dir;
+		}
+
+		private static SingleRoute make_hills()
+		{
+			SingleRoute hills = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
+			hills.set_name("Hills");
+			hills.add_bar(1000, 3.5);
+			hills.add_bar(600, -2.0);
+			return hills;
+		}
+
+		/// <summary>
+		/// A ride as the Cosmos records it: header with rider, team and program, one point a second.
+		/// </summary>
+		private static W.tBrarelioUSB_TripMax make_trip(W.tBrarelioUSB_Prog prog, W.tBrarelioUSB_User user)
+		{
+			W.tBrarelioUSB_TripMax trip = new W.tBrarelioUSB_TripMax();
+			trip.sTripHdr.szTripName = "Morning";
+			trip.sTripHdr.ucSampleRate = 1;
+			trip.sTripHdr.ulTripDistance = 1600;
+			trip.sTripHdr.ulTripDuration = 200;
+			trip.sTripHdr.uiNumTripPoints = 200;
+			trip.sTripHdr.uiNumTotalPoints = 200;
+			trip.sTripHdr.sStartDate.uiYear = 2024;
+			trip.sTripHdr.sStartDate.ucMonth = 5;
+			trip.sTripHdr.sStartDate.ucDay = 17;
+			trip.sTripHdr.sStartTime.ucHour = 7;
+			trip.sTripHdr.sUser = user;
+			trip.sTripHdr.sTeam.szTeamName = "Club";
+			trip.sTripHdr.sTeam.ucTeamId = user.ucTeamId;
+			trip.sTripHdr.sProg = prog;
+			for (int i = 0; i < 200; i++)
+			{
+				W.tBrarelioUSB_TripPoint point = new W.tBrarelioUSB_TripPoint();
+				point.uiDistIncr = 800;		// 8 m a second
+				point.uiPower = 210;
+				point.ucCadence = 90;
+				point.ucHeart = 140;
+				trip.aTripPoints.set_point_at(i, point);
+			}
+			return trip;
+		}
+
+		// Job 11 and 12: a rider and a program go to the Cosmos and come back after they were
+		// removed on the PC; a ride recorded on the Cosmos comes in as a run file of its program.
+		[Fact]
+		public void Rider_program_and_score_go_to_the_device_and_come_back()
+		{
+			string old_dir = Environment.CurrentDirectory;
+			string dir = make_run_folder();
+			reset_singletons();
+			try
+			{
+				Cosmos cosmos = Cosmos.instance();
+				Assert.True(cosmos.is_installed());
+				W device = FortiusDevice.instance().get_fortius_device();
+				for (int i = 0; i < 50 && !device.IsReady; i++)
+					Thread.Sleep(100);
+
+				User anna = new User();
+				anna.name = "Anna";
+				anna.team_name = "Club";
+				anna.weight_in_kg = 62;
+				anna.heart_max = 185;
+				UserManager.instance().add_user(anna);
+				SingleRoute hills = make_hills();
+				Catalyst.instance().add_program_no_crc(hills);
+				hills.save();
+
+				int free_before = cosmos.get_free_memory();
+				cosmos.add_selected_user(UserManager.instance().get_user("Anna"));
+				cosmos.export_selected_users();
+				cosmos.add_selected_program(hills);
+				cosmos.export_selected_programs();
+				Assert.True(cosmos.get_free_memory() < free_before);
+
+				UserManager.instance().remove_user("Anna");
+				Catalyst.instance().select_program("Hills");
+				Catalyst.instance().remove_selected_program();
+				Assert.Null(UserManager.instance().get_user("Anna"));
+				Assert.Null(Catalyst.instance().get_program("Hills"));
+
+				cosmos.read_users();
+				Assert.Equal(new string[] { "Club" }, cosmos.get_team_names());
+				cosmos.select_user("Club", "Anna");
+				cosmos.import_selected_users();
+				User back = UserManager.instance().get_user("Anna");
+				Assert.Equal("Club", back.team_name);
+				Assert.Equal(62, back.weight_in_kg);
+				Assert.Equal(185, back.heart_max);
+
+				cosmos.read_programs();
+				cosmos.select_program("Hills");
+				cosmos.add_selected_program(cosmos.get_selected_program());
+				cosmos.import_selected_programs();
+				SingleRoute hills_back = (SingleRoute)Catalyst.instance().get_program("Hills");
+				Assert.True(File.Exists("catalyst\\programs\\Hills.pgmf"));
+				Assert.Equal(2, hills_back.get_bar_count());
+				Assert.Equal(600, hills_back.get_bar_length(1));
+				Assert.Equal(-2.0, hills_back.get_bar_value(1), 5);
+
+				// the Cosmos records a ride of Anna on Hills
+				W.tBrarelioUSB_User anna_on_device = (W.tBrarelioUSB_User)device.get_users()[0];
+				device.upload_trip(make_trip(hills_back.to_prog_struct(), anna_on_device));
+				cosmos.read_opponents();
+				Assert.Equal(1, cosmos.get_opponents().Count);
+				cosmos.select_opponent(0);
+				cosmos.import_selected_opponents();
+				Assert.True(File.Exists("cosmos\\runs\\Morning.cof"));
+				// on the program's next start the run belongs to the program it was ridden on
+				CatalystReset.reset();
+				Assert.Equal(1, ((SingleRoute)Catalyst.instance().get_program("Hills")).get_cosmos_opponents().Count);
+
+				cosmos.remove_opponent(0);
+				Assert.Equal(0, device.get_trips().Count);
+			}
+			finally
+			{
+				reset_singletons();
+				Environment.CurrentDirectory = old_dir;
+				Directory.Delete(dir, true);
+			}
+		}
+
+		// A program on the device: step widths of distance programs in 2 m, slope in tenths of a
+		// percent; the steps are read back from the record's raw step block.
+		[Fact]
+		public void Program_record_holds_half_distances_and_tenths_of_slope()
+		{
+			W.tBrarelioUSB_Prog prog = make_hills().to_prog_struct();
+			Assert.Equal("Hills", prog.sHdr.szProgName);
+			Assert.Equal(W.TACXUSB_PROGTYPE.SLOPE, prog.sHdr.ucProgType);
+			Assert.Equal(W.TACXUSB_PROGSTEP.DIST, prog.sHdr.ucProgStep);
+			Assert.Equal(2, prog.sHdr.ucNumSteps);
+			Assert.Equal(500, prog.sStep[0].uiStepWidth);
+			Assert.Equal(35, prog.sStep[0].iTargetValue);
+			Assert.Equal(300, prog.sStep[1].uiStepWidth);
+			Assert.Equal(-20, prog.sStep[1].iTargetValue);
+
+			SingleRoute back = new SingleRoute(prog);
+			Assert.Equal(TrainRoute.Type.SLOPE, back.get_type());
+			Assert.Equal(1000, back.get_bar_length(0));
+			Assert.Equal(3.5, back.get_bar_value(0), 5);
+			Assert.Equal(-2.0, back.get_bar_value(1), 5);
+		}
+
+		// A rider record: the fields the device keeps, heart zone bounds shared by neighbouring zones.
+		[Fact]
+		public void User_record_carries_the_riders_data()
+		{
+			User anna = new User();
+			anna.name = "Anna";
+			anna.birthday = new DateTime(1980, 5, 17);
+			anna.weight_in_kg = 62;
+			anna.length = 171;
+			anna.heart_max = 185;
+			anna.heart_rest = 48;
+			anna.set_male(false);
+			anna.set_heart_zone(2, 120);
+
+			W.tBrarelioUSB_User record = anna.to_user_struct(3);
+			Assert.Equal(3, record.ucTeamId);
+			Assert.Equal(W.TACXUSB_GENDER.FEMALE, record.ucGender);
+			Assert.Equal(120, record.ucHR2Hi);
+			Assert.Equal(120, record.ucHR3Lo);
+
+			User back = new User();
+			back.assign(record, "Club");
+			Assert.Equal("Anna", back.name);
+			Assert.Equal("Club", back.team_name);
+			Assert.False(back.is_male());
+			Assert.Equal(new DateTime(1980, 5, 17), back.birthday);
+			Assert.Equal(62, back.weight_in_kg);
+			Assert.Equal(171, back.length);
+			Assert.Equal(185, back.heart_max);
+			Assert.Equal(48, back.heart_rest);
+			Assert.Equal(120, back.get_heart_zone(2));
+		}
+
+		// A ride from the device as a run file: the program's steps with the program's own checksum
+		// (so the run finds its program), the rider and the positions summed from the increments.
+		[Fact]
+		public void Trip_becomes_a_run_file_of_its_program()
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				SingleRoute hills = make_hills();
+				hills.update_crc();
+				W.tBrarelioUSB_User anna = new W.tBrarelioUSB_User();
+				anna.szUserName = "Anna";
+				anna.ucTeamId = 1;
+				CatalystOpponent.save(file, make_trip(hills.to_prog_struct(), anna));
+
+				CatalystOpponent run = CatalystOpponent.load(file);
+				Assert.Equal("Hills", run.route_header.programName);
+				Assert.True(hills.crc_matches(run.route_header.nCheckSum));
+				Assert.Equal(3.5f, ((CatalystProgram.FsPrgRouteItem)run.route_items[0]).fLevel);
+				Assert.Equal(200, run.run_items.Count);
+				Assert.Equal(8f, ((CatalystOpponent.FsCaLogItem)run.run_items[0]).position);
+				Assert.Equal(1600f, ((CatalystOpponent.FsCaLogItem)run.run_items[199]).position);
+				Assert.Equal("Anna", new User(run.cyclist).name);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+	}
+}
