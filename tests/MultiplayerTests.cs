@@ -8,7 +8,9 @@ using Xunit;
 
 namespace Fortius.Tests
 {
-	[Collection("Multiplayer")]
+	// The multiplayer classes keep their instances in statics and the join changes the current
+	// folder: these run one after another with the other tests that do.
+	[Collection("current folder")]
 	public class MultiplayerTests
 	{
 		[Fact]
@@ -139,19 +141,6 @@ namespace Fortius.Tests
 			mp.remote_servers.Clear();
 		}
 
-		private static string[] names(ArrayList servers)
-		{
-			string[] result = new string[servers.Count];
-			for (int i = 0; i < servers.Count; i++)
-				result[i] = ((MultiPlayCore.ServerStruct)servers[i]).server_name;
-			return result;
-		}
-	}
-
-	// Joining by IP downloads the route into the catalyst folder of the current folder.
-	[Collection("current folder")]
-	public class MultiplayerJoinTests
-	{
 		[Fact]
 		public void JoinByIpReadsTheServerAndDownloadsItsRoute()
 		{
@@ -174,7 +163,10 @@ namespace Fortius.Tests
 			Directory.SetCurrentDirectory(folder);
 			try
 			{
+				// A fresh client and master, as at the program's start (other tests made their own).
 				MultiPlayCore mp = MultiPlayCore.instance();
+				mp.ShutDown();
+				mp.init();
 				mp.set_web(false);
 				mp.set_game_mode(MultiPlayCore.GAME_MODE.CL);
 				// A port where no game server listens fails as the screen checks it.
@@ -196,6 +188,14 @@ namespace Fortius.Tests
 				game.Stop();
 				Directory.Delete(folder, true);
 			}
+		}
+
+		private static string[] names(ArrayList servers)
+		{
+			string[] result = new string[servers.Count];
+			for (int i = 0; i < servers.Count; i++)
+				result[i] = ((MultiPlayCore.ServerStruct)servers[i]).server_name;
+			return result;
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace Fortius.Tests
 {
 	// The multiplayer classes keep their instances in statics (GetInstance), so these tests run one
 	// after another in one collection. All traffic goes to 127.0.0.1, every wait is bounded.
-	[Collection("Multiplayer")]
+	[Collection("current folder")]
 	public class NetworkTests
 	{
 		private static string temp_folder()

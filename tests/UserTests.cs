@@ -71,11 +71,13 @@ namespace Fortius.Tests
 				team.shirt = "Red";
 				manager.add_team(team);
 				manager.add_user(make_user("Zoe"));
+				manager.set_current_user(manager.get_user("Zoe"));
+				// Anna sorts before Zoe: the chosen rider stays chosen
 				manager.add_user(make_user("Anna"));
+				Assert.Equal("Zoe", manager.current_user.name);
 				manager.add_user(make_user(""));
 				Assert.True(File.Exists("fortius\\users\\Zoe.usrf"));
 				Assert.False(File.Exists("fortius\\users\\.usrf"));
-				manager.set_current_user(manager.get_user("Zoe"));
 
 				// the next start
 				manager = FreshUserManager.load();

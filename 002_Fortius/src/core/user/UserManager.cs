@@ -118,6 +118,7 @@ namespace Fortius.core.user
 
 			if (get_user(new_user.get_name()) == null)
 			{
+				object l_current = my_current_user_index < my_users.Count ? my_users[my_current_user_index] : new_user;
 				my_users.Add(new_user);
 				if (get_team(new_user.get_team_name()) == null)
 				{
@@ -127,9 +128,9 @@ namespace Fortius.core.user
 					my_teams.Add(new_team);
 					save_teams();
 				}
-				// Sorting changes positions without adjusting my_current_user_index, so the
-				// current user can move to another rider here.
+				// Sorting changes positions, so the current user is chosen again by name.
 				sort_users();
+				set_current_user((User)l_current);
 			}
 			else
 			{
