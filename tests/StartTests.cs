@@ -32,5 +32,25 @@ namespace Fortius.Tests
 			Assert.Equal("Team", texts[1]);
 			Assert.Equal(" Fortius", texts[2]);
 		}
+
+		// The screens lay out in 1600x1200; SetNewRes maps that onto the whole window, and the
+		// mouse is mapped back the same way.
+		[Fact]
+		public void Layout_is_mapped_onto_the_window_and_back()
+		{
+			SpriteEngine program_one = App.SEngine;
+			App.SEngine = new SpriteEngine();
+			try
+			{
+				UIScreen.SetNewRes(1000, 600);
+				Assert.Equal(new System.Drawing.Point(1000, 600), App.SEngine.Transform(new System.Drawing.Point(1600, 1200)));
+				Assert.Equal(new System.Drawing.Rectangle(100, 50, 500, 250), App.SEngine.Transform(new System.Drawing.Rectangle(160, 100, 800, 500)));
+				Assert.Equal(new System.Drawing.Point(800, 600), App.SEngine.ReverseTrainsform(new System.Drawing.Point(500, 300)));
+			}
+			finally
+			{
+				App.SEngine = program_one;
+			}
+		}
 	}
 }
