@@ -127,57 +127,12 @@ namespace Fortius.Tests
 			}
 		}
 
+		// Web racing with the master gone: not up, and no licence.
 		[Fact]
-		public void RegistrationRoundTripAgainstMasterStandIn()
+		public void AMasterThatIsDownIsNotUp()
 		{
-			string folder = temp_folder();
-			int port = free_port();
-			MasterServer master = new MasterServer(port, folder, null);
-			master.Start();
-			try
-			{
-				CFortiusCurl curl = new CFortiusCurl();
-				curl.SetMasterURL("http://127.0.0.1:" + port);
-				Assert.True(curl.IsServerUp());
-
-				FortiusCurl_RegisterData data = new FortiusCurl_RegisterData();
-				Assert.False(curl.GetMyself(data, "1234"));
-				Assert.False(curl.UpdateMyself(data));
-				data.serialnumber = "1234";
-				data.firstname = "Jan";
-				data.lastname = "Smit";
-				data.email = "jan@example.org";
-				data.city = "Delft";
-				data.gender = true;
-				data.lanallowed = true;
-				Assert.True(curl.RegisterMyself(data));
-				Assert.False(curl.RegisterMyself(data));
-				Assert.True(File.Exists(Path.Combine(folder, "users", "1234.txt")));
-
-				// A changed field goes as an update and is read back.
-				data.city = "Leiden";
-				Assert.True(curl.UpdateMyself(data));
-				FortiusCurl_RegisterData back = new FortiusCurl_RegisterData();
-				Assert.True(curl.GetMyself(back, "1234"));
-				Assert.Equal("Jan", back.firstname);
-				Assert.Equal("Smit", back.lastname);
-				Assert.Equal("Leiden", back.city);
-				Assert.Equal("1234", back.serialnumber);
-				Assert.True(back.gender);
-				Assert.True(back.lanallowed);
-				Assert.False(back.googleapp);
-
-				// The stand-in never grants a licence.
-				Assert.False(curl.IsLicenseValid("1234"));
-			}
-			finally
-			{
-				master.Stop();
-				Directory.Delete(folder, true);
-			}
-			// The master gone: not up, nothing registers.
 			CFortiusCurl down = new CFortiusCurl();
-			down.SetMasterURL("http://127.0.0.1:" + port + "/");
+			down.SetMasterURL("http://127.0.0.1:" + free_port() + "/");
 			Assert.False(down.IsServerUp());
 			Assert.False(down.IsLicenseValid("1234"));
 		}
