@@ -872,15 +872,7 @@ namespace Fortius
 			public ArrayList videos { get {return rlv.get_videos();} }
 			public int selected_video_index { get {return rlv.get_selected_video_index();} }
 
-			/// <summary>
-			/// A video of the list (also one given by its index) is selected by its index, any
-			/// other video, as one loaded for a multiplayer game, by its name.
-			/// </summary>
-			public VideoParcours selected_video
-			{
-				get {return rlv.get_selected_video();}
-				set {if (rlv.get_videos().Contains(value)) rlv.set_selected_video(rlv.get_videos().IndexOf(value)); else rlv.set_selected_video(value);}
-			}
+			public VideoParcours selected_video { get {return rlv.get_selected_video();} set {rlv.set_selected_video(value);} }
 		}
 
 		extension(VideoRoute route)

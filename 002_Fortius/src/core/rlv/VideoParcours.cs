@@ -671,10 +671,6 @@ namespace Fortius.core.rlv
 			return new ArrayList();
 		}
 
-		/// <summary>
-		/// Lets a video index be given where a video is asked, as RealLifeVideo.selected_video = i.
-		/// </summary>
-		public static implicit operator VideoParcours(int i) { return (VideoParcours)RealLifeVideo.instance().get_videos()[i]; }
 
 		protected string my_filename;
 		protected string my_video_filename;

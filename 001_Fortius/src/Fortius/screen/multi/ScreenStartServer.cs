@@ -826,7 +826,7 @@ namespace Fortius.screen.multi {
         case MultiPlayCore.GAME_MODE.RLV:
           // Table rows hold only distance-type videos. rlv_real_index maps row i back to the index
           // in the full videos list, which was filled in restart.
-          rlv.RealLifeVideo.instance().selected_video = (int)rlv_real_index[i];
+          rlv.RealLifeVideo.instance().set_selected_video((int)rlv_real_index[i]);
           my_terraintable.set_selection(i);
           rlv.VideoParcours selectie = rlv.RealLifeVideo.instance().selected_video;
           if (selectie.catalyst_programma.length_type == catalyst.TrainRoute.LengthType.DISTANCE) {

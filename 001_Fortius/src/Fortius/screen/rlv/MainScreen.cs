@@ -307,7 +307,7 @@ namespace Fortius.screen.rlv
 		{
 			if (my_parcours != null)
 				RealLifeVideo.instance().selected_video = my_parcours;
-			else RealLifeVideo.instance().selected_video = 0;
+			else RealLifeVideo.instance().set_selected_video(0);
 			MenuApp.instance().to_screen(MenuApp.instance().my_screenmanager.my_video_select_screen);
 		}
 		

@@ -170,7 +170,7 @@ namespace Fortius.screen.rlv
             switch(my_action)
             {
                 case Action.NONE:
-                    RealLifeVideo.instance().selected_video = i;
+                    RealLifeVideo.instance().set_selected_video(i);
                     my_video_table.set_selection(i);
                     
                     VideoParcours parcours = RealLifeVideo.instance().selected_video;
@@ -203,7 +203,7 @@ namespace Fortius.screen.rlv
                     break;
 
                 case Action.REMOVE:
-                    RealLifeVideo.instance().selected_video = i;
+                    RealLifeVideo.instance().set_selected_video(i);
                     // The video with this exact name is never removed. An error dialog is shown
                     // instead.
                     if (((Route)RealLifeVideo.instance().selected_video.catalyst_programma).name != "FR_Aube-Demo")
