@@ -20,8 +20,10 @@ export MONO_IOMAP=all
 export FORTIUS_MASTER_URL=${FORTIUS_MASTER_URL:-http://127.0.0.1:8123/} FORTIUS_LAN_ADDRESS=${FORTIUS_LAN_ADDRESS:-127.0.0.1}
 case "${1:-}" in
 test)
-	# the program's window needs an X server: Xvfb when no DISPLAY is set
+	# the program's window needs an X server: Xvfb when no DISPLAY is set; a registry of the run's own
 	x=(); [ -n "${DISPLAY:-}" ] || x=(xvfb-run -a -s "-screen 0 1280x1024x24")
+	export MONO_REGISTRY_PATH=$(mktemp -d)
+	trap 'rm -rf "$MONO_REGISTRY_PATH"' EXIT
 	LD_PRELOAD=$iomap "${x[@]}" dotnet test "$here/Fortius.sln"
 	;;
 start)
