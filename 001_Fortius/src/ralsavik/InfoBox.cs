@@ -38,17 +38,7 @@ namespace ralsavik
 			{
 				if (our_multi_texture == null)
 				{
-					our_multi_texture = new TextureMultiscale(ref Resources.instance().my_image_bundle1);
-					our_multi_texture.add_x_divide(0);
-					our_multi_texture.add_x_divide(38);
-					our_multi_texture.add_x_divide(185);
-					our_multi_texture.add_x_divide(194);
-					our_multi_texture.add_x_divide(743);
-					our_multi_texture.add_x_divide(819);
-					our_multi_texture.add_y_divide(0);
-					our_multi_texture.add_y_divide(38);
-					our_multi_texture.add_y_divide(250);
-					our_multi_texture.add_y_divide(316);
+					our_multi_texture = TextureMultiscale.panel();
 				}
 				my_font = new AimFont(Fortius.MenuApp.instance().ConsoleFont);
 				font_size = 1.0;

@@ -372,7 +372,7 @@ namespace Fortius.screen
     /// Hands a document or URL to the desktop's opener. Mono's shell execute does not reach
     /// xdg-open, so on Unix the opener is started by name (quoted, so the name stays whole).
     /// </summary>
-    protected static void open(string name)
+    public static void open(string name)
     {
       if (Environment.OSVersion.Platform == PlatformID.Unix)
         System.Diagnostics.Process.Start("xdg-open", "\"" + name + "\"");

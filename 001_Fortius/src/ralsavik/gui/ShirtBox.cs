@@ -33,15 +33,7 @@ namespace ralsavik.gui {
 		/// </summary>
 		public ShirtBox(int x, int y, int width, int height) {
 			if (our_multi_texture == null) {
-				our_multi_texture = new TextureMultiscale(ref Resources.instance().my_image_bundle2);
-				our_multi_texture.add_x_divide(0);
-				our_multi_texture.add_x_divide(38);
-				our_multi_texture.add_x_divide(750);
-				our_multi_texture.add_x_divide(820);
-				our_multi_texture.add_y_divide(0);
-				our_multi_texture.add_y_divide(38);
-				our_multi_texture.add_y_divide(345);
-				our_multi_texture.add_y_divide(414);
+				our_multi_texture = TextureMultiscale.frame();
 			}
 			if (my_shirts == null) {
 				string[] files = System.IO.Directory.GetFiles("fortius\\shirts", "*.dds");

@@ -38,6 +38,33 @@ namespace ralsavik.gui
 			my_texture = texture;
 		}
 
+		/// <summary>
+		/// The framed panel of image bundle 1, cut as the ID card cuts it into the cells that
+		/// PlaceMultiscale stretches.
+		/// </summary>
+		public static TextureMultiscale panel()
+		{
+			TextureMultiscale panel = new TextureMultiscale(ref Resources.instance().my_image_bundle1);
+			foreach (int x in new int[] { 0, 38, 185, 194, 743, 819 })
+				panel.add_x_divide(x);
+			foreach (int y in new int[] { 0, 38, 250, 316 })
+				panel.add_y_divide(y);
+			return panel;
+		}
+
+		/// <summary>
+		/// The frame of image bundle 2, cut as Dialog cuts it.
+		/// </summary>
+		public static TextureMultiscale frame()
+		{
+			TextureMultiscale frame = new TextureMultiscale(ref Resources.instance().my_image_bundle2);
+			foreach (int x in new int[] { 0, 38, 750, 820 })
+				frame.add_x_divide(x);
+			foreach (int y in new int[] { 0, 38, 345, 414 })
+				frame.add_y_divide(y);
+			return frame;
+		}
+
 		public void add_x_divide(int x)
 		{
 			my_x_divides.Add(x);

@@ -38,6 +38,42 @@ namespace Fortius.core.vr
 				return null;
 			}
 		}
+
+		/// <summary>
+		/// Where a ride begins on the minimap: at the first logged point of the route, or at the
+		/// start point for a free ride (no route). The point is lifted onto the terrain mesh and
+		/// scaled like the route points (the ray starts a little below and casts straight up;
+		/// where it misses the mesh the height stays). False when there is no such point.
+		/// </summary>
+		public bool get_flag_position(Microsoft.DirectX.Direct3D.Mesh mesh, VrRoute route, int startpoint, out Microsoft.DirectX.Vector3 pos)
+		{
+			if (route != null && route.get_log_items_count() > 0)
+			{
+				Fortius.brarelio.VrRoute.FsImLogItem item = route.get_log_item(0);
+				pos = new Microsoft.DirectX.Vector3(item.position.x, item.position.y, item.position.z);
+			}
+			else if (startpoint < my_startpoints.Count)
+				pos = ((StartPoint)my_startpoints[startpoint]).position;
+			else
+			{
+				pos = new Microsoft.DirectX.Vector3();
+				return false;
+			}
+
+			pos = new Microsoft.DirectX.Vector3(pos.X / my_scale + my_x_offset,
+				pos.Y / my_scale + my_y_offset,
+				pos.Z / my_scale + my_z_offset);
+			Microsoft.DirectX.Direct3D.IntersectInformation inter;
+			pos.Y -= 0.1f;
+			if (mesh.Intersect(pos, new Microsoft.DirectX.Vector3(0.0f, 1.0f, 0.0f), out inter))
+				pos.Y += inter.Dist;
+			else
+				pos.Y += 0.1f;
+
+			pos *= my_view_scale;
+			pos += new Microsoft.DirectX.Vector3(0, my_view_height, 0);
+			return true;
+		}
 	}
 }
 

@@ -114,17 +114,7 @@ namespace Fortius.screen.multi
             add_push_button(Language.get_text("joinserver.knop.3")).on_activate += new Component.ButtonActivate(on_join);
             add_push_button(Language.get_text("joinserver.knop.6")).on_activate += new Component.ButtonActivate(on_close);
 
-            our_multi_texture = new TextureMultiscale(ref Resources.instance().my_image_bundle1);
-            our_multi_texture.add_x_divide(0);
-            our_multi_texture.add_x_divide(38);
-            our_multi_texture.add_x_divide(185);
-            our_multi_texture.add_x_divide(194);
-            our_multi_texture.add_x_divide(743);
-            our_multi_texture.add_x_divide(819);
-            our_multi_texture.add_y_divide(0);
-            our_multi_texture.add_y_divide(38);
-            our_multi_texture.add_y_divide(250);
-            our_multi_texture.add_y_divide(316);
+            our_multi_texture = TextureMultiscale.panel();
             my_multi_place = new PlaceMultiscale(our_multi_texture, 70, 600);
             my_multi_place.set_width_at(600, 1);
             my_multi_place.set_width_at(400, 3);
@@ -944,32 +934,8 @@ namespace Fortius.screen.multi
                 return;
 
             Vector3 flag_point;
-            if (multiplayer_route != null && multiplayer_route.log_items_count > 0)
-            {
-                Fortius.brarelio.VrRoute.FsImLogItem my_logitem = multiplayer_route.get_log_item(0);
-                flag_point = new Vector3(my_logitem.position.x, my_logitem.position.y, my_logitem.position.z);
-            }
-            else if (VirtualReality.instance().startpoint < my_terrain.startpoints.Count)
-                flag_point = ((Terrain.StartPoint)my_terrain.startpoints[VirtualReality.instance().startpoint]).position;
-            else
-                return;
-
-            // translate
-            flag_point = new Vector3(flag_point.X / my_terrain.my_scale + my_terrain.my_x_offset,
-                flag_point.Y / my_terrain.my_scale + my_terrain.my_y_offset,
-                flag_point.Z / my_terrain.my_scale + my_terrain.my_z_offset);
-
-            // find the height, as for the route points
-            IntersectInformation info = new IntersectInformation();
-            flag_point.Y -= 0.1f;
-            if (my_terrain_mesh.get_mesh().Intersect(flag_point, new Vector3(0.0f, 1.0f, 0.0f), out info))
-                flag_point.Y = flag_point.Y + info.Dist;
-            else
-                flag_point.Y += 0.1f;
-
-            flag_point *= my_terrain.my_view_scale;
-            flag_point = flag_point + new Vector3(0.0f, my_terrain.my_view_height, 0.0f);
-            my_flag_mesh.my_pos = flag_point;
+            if (my_terrain.get_flag_position(my_terrain_mesh.get_mesh(), multiplayer_route, VirtualReality.instance().startpoint, out flag_point))
+                my_flag_mesh.my_pos = flag_point;
         }
 
         protected void init_rlv()

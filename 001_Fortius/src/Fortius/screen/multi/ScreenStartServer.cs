@@ -124,17 +124,7 @@ namespace Fortius.screen.multi {
       my_terraintable.on_select_change += new gui.Table.SelectChange(on_terrain_change);
       add_control(my_terraintable);
 
-      our_multi_texture = new gui.TextureMultiscale(ref gui.Resources.instance().my_image_bundle1);
-      our_multi_texture.add_x_divide(0);
-      our_multi_texture.add_x_divide(38);
-      our_multi_texture.add_x_divide(185);
-      our_multi_texture.add_x_divide(194);
-      our_multi_texture.add_x_divide(743);
-      our_multi_texture.add_x_divide(819);
-      our_multi_texture.add_y_divide(0);
-      our_multi_texture.add_y_divide(38);
-      our_multi_texture.add_y_divide(250);
-      our_multi_texture.add_y_divide(316);
+      our_multi_texture = gui.TextureMultiscale.panel();
       my_multi_place = new gui.PlaceMultiscale(our_multi_texture, 20, 60);
       my_multi_place.set_width_at(330, 1);
       my_multi_place.set_width_at(200, 3);
@@ -661,32 +651,9 @@ namespace Fortius.screen.multi {
         return;
       }
       Vector3 point;
-      vr.VrRoute route = vr.VirtualReality.instance().selected_route;
-      if (route != null && route.log_items_count > 0) {
-        brarelio.VrRoute.FsImLogItem item = route.get_log_item(0);
-        point = new Vector3(item.position.x, item.position.y, item.position.z);
+      if (my_terrain.get_flag_position(my_terrain_mesh.get_mesh(), vr.VirtualReality.instance().selected_route, vr.VirtualReality.instance().startpoint, out point)) {
+        my_flag_mesh.my_pos = point;
       }
-      else if (vr.VirtualReality.instance().startpoint < my_terrain.startpoints.Count) {
-        point = ((vr.Terrain.StartPoint)my_terrain.startpoints[vr.VirtualReality.instance().startpoint]).position;
-      }
-      else {
-        return;
-      }
-      point = new Vector3(point.X / my_terrain.my_scale + my_terrain.my_x_offset, point.Y / my_terrain.my_scale + my_terrain.my_y_offset,
-                          point.Z / my_terrain.my_scale + my_terrain.my_z_offset);
-
-      // Snaps the point onto the mesh surface like the route points.
-      IntersectInformation information = new IntersectInformation();
-      point.Y = point.Y - 0.1f;
-      if (my_terrain_mesh.get_mesh().Intersect(point, new Vector3(0, 1, 0), out information)) {
-        point.Y = point.Y + information.Dist;
-      }
-      else {
-        point.Y = point.Y + 0.1f;
-      }
-      point *= my_terrain.my_view_scale;
-      point += new Vector3(0, my_terrain.my_view_height, 0);
-      my_flag_mesh.my_pos = point;
     }
 
     protected void my_parcours_on_select(int i) {

@@ -131,7 +131,7 @@ namespace Fortius.screen.multi {
 		protected void on_purchase() {
 			// The URL goes to the desktop's opener (the default browser). Every user field is
 			// escaped before being joined into the query.
-			open("http://www.vendor.example/multiplayer/index.php?"
+			ScreenInfo.open("http://www.vendor.example/multiplayer/index.php?"
 				+ "firstname=" + url_value(MultiPlayCore.instance().local_user_working[0]) + "&"
 				+ "insertion=" + url_value(MultiPlayCore.instance().local_user_working[1]) + "&"
 				+ "lastname=" + url_value(MultiPlayCore.instance().local_user_working[2]) + "&"
@@ -145,16 +145,6 @@ namespace Fortius.screen.multi {
 				+ "serialnumber=" + url_value(MultiPlayCore.instance().local_user_working[10]) + "&"
 				+ "gender=" + url_value(MultiPlayCore.instance().local_user_working[12]) + "&"
 				+ "phone=" + url_value(MultiPlayCore.instance().local_user_working[13]));
-		}
-		/// <summary>
-		/// Hands a URL to the desktop's opener. Mono's shell execute does not reach xdg-open, so
-		/// on Unix the opener is started by name (quoted, so the URL stays whole).
-		/// </summary>
-		protected static void open(string url) {
-			if (Environment.OSVersion.Platform == PlatformID.Unix)
-				System.Diagnostics.Process.Start("xdg-open", "\"" + url + "\"");
-			else
-				System.Diagnostics.Process.Start(url);
 		}
 		/// <summary>
 		/// Escape a value for use in a URL query

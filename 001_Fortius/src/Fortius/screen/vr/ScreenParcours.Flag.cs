@@ -2,7 +2,6 @@ using System;
 using Fortius.core.vr;
 
 using Microsoft.DirectX;
-using Microsoft.DirectX.Direct3D;
 
 namespace Fortius.screen.vr
 {
@@ -20,34 +19,8 @@ namespace Fortius.screen.vr
                 return;
 
             Vector3 pos;
-            VrRoute route = VirtualReality.instance().selected_route;
-            if (route != null && route.log_items_count > 0)
-            {
-                Fortius.brarelio.VrRoute.FsImLogItem item = route.get_log_item(0);
-                pos = new Vector3(item.position.x, item.position.y, item.position.z);
-            }
-            else if (VirtualReality.instance().startpoint < my_terrain.startpoints.Count)
-                pos = ((Terrain.StartPoint)my_terrain.startpoints[VirtualReality.instance().startpoint]).position;
-            else
-                return;
-
-            pos = new Vector3(pos.X / my_terrain.my_scale + my_terrain.my_x_offset,
-                              pos.Y / my_terrain.my_scale + my_terrain.my_y_offset,
-                              pos.Z / my_terrain.my_scale + my_terrain.my_z_offset);
-
-            // Like the route points: the ray starts a little below and casts straight up; where it
-            // misses the mesh, the height stays as it was.
-            IntersectInformation inter = new IntersectInformation();
-            pos.Y -= 0.1f;
-            if (my_terrain_mesh.get_mesh().Intersect(pos, new Vector3(0.0f, 1.0f, 0.0f), out inter))
-                pos.Y += inter.Dist;
-            else
-                pos.Y += 0.1f;
-
-            pos *= my_terrain.my_view_scale;
-            pos += new Vector3(0, my_terrain.my_view_height, 0);
-
-            my_flag_mesh.my_pos = pos;
+            if (my_terrain.get_flag_position(my_terrain_mesh.get_mesh(), VirtualReality.instance().selected_route, VirtualReality.instance().startpoint, out pos))
+                my_flag_mesh.my_pos = pos;
         }
     }
 }
