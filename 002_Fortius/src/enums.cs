@@ -39,5 +39,6 @@ namespace Fortius
 		GetAbsoluteTime,
 		GetApplicationTime,
 		GetElapsedTime,
+		total = GetApplicationTime,
 	}
 }

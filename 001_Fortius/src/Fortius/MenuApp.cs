@@ -370,22 +370,6 @@ namespace Fortius
 			}
 		}
 
-		protected override void OnKeyUp(KeyEventArgs e)
-		{
-			base.OnKeyUp(e);
-			UIScreen screen = input_screen();
-			if (screen == null)
-				return;
-			try
-			{
-				screen.HandleKey(e, false);
-			}
-			catch (Exception x)
-			{
-				trace_error(x);
-			}
-		}
-
 		/// <summary>
 		/// Only printable characters are typed into the screen; Enter, Backspace, Escape and the
 		/// like arrive through the key events.

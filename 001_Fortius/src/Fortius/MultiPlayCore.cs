@@ -46,6 +46,23 @@ namespace Fortius
             NONE_WITH_LOCAL_0           = 7,
             NONE_WITH_LOCAL_1           = 8
         }
+        public enum USER_INDEX : int
+        {
+            VOORN                       = 0,
+            TUSSENV                     = 1,
+            ACHTERN                     = 2,
+            BIRTHDAY                    = 3,
+            EMAIL                       = 4,
+            ADDRESS                     = 5,
+            ZIP                         = 6,
+            CITY                        = 7,
+            PROVINCE                    = 8,
+            COUNTRY                     = 9,
+            SERIES_NUMBER               = 10,
+            GENDER                      = 12,
+            PHONE                       = 13,
+            RECOMEMDATIONS              = 19
+        }
         public struct ServerStruct
         {
             public String server_ip;

@@ -261,9 +261,6 @@ namespace ralsavik.gui
             on_close();
             return true;
         }
-        // The controls act on every call, so a key's release must not press it a second time.
-        if (!key_is_down)
-            return true;
         
         switch (GetSelectedControl().handle_key_event(key, key_is_down))
         {

@@ -207,9 +207,9 @@ namespace Fortius.core.vr
 		}
 
 		/// <summary>
-		/// ScreenStartServer removes a route by writing route = route - i: the setter removes
-		/// route (route - value), so route = route - i removes route i (ScreenParcours calls
-		/// remove_route). Reading gives the selected route number.
+		/// ScreenStartServer and ScreenParcours remove a route by writing route = route - i (or
+		/// route -= i): the setter removes route (route - value), so that removes route i.
+		/// Reading gives the selected route number.
 		/// </summary>
 		public int route
 		{

@@ -230,7 +230,7 @@ namespace Fortius.screen.catalyst
         /// </summary>
         protected void on_catalyst() // Katalyst
         {
-            Trace.WriteLine("MainScreen.on_catalyst() 0 " + Timer.TimerCommand(DirectXTimer.GetApplicationTime));
+            Trace.WriteLine("MainScreen.on_catalyst() 0 " + Timer.TimerCommand(DirectXTimer.total));
             Catalyst.instance().start_it();
             if (Catalyst.instance().active_program.opponents.Count == 0)
             {

@@ -91,8 +91,8 @@ namespace Fortius.screen.multi {
 		protected void set_time_text() {
 			// Both entries are cast to string, so a non-string value throws here. A null value
 			// makes Replace remove the placeholder instead of filling it.
-			string recom = (string)MultiPlayCore.instance().local_user_working[19];
-			string voornn = (string)MultiPlayCore.instance().local_user_working[0];
+			string recom = (string)MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.RECOMEMDATIONS];
+			string voornn = (string)MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.VOORN];
 
 			// There are three outcomes. A first connection or a valid license keeps Next enabled.
 			// Otherwise Next is disabled, leaving only purchase and close.
@@ -132,19 +132,19 @@ namespace Fortius.screen.multi {
 			// The URL goes to the desktop's opener (the default browser). Every user field is
 			// escaped before being joined into the query.
 			ScreenInfo.open("http://www.vendor.example/multiplayer/index.php?"
-				+ "firstname=" + url_value(MultiPlayCore.instance().local_user_working[0]) + "&"
-				+ "insertion=" + url_value(MultiPlayCore.instance().local_user_working[1]) + "&"
-				+ "lastname=" + url_value(MultiPlayCore.instance().local_user_working[2]) + "&"
-				+ "dataofbirth=" + url_value(MultiPlayCore.instance().local_user_working[3]) + "&"
-				+ "email=" + url_value(MultiPlayCore.instance().local_user_working[4]) + "&"
-				+ "postalcode=" + url_value(MultiPlayCore.instance().local_user_working[6]) + "&"
-				+ "postaladdress=" + url_value(MultiPlayCore.instance().local_user_working[5]) + "&"
-				+ "city=" + url_value(MultiPlayCore.instance().local_user_working[7]) + "&"
-				+ "stateregion=" + url_value(MultiPlayCore.instance().local_user_working[8]) + "&"
-				+ "country=" + url_value(MultiPlayCore.instance().local_user_working[9]) + "&"
-				+ "serialnumber=" + url_value(MultiPlayCore.instance().local_user_working[10]) + "&"
-				+ "gender=" + url_value(MultiPlayCore.instance().local_user_working[12]) + "&"
-				+ "phone=" + url_value(MultiPlayCore.instance().local_user_working[13]));
+				+ "firstname=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.VOORN]) + "&"
+				+ "insertion=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.TUSSENV]) + "&"
+				+ "lastname=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.ACHTERN]) + "&"
+				+ "dataofbirth=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.BIRTHDAY]) + "&"
+				+ "email=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.EMAIL]) + "&"
+				+ "postalcode=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.ZIP]) + "&"
+				+ "postaladdress=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.ADDRESS]) + "&"
+				+ "city=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.CITY]) + "&"
+				+ "stateregion=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.PROVINCE]) + "&"
+				+ "country=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.COUNTRY]) + "&"
+				+ "serialnumber=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.SERIES_NUMBER]) + "&"
+				+ "gender=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.GENDER]) + "&"
+				+ "phone=" + url_value(MultiPlayCore.instance().local_user_working[(int)MultiPlayCore.USER_INDEX.PHONE]));
 		}
 		/// <summary>
 		/// Escape a value for use in a URL query

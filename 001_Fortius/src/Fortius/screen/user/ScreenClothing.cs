@@ -40,8 +40,10 @@ namespace Fortius.screen.user {
 				arraylist.Add( name );
 				my_shirts.add_row( arraylist );
 			}
-			// The preview follows the cursor; selecting a shirt gives it to the team of the team
-			// screen. The table index is the shirt's index, the header row not counted.
+			// Shirts change both when selected and when just highlighted, so the preview follows
+			// the cursor. The table index is passed on unchanged, header row included.
+			my_shirts.on_select_change += new Table.SelectChange( on_shirt_change );
+			// Selecting a shirt also gives it to the team of the team screen.
 			my_shirts.on_select_change += new Table.SelectChange( on_shirt_select );
 			my_shirts.on_select_highlight += new Table.SelectChange( on_shirt_change );
 			add_control( my_shirts );
@@ -64,7 +66,6 @@ namespace Fortius.screen.user {
 		/// </summary>
 		/// <param name="i"></param>
 		protected void on_shirt_select( int i ) {
-			on_shirt_change(i);
 			if (ScreenTeam.my_team != null && ScreenTeam.my_action != ScreenTeam.Action.VIEW) {
 				ScreenTeam.my_team.shirt = (string)ShirtBox.my_shirt_names[i];
 			}

@@ -580,7 +580,7 @@ namespace Fortius.screen.vr
             {
                 // Route index is the row plus one because route 0 is the free ride and is never
                 // listed as a row here.
-                VirtualReality.instance().remove_route(selected + 1);
+                VirtualReality.instance().route -= (selected + 1);
             }
             else 
             {
@@ -590,7 +590,7 @@ namespace Fortius.screen.vr
                     // first, row selected maps to route selected - startpoints.Count + 1. Rows
                     // that are start points remove nothing.
                     int k = selected - (my_terrain.startpoints.Count - 1);
-                    VirtualReality.instance().remove_route(k);
+                    VirtualReality.instance().route -= k;
                 }
             }
 
