@@ -126,7 +126,7 @@ public partial class CFortiusClient
 	/// </summary>
 	public unsafe int ConnectRoute(string Address, int ClientPort, uint ServerPort, string Password)
 	{
-		this.close_route();
+		this.CloseRoute();
 		*(byte*)((IntPtr)this.m_Unmanaged + 8) = 1;
 		try
 		{
@@ -152,7 +152,7 @@ public partial class CFortiusClient
 		return 0;
 	}
 
-	private unsafe void close_route()
+	private unsafe void CloseRoute()
 	{
 		if (this.m_Route != null)
 		{
@@ -165,7 +165,7 @@ public partial class CFortiusClient
 	/// <summary>
 	/// Sends one request line on the route connection; false when there is none.
 	/// </summary>
-	internal bool send_route(string Request)
+	internal bool SendRoute(string Request)
 	{
 		if (this.m_Route == null)
 		{
@@ -179,7 +179,7 @@ public partial class CFortiusClient
 		}
 		catch (Exception)
 		{
-			this.close_route();
+			this.CloseRoute();
 			return false;
 		}
 	}
@@ -189,7 +189,7 @@ public partial class CFortiusClient
 	/// begin: a server's data is added to the server list, a route file is kept in FortiusHash's
 	/// MPRouteDir. Returns the kind taken in ("server", "route"), or null.
 	/// </summary>
-	internal string receive_route(int Wait)
+	internal string ReceiveRoute(int Wait)
 	{
 		if (this.m_Route == null)
 		{
@@ -205,7 +205,7 @@ public partial class CFortiusClient
 			string block = FortiusNet.ReadBlock(stream);
 			if (block == null)
 			{
-				this.close_route();
+				this.CloseRoute();
 				return null;
 			}
 			Dictionary<string, string> fields = FortiusNet.ParseFields(block);
@@ -218,7 +218,7 @@ public partial class CFortiusClient
 					int length = stream.Read(data, done, data.Length - done);
 					if (length <= 0)
 					{
-						this.close_route();
+						this.CloseRoute();
 						return null;
 					}
 					done += length;
@@ -230,14 +230,14 @@ public partial class CFortiusClient
 			{
 				CFortiusRemoteServer server = this.AddRemoteServer();
 				server.SetFromAnswer(block);
-				server.set_text(20, this.m_RouteAddress.ToString());
+				server.SetText(20, this.m_RouteAddress.ToString());
 				return "server";
 			}
 			return null;
 		}
 		catch (Exception)
 		{
-			this.close_route();
+			this.CloseRoute();
 			return null;
 		}
 	}
@@ -245,7 +245,7 @@ public partial class CFortiusClient
 	// LAN discovery goes to the broadcast address, or to the address that the setting
 	// FORTIUS_LAN_ADDRESS names ("host" or "host:port"; every run and test points it at 127.0.0.1),
 	// on the default game port.
-	private IPEndPoint lan_end_point()
+	private IPEndPoint LanEndPoint()
 	{
 		string setting = Environment.GetEnvironmentVariable("FORTIUS_LAN_ADDRESS");
 		if (string.IsNullOrEmpty(setting))
@@ -260,7 +260,7 @@ public partial class CFortiusClient
 		return new IPEndPoint(FortiusNet.Resolve(setting), FortiusNet.DefaultGamePort);
 	}
 
-	private void send_discover(IPEndPoint To)
+	private void SendDiscover(IPEndPoint To)
 	{
 		try
 		{
@@ -287,7 +287,7 @@ public partial class CFortiusClient
 		this.ClearRemoteServers();
 		try
 		{
-			this.send_discover(new IPEndPoint(FortiusNet.Resolve(Address), (int)Port));
+			this.SendDiscover(new IPEndPoint(FortiusNet.Resolve(Address), (int)Port));
 		}
 		catch (Exception)
 		{
@@ -301,7 +301,7 @@ public partial class CFortiusClient
 	{
 		try
 		{
-			this.send_discover(this.lan_end_point());
+			this.SendDiscover(this.LanEndPoint());
 		}
 		catch (Exception)
 		{
@@ -338,7 +338,7 @@ public partial class CFortiusClient
 				string answer = Encoding.UTF8.GetString(this.m_Discovery.Receive(ref from));
 				if (answer.StartsWith(FortiusNet.DiscoverAnswer))
 				{
-					this.take_answer(answer.Substring(FortiusNet.DiscoverAnswer.Length), from.Address.ToString());
+					this.TakeAnswer(answer.Substring(FortiusNet.DiscoverAnswer.Length), from.Address.ToString());
 				}
 			}
 			catch (SocketException)
@@ -348,7 +348,7 @@ public partial class CFortiusClient
 		}
 	}
 
-	private void take_answer(string Answer, string Address)
+	private void TakeAnswer(string Answer, string Address)
 	{
 		Dictionary<string, string> fields = FortiusNet.ParseFields(Answer);
 		ushort port = (ushort)FortiusNet.ToInt(FortiusNet.Field(fields, "port"));
@@ -366,7 +366,7 @@ public partial class CFortiusClient
 			server = this.AddRemoteServer();
 		}
 		server.SetFromAnswer(Answer);
-		server.set_text(20, Address);
+		server.SetText(20, Address);
 	}
 
 	/// <summary>
@@ -375,7 +375,7 @@ public partial class CFortiusClient
 	/// </summary>
 	public void UpdateRoute(float Time)
 	{
-		this.receive_route((int)(Time * 1000f));
+		this.ReceiveRoute((int)(Time * 1000f));
 	}
 
 	static CFortiusClient()

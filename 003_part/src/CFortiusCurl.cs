@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Runtime.InteropServices;
 
 public partial class CFortiusCurl
@@ -41,9 +40,9 @@ public partial class CFortiusCurl
 	}
 
 	// The talks with the master server go over HTTP to the master URL (the protocol is written
-	// down in FortiusNet). A master that does not answer counts as a failure of the call.
+	// down in stubs/Net/FortiusNet.cs). A master that does not answer counts as a failure of the call.
 
-	private string url(string path)
+	private string Url(string path)
 	{
 		string master = this.m_MasterURL;
 		if (!master.EndsWith("/"))
@@ -53,14 +52,14 @@ public partial class CFortiusCurl
 		return master + path;
 	}
 
-	private string get(string path)
+	private string Get(string path)
 	{
-		return FortiusNet.HttpText(this.url(path), null);
+		return FortiusNet.HttpText(this.Url(path), null);
 	}
 
-	private string post(string path, List<KeyValuePair<string, string>> fields)
+	private string Post(string path, List<KeyValuePair<string, string>> fields)
 	{
-		return FortiusNet.HttpText(this.url(path), FortiusNet.FormEncode(fields));
+		return FortiusNet.HttpText(this.Url(path), FortiusNet.FormEncode(fields));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -68,7 +67,7 @@ public partial class CFortiusCurl
 	{
 		try
 		{
-			return FortiusNet.Field(FortiusNet.ParseFields(this.get("ping")), "ok") == "1";
+			return FortiusNet.Field(FortiusNet.ParseFields(this.Get("ping")), "ok") == "1";
 		}
 		catch (Exception)
 		{
@@ -86,7 +85,7 @@ public partial class CFortiusCurl
 		Dictionary<string, string> fields;
 		try
 		{
-			fields = FortiusNet.ParseFields(this.get("user?serial=" + Uri.EscapeDataString((SerialNumber != null) ? SerialNumber : "")));
+			fields = FortiusNet.ParseFields(this.Get("user?serial=" + Uri.EscapeDataString((SerialNumber != null) ? SerialNumber : "")));
 		}
 		catch (Exception)
 		{
@@ -118,7 +117,7 @@ public partial class CFortiusCurl
 		return true;
 	}
 
-	private static List<KeyValuePair<string, string>> register_fields(FortiusCurl_RegisterData Data)
+	private static List<KeyValuePair<string, string>> RegisterFields(FortiusCurl_RegisterData Data)
 	{
 		List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		fields.Add(new KeyValuePair<string, string>("firstname", Data.firstname));
@@ -143,11 +142,11 @@ public partial class CFortiusCurl
 		return fields;
 	}
 
-	private bool send_registration(string path, FortiusCurl_RegisterData Data)
+	private bool SendRegistration(string path, FortiusCurl_RegisterData Data)
 	{
 		try
 		{
-			return FortiusNet.Field(FortiusNet.ParseFields(this.post(path, CFortiusCurl.register_fields(Data))), "ok") == "1";
+			return FortiusNet.Field(FortiusNet.ParseFields(this.Post(path, CFortiusCurl.RegisterFields(Data))), "ok") == "1";
 		}
 		catch (Exception)
 		{
@@ -162,7 +161,7 @@ public partial class CFortiusCurl
 	[return: MarshalAs(UnmanagedType.U1)]
 	public bool RegisterMyself(FortiusCurl_RegisterData Data)
 	{
-		return this.send_registration("register", Data);
+		return this.SendRegistration("register", Data);
 	}
 
 	/// <summary>
@@ -171,7 +170,7 @@ public partial class CFortiusCurl
 	[return: MarshalAs(UnmanagedType.U1)]
 	public bool UpdateMyself(FortiusCurl_RegisterData Data)
 	{
-		return this.send_registration("update", Data);
+		return this.SendRegistration("update", Data);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -179,7 +178,7 @@ public partial class CFortiusCurl
 	{
 		try
 		{
-			return FortiusNet.Field(FortiusNet.ParseFields(this.get("license?serial=" + Uri.EscapeDataString((SerialNumber != null) ? SerialNumber : ""))), "valid") == "1";
+			return FortiusNet.Field(FortiusNet.ParseFields(this.Get("license?serial=" + Uri.EscapeDataString((SerialNumber != null) ? SerialNumber : ""))), "valid") == "1";
 		}
 		catch (Exception)
 		{
@@ -189,7 +188,7 @@ public partial class CFortiusCurl
 
 	// The master's list replaces the servers of the client (CFortiusClient), which MultiPlayCore
 	// lists; a master that does not answer leaves the list as it is.
-	private void take_servers(string path)
+	private void TakeServers(string path)
 	{
 		CFortiusClient client = CFortiusClient.GetInstance();
 		if (client == null)
@@ -199,7 +198,7 @@ public partial class CFortiusCurl
 		string answer;
 		try
 		{
-			answer = this.get(path);
+			answer = this.Get(path);
 		}
 		catch (Exception)
 		{
@@ -217,12 +216,12 @@ public partial class CFortiusCurl
 
 	public void DiscoverServers()
 	{
-		this.take_servers("servers");
+		this.TakeServers("servers");
 	}
 
 	public void DiscoverServer(string Address, uint Port)
 	{
-		this.take_servers("servers?address=" + Uri.EscapeDataString((Address != null) ? Address : "") + "&port=" + Port);
+		this.TakeServers("servers?address=" + Uri.EscapeDataString((Address != null) ? Address : "") + "&port=" + Port);
 	}
 
 	/// <summary>
@@ -235,30 +234,7 @@ public partial class CFortiusCurl
 		byte[] data;
 		try
 		{
-			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(this.url("route?md5=" + Uri.EscapeDataString(MD5)));
-			request.Timeout = FortiusNet.RouteTimeout;
-			request.ReadWriteTimeout = FortiusNet.RouteTimeout;
-			if (request.RequestUri.IsLoopback)
-			{
-				request.Proxy = null;
-			}
-			using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-			using (Stream stream = response.GetResponseStream())
-			using (MemoryStream memory = new MemoryStream())
-			{
-				long total = response.ContentLength;
-				byte[] buffer = new byte[8192];
-				int length;
-				while ((length = stream.Read(buffer, 0, buffer.Length)) > 0)
-				{
-					memory.Write(buffer, 0, length);
-					if (total > 0)
-					{
-						Module.my_progress(null, (double)total, (double)memory.Length, 0.0, 0.0);
-					}
-				}
-				data = memory.ToArray();
-			}
+			data = FortiusNet.Http(this.Url("route?md5=" + Uri.EscapeDataString(MD5)), null, FortiusNet.RouteTimeout, Module.my_progress);
 		}
 		catch (Exception)
 		{

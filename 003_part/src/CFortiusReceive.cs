@@ -36,14 +36,14 @@ public partial class CFortiusReceive
 	public void Send_AskRoute()
 	{
 		CFortiusClient client = CFortiusClient.GetInstance();
-		if (client == null || !client.send_route("GETROUTE"))
+		if (client == null || !client.SendRoute("GETROUTE"))
 		{
 			return;
 		}
 		// A server's data still on its way is taken in first.
 		for (int i = 0; i < 2; i++)
 		{
-			string kind = client.receive_route(FortiusNet.RouteTimeout);
+			string kind = client.ReceiveRoute(FortiusNet.RouteTimeout);
 			if (kind != "server")
 			{
 				return;
@@ -60,7 +60,7 @@ public partial class CFortiusReceive
 		CFortiusClient client = CFortiusClient.GetInstance();
 		if (client != null)
 		{
-			client.send_route("GETINFO");
+			client.SendRoute("GETINFO");
 		}
 	}
 

@@ -392,16 +392,16 @@ public partial class CFortiusRemoteServer
 			string v = line.Value;
 			switch (line.Key)
 			{
-				case "name": this.set_text(0, v); break;
+				case "name": this.SetText(0, v); break;
 				case "mode": this.GameMode = (byte)FortiusNet.ToInt(v); break;
-				case "description": this.set_text(8, v); break;
-				case "version": this.set_text(12, v); break;
+				case "description": this.SetText(8, v); break;
+				case "version": this.SetText(12, v); break;
 				case "maxplayers": this.MaxPlayers = (byte)FortiusNet.ToInt(v); break;
 				case "curplayers": this.CurPlayers = (byte)FortiusNet.ToInt(v); break;
 				case "port": this.Port = (ushort)FortiusNet.ToInt(v); break;
-				case "address": this.set_text(20, v); break;
-				case "mapfile": this.set_text(24, v); break;
-				case "routefile": this.set_text(28, v); break;
+				case "address": this.SetText(20, v); break;
+				case "mapfile": this.SetText(24, v); break;
+				case "routefile": this.SetText(28, v); break;
 				case "gametype": this.GameType = FortiusNet.ToInt(v) != 0; break;
 				case "collision": this.Collision = FortiusNet.ToInt(v) != 0; break;
 				case "countdown": this.CountDown = FortiusNet.ToFloat(v); break;
@@ -413,9 +413,9 @@ public partial class CFortiusRemoteServer
 				case "motorbrake": this.MotorBrakeAllowed = FortiusNet.ToInt(v) != 0; break;
 				case "laps": this.Laps = FortiusNet.ToInt(v); break;
 				case "distance": this.Distance = FortiusNet.ToFloat(v); break;
-				case "password": this.set_text(56, v); break;
-				case "routemd5": this.set_text(60, v); break;
-				case "coursename": this.set_text(64, v); break;
+				case "password": this.SetText(56, v); break;
+				case "routemd5": this.SetText(60, v); break;
+				case "coursename": this.SetText(64, v); break;
 				case "catalysttype": this.CatalystType = (byte)FortiusNet.ToInt(v); break;
 				case "player":
 					if (!players)
@@ -432,7 +432,7 @@ public partial class CFortiusRemoteServer
 	/// <summary>
 	/// Stores a string field as a handle of Module's string table, freeing the one it held.
 	/// </summary>
-	internal unsafe void set_text(int offset, string value)
+	internal unsafe void SetText(int offset, string value)
 	{
 		uint* field = (uint*)((byte*)this.m_Unmanaged + offset);
 		if (field[0] != 0)

@@ -21,7 +21,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(0L, value);
+			this.SetText(0L, value);
 		}
 	}
 
@@ -33,7 +33,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(260L, value);
+			this.SetText(260L, value);
 		}
 	}
 
@@ -45,7 +45,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(520L, value);
+			this.SetText(520L, value);
 		}
 	}
 
@@ -57,7 +57,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(780L, value);
+			this.SetText(780L, value);
 		}
 	}
 
@@ -69,7 +69,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(1040L, value);
+			this.SetText(1040L, value);
 		}
 	}
 
@@ -81,7 +81,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(1300L, value);
+			this.SetText(1300L, value);
 		}
 	}
 
@@ -93,7 +93,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(1560L, value);
+			this.SetText(1560L, value);
 		}
 	}
 
@@ -105,7 +105,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(1820L, value);
+			this.SetText(1820L, value);
 		}
 	}
 
@@ -117,7 +117,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(2080L, value);
+			this.SetText(2080L, value);
 		}
 	}
 
@@ -129,7 +129,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(2340L, value);
+			this.SetText(2340L, value);
 		}
 	}
 
@@ -141,7 +141,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(2600L, value);
+			this.SetText(2600L, value);
 		}
 	}
 
@@ -155,7 +155,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(3640L, value);
+			this.SetText(3640L, value);
 		}
 	}
 
@@ -167,7 +167,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(2860L, value);
+			this.SetText(2860L, value);
 		}
 	}
 
@@ -179,7 +179,7 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(3120L, value);
+			this.SetText(3120L, value);
 		}
 	}
 
@@ -249,11 +249,11 @@ public partial class FortiusCurl_RegisterData
 		}
 		set
 		{
-			this.set_text(3380L, value);
+			this.SetText(3380L, value);
 		}
 	}
 
-	private unsafe void set_text(long offset, string value)
+	private unsafe void SetText(long offset, string value)
 	{
 		// The text is kept in the default code page, cut to fit its 260-byte slot with the
 		// terminator.

@@ -79,18 +79,13 @@ public partial class FortiusHash
 			}
 			foreach (string file in Directory.GetFiles(path))
 			{
-				if (string.Equals(FortiusHash.FileMD5(file), md5, StringComparison.OrdinalIgnoreCase))
+				if (string.Equals(CMD5Checksum.GetMD5(file), md5, StringComparison.OrdinalIgnoreCase))
 				{
 					return 0;
 				}
 			}
 		}
 		return 1;
-	}
-
-	public static string FileMD5(string file)
-	{
-		return CMD5Checksum.GetMD5(file);
 	}
 
 	/// <summary>

@@ -5,7 +5,10 @@ using System.IO;
 using System.Net;
 using System.Text;
 
-// The managed protocol of the multiplayer classes (plain System.Net, no native call).
+// Stand-in for the native network libraries of the multiplayer module: the HTTP library behind
+// CFortiusCurl (curl) and the game-network library behind CFortiusClient and CFortiusReceive
+// (RakNet). Compiled into FortiusMultiplayer.dll (see 003_part/FortiusMultiplayer.csproj); it
+// speaks a protocol of its own over plain System.Net, with no native call.
 //
 // Answers are text in UTF-8, one "key=value" a line; in a value a backslash, a line feed and a
 // carriage return are written as \\, \n and \r. A server is described by the keys of
@@ -41,15 +44,6 @@ internal static class FortiusNet
 	public const int HttpTimeout = 5000;
 
 	public const int RouteTimeout = 10000;
-
-	public static string Escape(string value)
-	{
-		if (value == null)
-		{
-			return "";
-		}
-		return value.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r");
-	}
 
 	public static string Unescape(string value)
 	{
@@ -130,11 +124,15 @@ internal static class FortiusNet
 		return form.ToString();
 	}
 
+	// The progress callback of a download, as curl calls it (CURLOPT_PROGRESSFUNCTION).
+	public unsafe delegate int Progress(void* clientp, double dltotal, double dlnow, double ultotal, double ulnow);
+
 	/// <summary>
 	/// One HTTP request; form null makes it a GET, else a POST of the form. Returns the body of a
 	/// 200 answer; throws a WebException on any failure (no answer, timeout, other status).
+	/// progress, when given, is called as the body comes in and its length is known.
 	/// </summary>
-	public static byte[] Http(string url, string form, int timeout)
+	public static unsafe byte[] Http(string url, string form, int timeout, Progress progress)
 	{
 		HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 		request.Timeout = timeout;
@@ -158,14 +156,24 @@ internal static class FortiusNet
 		using (Stream stream = response.GetResponseStream())
 		using (MemoryStream memory = new MemoryStream())
 		{
-			stream.CopyTo(memory);
+			long total = response.ContentLength;
+			byte[] buffer = new byte[8192];
+			int length;
+			while ((length = stream.Read(buffer, 0, buffer.Length)) > 0)
+			{
+				memory.Write(buffer, 0, length);
+				if (progress != null && total > 0)
+				{
+					progress(null, (double)total, (double)memory.Length, 0.0, 0.0);
+				}
+			}
 			return memory.ToArray();
 		}
 	}
 
 	public static string HttpText(string url, string form)
 	{
-		return Encoding.UTF8.GetString(FortiusNet.Http(url, form, FortiusNet.HttpTimeout));
+		return Encoding.UTF8.GetString(FortiusNet.Http(url, form, FortiusNet.HttpTimeout, null));
 	}
 
 	/// <summary>
