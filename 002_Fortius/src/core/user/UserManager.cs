@@ -93,8 +93,8 @@ namespace Fortius.core.user
 
 			}
 			sort_users();
-			// The saved registry value is an index into my_users, so it only picks the same rider
-			// again while the user files list in the same order.
+			// The saved registry value is an index into my_users, sorted by name, so it picks the
+			// same rider again while the same user files are there.
 			my_current_user_index = 0;
 			{
 				RegSettings reg_settings = new RegSettings("GlobalSettings");
@@ -225,8 +225,8 @@ namespace Fortius.core.user
 		/// </summary>
 		public void rename_user(string old_name, string new_name)
 		{
-			// Only the old file is deleted; nothing is written under the new name here, so the
-			// caller has to save the user afterwards.
+			// Only the old files (.usrf and .usrf.xtr) are deleted; nothing is written under the
+			// new name here, so the caller has to save the user afterwards.
 			User user = get_user(old_name);
 			if (user != null)
 			{
