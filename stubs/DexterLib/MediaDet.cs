@@ -7,31 +7,15 @@ using System.Runtime.InteropServices;
 
 namespace DexterLib
 {
-	[StructLayout(LayoutKind.Sequential)]
 	public struct _AMMediaType
 	{
-		public Guid majortype;
-		public Guid subtype;
-		public int bFixedSizeSamples;
-		public int bTemporalCompression;
-		public uint lSampleSize;
-		public Guid formattype;
-		[MarshalAs(UnmanagedType.IUnknown)]
-		public object pUnk;
-		public uint cbFormat;
 		public IntPtr pbFormat;
 	}
 
-	public interface IMediaDet
+	public interface MediaDet
 	{
 		string Filename { get; set; }
-		int CurrentStream { get; set; }
-		_AMMediaType StreamMediaType { get; }
 		void GetBitmapBits(double StreamTime, ref int pBufferSize, ref sbyte pBuffer, int Width, int Height);
-	}
-
-	public interface MediaDet : IMediaDet
-	{
 	}
 
 	public class MediaDetClass : MediaDet
@@ -62,7 +46,6 @@ namespace DexterLib
 			get
 			{
 				_AMMediaType mediaType = new _AMMediaType();
-				mediaType.cbFormat = VideoInfoHeaderSize;
 				mediaType.pbFormat = BlankFormat();
 				return mediaType;
 			}

@@ -77,11 +77,6 @@ namespace Microsoft.DirectX.Direct3D
 			RefreshRate = refreshRate;
 			Format = format;
 		}
-
-		public override string ToString()
-		{
-			return Width + "x" + Height + "x" + RefreshRate + " " + Format;
-		}
 	}
 
 	public class DisplayModeCollection : IEnumerable

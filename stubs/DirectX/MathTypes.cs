@@ -54,11 +54,6 @@ namespace Microsoft.DirectX
 		{
 			return new Vector3(left.X * right, left.Y * right, left.Z * right);
 		}
-
-		public override string ToString()
-		{
-			return X + ", " + Y + ", " + Z;
-		}
 	}
 
 	public struct Matrix
@@ -68,7 +63,7 @@ namespace Microsoft.DirectX
 		public float M31, M32, M33, M34;
 		public float M41, M42, M43, M44;
 
-		public static Matrix Identity
+		internal static Matrix Identity
 		{
 			get
 			{

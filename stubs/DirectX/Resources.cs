@@ -135,23 +135,8 @@ namespace Microsoft.DirectX.Direct3D
 	{
 		public struct TransformedColoredTextured
 		{
-			public float X;
-			public float Y;
-			public float Z;
-			public float Rhw;
-			public int Color;
-			public float Tu;
-			public float Tv;
-
 			public TransformedColoredTextured(float xvalue, float yvalue, float zvalue, float rhwvalue, int c, float u, float v)
 			{
-				X = xvalue;
-				Y = yvalue;
-				Z = zvalue;
-				Rhw = rhwvalue;
-				Color = c;
-				Tu = u;
-				Tv = v;
 			}
 
 			public const VertexFormats Format = VertexFormats.Transformed | VertexFormats.Diffuse | VertexFormats.Texture1;
