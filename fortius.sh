@@ -28,8 +28,10 @@ test)
 	;;
 start)
 	shift
-	dotnet build "$here/Fortius.sln" ${FORTIUS_ARTIFACTS:+--artifacts-path "$FORTIUS_ARTIFACTS"} >/dev/null
-	# -u: what the program saved in the run folder (users, teams, settings) is newer than the build's copy and stays
+	# quiet, but a failed build shows its errors
+	dotnet build "$here/Fortius.sln" ${FORTIUS_ARTIFACTS:+--artifacts-path "$FORTIUS_ARTIFACTS"} -nologo -v q -clp:ErrorsOnly
+	# -u: a file is copied where the run folder has none or an older one, so what the program saved there
+	# (users, teams, settings) stays until the build's copy changes, and a file it removed comes back
 	if [ "$run" != "$out" ]; then mkdir -p "$run"; cp -ru "$out/." "$run/"; fi
 	export MONO_REGISTRY_PATH=${MONO_REGISTRY_PATH:-$run/registry}
 	recorder=$(bin stubs/Recorder Recorder)/Recorder.exe
