@@ -1,4 +1,4 @@
-// Stand-in for a game server on the LAN (another rider's game, FortiusBotServer.exe), which
+// Stand-in for a game server on the LAN: another rider's game that hosts a race, which
 // CFortiusClient and CFortiusReceive (003_part) talk to. It plays no race: started with its
 // settings, it answers discovery with them and sends its route file when asked.
 //
