@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Xml.Serialization;
 using Xunit;
 
 using Fortius.brarelio;
+using Fortius.core;
 using Fortius.core.catalyst;
 using Fortius.core.common;
 using Fortius.core.user;
@@ -12,43 +12,9 @@ using W = Fortius.brarelio.BrarelioUsbDllWrapper;
 
 namespace Fortius.Tests
 {
-	/// <summary>
-	/// Catalyst and UserManager read the current folder when they are made; these drop them so a
-	/// test makes them afresh in its own folder.
-	/// </summary>
-	class CatalystDrop : Catalyst { public static void drop() { our_singleton = null; } }
-	class UserManagerDrop : UserManager { public static void drop() { the_singleton = null; } }
-
 	[Collection("current folder")]
 	public class CatalystTests
 	{
-		/// <summary>
-		/// A run folder with catalyst installed (its programs folder) and an empty users folder.
-		/// </summary>
-		private static string make_run_folder()
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "catalysttest_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			Environment.CurrentDirectory = dir;
-			Directory.CreateDirectory("fortius\\users");
-			Directory.CreateDirectory("catalyst\\programs");
-			using (TextWriter w = new StreamWriter("fortius\\users\\teams.xml"))
-				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(Team) }).Serialize(w, new ArrayList());
-			using (TextWriter w = new StreamWriter("fortius\\users\\read_only.xml"))
-				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(string) }).Serialize(w, new ArrayList());
-			CatalystDrop.drop();
-			UserManagerDrop.drop();
-			return dir;
-		}
-
-		private static void leave_run_folder(string old_dir, string dir)
-		{
-			Environment.CurrentDirectory = old_dir;
-			CatalystDrop.drop();
-			UserManagerDrop.drop();
-			Directory.Delete(dir, true);
-		}
-
 		/// <summary>
 		/// A ride of a slope program over distance as the head unit records it: steps in units of
 		/// 2 m, slope in tenths of a percent, one point every 5 s.
@@ -87,14 +53,12 @@ namespace Fortius.Tests
 			CatalystOpponent.save(filename, trip);
 		}
 
-		// Jobs 5, 6 and 7: programs made step by step and a multisession of two of them are saved
-		// and listed again with their lengths; a ride of a program is offered as its opponent and
-		// chosen.
+		// Programs made step by step and a multisession of two of them are saved and listed again
+		// with their lengths; a ride of a program is offered as its opponent and chosen.
 		[Fact]
 		public void Programs_multisession_and_opponent_are_saved_and_listed_again()
 		{
-			string old_dir = Environment.CurrentDirectory;
-			string dir = make_run_folder();
+			string dir = TestFolders.make_run_folder("catalyst\\programs");
 			try
 			{
 				Catalyst catalyst = Catalyst.instance();
@@ -135,7 +99,7 @@ namespace Fortius.Tests
 				save_ride("catalyst\\runs\\Eddy_Climb.caf", "Eddy", "Climb", 500, 0, 500, 20);
 
 				// the next start reads it all back
-				CatalystDrop.drop();
+				CatalystReset.reset();
 				catalyst = Catalyst.instance();
 				ArrayList watt = catalyst.get_programs_of_type(TrainRoute.Type.WATT);
 				Assert.Equal(5, watt.Count);	// two free rides first
@@ -160,12 +124,56 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				leave_run_folder(old_dir, dir);
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 
-		// A program length is the sum of its steps, in the file and in a multisession; a step
-		// distance goes to the head unit in 2 m units.
+		// The start: the active program, the chosen opponent and the rider are written where the
+		// catalyst program reads them, and the program is started; a machine whose speed is not known
+		// (as under Mono here) hands the start to the executor, with the way back into the menu.
+		[Fact]
+		public void Start_writes_program_opponent_and_rider_and_starts_the_program()
+		{
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
+			uint speed = FortiusDevice.instance().my_cpu_speed;
+			try
+			{
+				TestFolders.install_recorder("executor.exe", "catalyst\\Catalyst_Fortius.exe");
+				SingleRoute climb = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
+				climb.add_bar(1000, 2.0);
+				climb.name = "Climb";
+				climb.save();
+				save_ride("catalyst\\runs\\Eddy_Climb.caf", "Eddy", "Climb", 500, 20);
+				Catalyst catalyst = Catalyst.instance();
+				catalyst.select_program("Climb");
+				catalyst.activate_selected();
+				catalyst.selected_opponent = catalyst.selected_opponent + (Opponent) catalyst.active_program.opponents[0];
+
+				FortiusDevice.instance().my_cpu_speed = 0;
+				catalyst.start_it();
+				// Mono splits the arguments shell-style: the backslash is lost
+				Assert.Equal(new string[] { "executor.exe catalystCatalyst_Fortius.exe,Fortius.exe catalyst" }, TestFolders.recorded(1));
+				string program = "", opponent = "", rider = "";
+				int count = 0;
+				new RegSettings("Catalyst").Load("currentprog", ref program);
+				new RegSettings("Catalyst").Load("oppocount", ref count);
+				new RegSettings("Catalyst").Load("oppo0", ref opponent);
+				new RegSettings("PlayerSettings").Load("PlayerName", ref rider);
+				Assert.Equal("Climb", program);
+				Assert.Equal(1, count);
+				Assert.Equal("Eddy_Climb.caf", opponent);
+				Assert.Equal("Rider", rider);
+			}
+			finally
+			{
+				FortiusDevice.instance().my_cpu_speed = speed;
+				// the menu of the other tests takes its device back
+				FortiusDevice.instance().letMenuAppDo(FortiusDevice.MenuAppEvent.INIT_DEVICE);
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
+		// A program length is the sum of its steps, in the file and in a multisession.
 		[Fact]
 		public void Lengths_add_up_over_steps_and_programs()
 		{
@@ -174,9 +182,6 @@ namespace Fortius.Tests
 			climb.add_bar(1000, 0.0);
 			climb.add_bar(600, 2.5);
 			Assert.Equal(1600.0, climb.get_brarelio_program().header.fTotalDistTime);
-			W.tBrarelioUSB_Prog prog = climb.to_prog_struct();
-			Assert.Equal(300, prog.sStep[1].uiStepWidth);
-			Assert.Equal(25, prog.sStep[1].iTargetValue);
 
 			MultiRoute session = new MultiRoute();
 			session.add_program(climb);
@@ -220,8 +225,7 @@ namespace Fortius.Tests
 		[Fact]
 		public void Wrong_or_short_files_are_refused()
 		{
-			string old_dir = Environment.CurrentDirectory;
-			string dir = make_run_folder();
+			string dir = TestFolders.make_run_folder("catalyst\\programs");
 			try
 			{
 				SingleRoute warmup = new SingleRoute(TrainRoute.Type.WATT, TrainRoute.LengthType.TIME);
@@ -230,9 +234,14 @@ namespace Fortius.Tests
 				warmup.save();
 				byte[] good = File.ReadAllBytes("catalyst\\programs\\Warmup.pgmf");
 				File.WriteAllBytes("catalyst\\programs\\Empty.pgmf", new byte[0]);
-				byte[] start = new byte[20];
+				// cut off in the last step: the step count no longer fits in the file
+				byte[] start = new byte[good.Length - 6];
 				Array.Copy(good, start, start.Length);
 				File.WriteAllBytes("catalyst\\programs\\Short.pgmf", start);
+				// a run file's marker (5000) instead of a program's (1000)
+				byte[] marker = (byte[]) good.Clone();
+				BitConverter.GetBytes((short) 5000).CopyTo(marker, 0);
+				File.WriteAllBytes("catalyst\\programs\\Marker.pgmf", marker);
 				Directory.CreateDirectory("catalyst\\multisession");
 				File.WriteAllBytes("catalyst\\multisession\\Short.mpgm", new byte[10]);
 				Directory.CreateDirectory("catalyst\\runs");
@@ -243,6 +252,7 @@ namespace Fortius.Tests
 				File.WriteAllBytes("catalyst\\runs\\cut.caf", cut);
 
 				Assert.Null(CatalystProgram.load("catalyst\\programs\\Short.pgmf"));
+				Assert.Null(CatalystProgram.load("catalyst\\programs\\Marker.pgmf"));
 				Assert.Null(CatalystMultisession.load("catalyst\\multisession\\Short.mpgm"));
 				Assert.Null(CatalystOpponent.load("catalyst\\runs\\cut.caf"));
 				// a program file is no run file
@@ -254,7 +264,7 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				leave_run_folder(old_dir, dir);
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 	}

@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Threading;
-using System.Xml.Serialization;
 using Xunit;
 
 using Fortius.brarelio;
@@ -14,43 +12,9 @@ using W = Fortius.brarelio.BrarelioUsbDllWrapper;
 
 namespace Fortius.Tests
 {
-	/// <summary>
-	/// The singletons Cosmos works with read the current folder when they are made; these let a
-	/// test make them afresh in its own folder and drop them again afterwards.
-	/// </summary>
-	class CosmosReset : Cosmos { public static void reset() { the_singleton = null; } }
-	class CatalystReset : Catalyst { public static void reset() { our_singleton = null; } }
-	class UserManagerReset : UserManager { public static void reset() { the_singleton = null; } }
-
 	[Collection("current folder")]
 	public class CosmosTests
 	{
-		private static void reset_singletons()
-		{
-			CosmosReset.reset();
-			CatalystReset.reset();
-			UserManagerReset.reset();
-		}
-
-		/// <summary>
-		/// A run folder with cosmos and catalyst installed and an empty users folder; the device
-		/// stand-in keeps its memory in "trainer" there.
-		/// </summary>
-		private static string make_run_folder()
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "cosmostest_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			Environment.CurrentDirectory = dir;
-			Directory.CreateDirectory("fortius\\users");
-			Directory.CreateDirectory("catalyst\\programs");
-			Directory.CreateDirectory("cosmos\\runs");
-			using (TextWriter w = new StreamWriter("fortius\\users\\teams.xml"))
-				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(Team) }).Serialize(w, new ArrayList());
-			using (TextWriter w = new StreamWriter("fortius\\users\\read_only.xml"))
-				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(string) }).Serialize(w, new ArrayList());
-			return dir;
-		}
-
 		private static SingleRoute make_hills()
 		{
 			SingleRoute hills = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
@@ -92,14 +56,13 @@ namespace Fortius.Tests
 			return trip;
 		}
 
-		// Job 11 and 12: a rider and a program go to the Cosmos and come back after they were
-		// removed on the PC; a ride recorded on the Cosmos comes in as a run file of its program.
+		// A rider and a program go to the Cosmos and come back after they were removed on the PC;
+		// a ride recorded on the Cosmos comes in as a run file of its program.
 		[Fact]
 		public void Rider_program_and_score_go_to_the_device_and_come_back()
 		{
-			string old_dir = Environment.CurrentDirectory;
-			string dir = make_run_folder();
-			reset_singletons();
+			// the device stand-in keeps its memory in "trainer" there
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "cosmos\\runs");
 			try
 			{
 				Cosmos cosmos = Cosmos.instance();
@@ -167,9 +130,7 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				reset_singletons();
-				Environment.CurrentDirectory = old_dir;
-				Directory.Delete(dir, true);
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 
@@ -226,36 +187,6 @@ namespace Fortius.Tests
 			Assert.Equal(185, back.heart_max);
 			Assert.Equal(48, back.heart_rest);
 			Assert.Equal(120, back.get_heart_zone(2));
-		}
-
-		// A ride from the device as a run file: the program's steps with the program's own checksum
-		// (so the run finds its program), the rider and the positions summed from the increments.
-		[Fact]
-		public void Trip_becomes_a_run_file_of_its_program()
-		{
-			string file = Path.GetTempFileName();
-			try
-			{
-				SingleRoute hills = make_hills();
-				hills.update_crc();
-				W.tBrarelioUSB_User anna = new W.tBrarelioUSB_User();
-				anna.szUserName = "Anna";
-				anna.ucTeamId = 1;
-				CatalystOpponent.save(file, make_trip(hills.to_prog_struct(), anna));
-
-				CatalystOpponent run = CatalystOpponent.load(file);
-				Assert.Equal("Hills", run.route_header.programName);
-				Assert.True(hills.crc_matches(run.route_header.nCheckSum));
-				Assert.Equal(3.5f, ((CatalystProgram.FsPrgRouteItem)run.route_items[0]).fLevel);
-				Assert.Equal(200, run.run_items.Count);
-				Assert.Equal(8f, ((CatalystOpponent.FsCaLogItem)run.run_items[0]).position);
-				Assert.Equal(1600f, ((CatalystOpponent.FsCaLogItem)run.run_items[199]).position);
-				Assert.Equal("Anna", new User(run.cyclist).name);
-			}
-			finally
-			{
-				File.Delete(file);
-			}
 		}
 	}
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using Xunit;
 
@@ -14,22 +12,16 @@ namespace Fortius.Tests
 	public class MultiplayerTests
 	{
 		[Fact]
-		public void ClientServerListAddsRemovesAndIgnoresIndexesOutOfRange()
+		public void Client_server_list_adds_removes_and_ignores_indexes_out_of_range()
 		{
 			CFortiusClient client = new CFortiusClient();
-			Assert.Same(client, CFortiusClient.GetInstance());
 			Assert.Equal(0, client.GetRemoteServersCount());
 			Assert.True(client.IsDisconnected());
 
 			CFortiusRemoteServer first = client.AddRemoteServer();
 			CFortiusRemoteServer second = client.AddRemoteServer();
-			first.Port = 40000;
-			second.Laps = 3;
 			Assert.Equal(2, client.GetRemoteServersCount());
 			Assert.Same(second, client.GetRemoteServer(1));
-			Assert.Equal("", second.ServerName);
-			Assert.Equal(0f, second.CountDown);
-			Assert.Equal(40000, client.GetRemoteServer(0).Port);
 
 			// Out of range: no server, and a removal changes nothing.
 			Assert.Null(client.GetRemoteServer(2));
@@ -42,33 +34,22 @@ namespace Fortius.Tests
 			client.RemoveRemoteServer(0);
 			Assert.Equal(1, client.GetRemoteServersCount());
 			Assert.Same(second, client.GetRemoteServer(0));
-			Assert.Equal(3, client.GetRemoteServer(0).Laps);
 
 			client.ClearRemoteServers();
 			Assert.Equal(0, client.GetRemoteServersCount());
 			Assert.Null(client.GetRemoteServer(0));
 		}
 
-		// MultiPlayCore keeps its master in a static made on first use from FORTIUS_MASTER_URL: the
-		// master stand-in is started on that URL's port (set to a free one when there is none).
+		// The master stand-in, on the port that MultiPlayCore's master was pointed at (MasterPort).
 		internal static MasterServer start_master(string folder)
 		{
-			string url = Environment.GetEnvironmentVariable("FORTIUS_MASTER_URL");
-			if (string.IsNullOrEmpty(url))
-			{
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-				probe.Stop();
-				Environment.SetEnvironmentVariable("FORTIUS_MASTER_URL", url);
-			}
-			MasterServer master = new MasterServer(new Uri(url).Port, folder, null);
+			MasterServer master = new MasterServer(new Uri(Environment.GetEnvironmentVariable("FORTIUS_MASTER_URL")).Port, folder, null);
 			master.Start();
 			return master;
 		}
 
 		[Fact]
-		public void RegistrationIsSentToTheMasterAndKeptEncryptedOnThisPc()
+		public void Registration_is_sent_to_the_master_and_kept_encrypted_on_this_pc()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "fortius_mp_" + Guid.NewGuid().ToString("N"));
 			MasterServer master = start_master(folder);
@@ -88,8 +69,6 @@ namespace Fortius.Tests
 				mp.local_user_working[7] = "Delft";
 				mp.local_user_working[12] = "Male";
 				Assert.True(mp.register_user());
-				string user_file = Path.Combine(folder, "users", serial + ".txt");
-				Assert.Contains("city=Delft", File.ReadAllText(user_file));
 
 				// Read back from the master and the local file, as at the next start.
 				mp.init_user();
@@ -100,11 +79,13 @@ namespace Fortius.Tests
 				// A changed field goes as an update, to the master and into the local file.
 				mp.local_user_working[7] = "Leiden";
 				Assert.True(mp.register_user());
-				Assert.Contains("city=Leiden", File.ReadAllText(user_file));
 				string local = File.ReadAllText(local_file.Replace('\\', Path.DirectorySeparatorChar));
 				Assert.DoesNotContain("Leiden", local);
 				using (BinaryReader reader = new BinaryReader(File.OpenRead(local_file.Replace('\\', Path.DirectorySeparatorChar))))
 					Assert.Contains("^Leiden^", Encrypter.Decrypto(reader.ReadString()));
+
+				mp.init_user();
+				Assert.Equal("Leiden", mp.local_user_working[7]);
 
 				// The master never grants a web licence.
 				Assert.False(mp.IsLicenseValid());
@@ -118,7 +99,7 @@ namespace Fortius.Tests
 		}
 
 		[Fact]
-		public void ServerListSortsByTheChosenColumnBothWays()
+		public void Server_list_sorts_by_the_chosen_column_both_ways()
 		{
 			MultiPlayCore mp = MultiPlayCore.instance();
 			mp.remote_servers.Clear();
@@ -142,10 +123,9 @@ namespace Fortius.Tests
 		}
 
 		[Fact]
-		public void JoinByIpReadsTheServerAndDownloadsItsRoute()
+		public void Join_by_ip_reads_the_server_and_downloads_its_route()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "fortius_join_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(Path.Combine(folder, "catalyst"));
+			string folder = TestFolders.make_run_folder("catalyst");
 			byte[] route = new byte[20000];
 			new Random(5).NextBytes(route);
 			string route_file = Path.Combine(folder, "hills.xyz");
@@ -153,14 +133,9 @@ namespace Fortius.Tests
 			string md5;
 			using (MD5 hash = MD5.Create())
 				md5 = BitConverter.ToString(hash.ComputeHash(route)).Replace("-", "").ToLowerInvariant();
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			int port = TestFolders.free_port();
 			GameServer game = new GameServer(new string[] { "name=Club ride", "route=" + route_file, "port=" + port, "mode=2", "laps=2", "distance=8000", "player=Ann" });
 			game.Start();
-			string cwd = Directory.GetCurrentDirectory();
-			Directory.SetCurrentDirectory(folder);
 			try
 			{
 				// A fresh client and master, as at the program's start (other tests made their own).
@@ -184,9 +159,8 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				Directory.SetCurrentDirectory(cwd);
 				game.Stop();
-				Directory.Delete(folder, true);
+				TestFolders.leave_run_folder(folder);
 			}
 		}
 

@@ -11,15 +11,6 @@ using MultiRoute = Fortius.core.rlv.MultiRoute;
 namespace Fortius.Tests
 {
 	/// <summary>
-	/// RealLifeVideo reads the current folder when it is made; this makes it afresh in a test's folder.
-	/// </summary>
-	class RlvFresh : RealLifeVideo
-	{
-		public static RealLifeVideo fresh() { our_singleton = null; return instance(); }
-		public static void drop() { our_singleton = null; }
-	}
-
-	/// <summary>
 	/// An installed video as the catalyst program installs it, written with the program's own writers:
 	/// catalyst\programs\name.pgmf (a slope program over distance), catalyst\video\name.rlv (25 frames a
 	/// second at 0.4 m a frame, its part routes) and the movie in catalyst\video\name\.
@@ -97,26 +88,22 @@ namespace Fortius.Tests
 			return value;
 		}
 
-		// Jobs 8 and 10: an installed video is listed with its part routes; a part route is made,
-		// renamed and another removed (the .rlv follows), a multisession of two parts is saved and
-		// listed on the next start, and the chosen route and its percentage are written where the
-		// video player reads them.
+		// An installed video is listed with its part routes; a part route is made, renamed and
+		// another removed (the .rlv follows), a multisession of two parts is saved and listed on the
+		// next start, and the chosen route and its percentage are written where the video player
+		// reads them.
 		[Fact]
 		public void Video_routes_are_made_renamed_removed_joined_and_written_for_the_start()
 		{
-			string old_dir = Environment.CurrentDirectory;
-			string dir = Path.Combine(Path.GetTempPath(), "rlvjob_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			Environment.CurrentDirectory = dir;
+			string dir = TestFolders.make_run_folder();
 			try
 			{
-				Directory.CreateDirectory("fortius");
 				RlvInstall.install("FR_Alpe", 10, "Whole", 0f, 5000f, "Climb", 1000f, 3000f, "Descent", 3000f, 4500f);
-				// as fix_registry does with two or more videos
+				// catalyst counts as installed only with this setting on; the program's start turns it
+				// on only with the VR program or two or more videos installed, so here it is set by hand
 				new RegSettings("GlobalSettings").Save("ShowCatalyst", true);
-				CatalystDrop.drop();
 
-				RealLifeVideo rlv = RlvFresh.fresh();
+				RealLifeVideo rlv = RealLifeVideo.instance();
 				Assert.True(rlv.is_installed());
 				VideoParcours video = rlv.get_selected_video();
 				Assert.Equal("FR_Alpe", video.get_catalyst_programma().get_name());
@@ -145,7 +132,8 @@ namespace Fortius.Tests
 				duo.save(video);
 
 				// the next start lists it all again
-				rlv = RlvFresh.fresh();
+				RlvReset.reset();
+				rlv = RealLifeVideo.instance();
 				video = rlv.get_selected_video();
 				Assert.Equal(4, video.get_routes().Count);
 				MultiRoute saved = (MultiRoute)video.get_route("Duo");
@@ -173,15 +161,12 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				Environment.CurrentDirectory = old_dir;
-				RlvFresh.drop();
-				CatalystDrop.drop();
-				try { Directory.Delete(dir, true); } catch { }
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 
 		[Fact]
-		public void FramesFollowTheDistancePerFrameOfTheVideo()
+		public void Frames_follow_the_distance_per_frame_of_the_video()
 		{
 			ArrayList dists = new ArrayList();
 			foreach (float[] fd in new float[][] { new float[] { 0, 0.4f }, new float[] { 2500, 0.4f }, new float[] { 2501, 0.8f }, new float[] { 9000, 0.8f } })
@@ -200,7 +185,7 @@ namespace Fortius.Tests
 		}
 
 		[Fact]
-		public void APartRouteIsClippedToItsBeginAndEnd()
+		public void A_part_route_is_clipped_to_its_begin_and_end()
 		{
 			SingleRoute profile = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
 			for (int i = 0; i < 4; i++)
@@ -226,12 +211,9 @@ namespace Fortius.Tests
 		}
 
 		[Fact]
-		public void AMalformedRlvIsRefused()
+		public void A_malformed_rlv_is_refused()
 		{
-			string old_dir = Environment.CurrentDirectory;
-			string dir = Path.Combine(Path.GetTempPath(), "rlvbad_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			Environment.CurrentDirectory = dir;
+			string dir = TestFolders.make_run_folder();
 			try
 			{
 				RlvInstall.install("Bad", 4, "Whole", 0f, 2000f);
@@ -254,8 +236,7 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				Environment.CurrentDirectory = old_dir;
-				try { Directory.Delete(dir, true); } catch { }
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 	}

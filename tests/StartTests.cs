@@ -1,7 +1,5 @@
 using System.Collections;
-using System.IO;
 using System.Reflection;
-using System.Threading;
 using Fortius;
 using Fortius.screen;
 using ralsavik.gui;
@@ -17,13 +15,9 @@ namespace Fortius.Tests
 		[Fact]
 		public void Main_screen_shows_rider_team_and_device()
 		{
-			Directory.SetCurrentDirectory(System.AppDomain.CurrentDomain.BaseDirectory);
-			MenuApp m = MenuApp.instance();
-			m.Init();
+			MenuApp m = TestFolders.start_program();
 			ScreenMain main = m.my_screenmanager.my_main_screen;
 			m.set_screen(main);
-			for (int i = 0; i < 50 && !m.get_fortius_device().interface_is_connected(); i++)
-				Thread.Sleep(100);
 			main.draw(MenuApp.GetDevice());
 
 			ContentBox info = (ContentBox)typeof(ScreenMain).GetField("my_info", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);

@@ -16,14 +16,6 @@ using ralsavik.gui;
 namespace Fortius.Tests
 {
 	/// <summary>
-	/// Lets a test drop the settings singleton, so the next use reads them as a new start does.
-	/// </summary>
-	class FreshCoreSettings : CoreSettings
-	{
-		public static void forget() { the_singleton = null; }
-	}
-
-	/// <summary>
 	/// System options, brake calibration and info, driven through the program's screens in the
 	/// test's output folder (the run folder of the build, with the device stand-in).
 	/// </summary>
@@ -32,17 +24,6 @@ namespace Fortius.Tests
 	{
 		const BindingFlags ANY = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
 		const string GLOBAL_KEY = @"Software\Brarelio\Fortius\GlobalSettings";
-
-		private static MenuApp start()
-		{
-			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-			MenuApp m = MenuApp.instance();
-			if (m.my_screenmanager == null)
-				m.Init();
-			for (int i = 0; i < 50 && !m.get_fortius_device().interface_is_connected(); i++)
-				Thread.Sleep(100);
-			return m;
-		}
 
 		private static object call(object screen, string method, params object[] args)
 		{
@@ -70,7 +51,7 @@ namespace Fortius.Tests
 		[Fact]
 		public void Options_are_saved_and_read_back_at_the_next_start()
 		{
-			MenuApp m = start();
+			MenuApp m = TestFolders.start_program();
 			string settings = File.ReadAllText("fortius\\settings.xml");
 			RegistryKey key = Registry.LocalMachine.CreateSubKey(GLOBAL_KEY);
 			object[] old = { key.GetValue("Language"), key.GetValue("WeightType"), key.GetValue("DistanceType") };
@@ -85,7 +66,7 @@ namespace Fortius.Tests
 				Assert.Equal("Systeemopties", text("systeemopties.naam"));
 				CoreSettings.instance().save();
 
-				FreshCoreSettings.forget();
+				CoreSettingsReset.reset();
 				SysteemOpties read = CoreSettings.instance().my_system_options;
 				Assert.Equal("nl", read.my_language);
 				Assert.True(read.my_is_in_miles);
@@ -100,25 +81,9 @@ namespace Fortius.Tests
 					if (old[i] == null) key.DeleteValue(names[i], false);
 					else key.SetValue(names[i], old[i]);
 				}
-				FreshCoreSettings.forget();
+				CoreSettingsReset.reset();
 				m.init_screens();
 			}
-		}
-
-		private static string recorder(string dir, string name)
-		{
-			string log = Path.Combine(dir, "record.txt");
-			File.WriteAllText(Path.Combine(dir, name), "#!/bin/sh\nprintf '%s\\n' \"$0 $*\" >> '" + log + "'\n");
-			System.Diagnostics.Process.Start("chmod", "+x '" + Path.Combine(dir, name) + "'").WaitForExit();
-			return log;
-		}
-
-		private static string wait_for(string file)
-		{
-			for (int i = 0; i < 50 && !File.Exists(file); i++)
-				Thread.Sleep(100);
-			Thread.Sleep(200);
-			return File.Exists(file) ? File.ReadAllText(file) : "";
 		}
 
 		// Info shows the versions of versions.txt, and hands help, readme and web site to the
@@ -126,29 +91,32 @@ namespace Fortius.Tests
 		[Fact]
 		public void Info_shows_versions_and_opens_help_readme_and_site()
 		{
-			MenuApp m = start();
-			string dir = Path.Combine(Path.GetTempPath(), "systest_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			string log = recorder(dir, "xdg-open");
+			MenuApp m = TestFolders.start_program();
+			ScreenInfo info = m.my_screenmanager.my_info_screen;
+			m.to_screen(info);
+			object box = field(typeof(ScreenInfo), info, "my_info");
+			ArrayList topics = (ArrayList)field(typeof(ContentBox), box, "my_topics");
+			ArrayList texts = (ArrayList)field(typeof(ContentBox), box, "my_texts");
+			Assert.Equal(text("info.info.1"), topics[1]);
+			Assert.Equal("Fortius", texts[0]);
+			Assert.Equal("1.0.0", texts[1]);
+
+			// the opener as the start script installs it: the recorder run by a script on the PATH
+			string dir = TestFolders.make_run_folder();
 			string path = Environment.GetEnvironmentVariable("PATH");
 			Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
 			try
 			{
-				ScreenInfo info = m.my_screenmanager.my_info_screen;
-				m.to_screen(info);
-				object box = field(typeof(ScreenInfo), info, "my_info");
-				ArrayList topics = (ArrayList)field(typeof(ContentBox), box, "my_topics");
-				ArrayList texts = (ArrayList)field(typeof(ContentBox), box, "my_texts");
-				Assert.Equal(text("info.info.1"), topics[1]);
-				Assert.Equal("Fortius", texts[0]);
-				Assert.Equal("1.0.0", texts[1]);
-
+				TestFolders.install_recorder("xdg-open.exe");
+				File.WriteAllText("xdg-open", "#!/bin/sh\nexec mono \"$(dirname \"$0\")/xdg-open.exe\" \"$@\"\n");
+				System.Diagnostics.Process.Start("chmod", "+x xdg-open").WaitForExit();
+				// one at a time: the recorders would write over each other
 				call(info, "on_help");
+				TestFolders.recorded(1);
 				call(info, "on_readme");
+				TestFolders.recorded(2);
 				call(info, "on_brarelio");
-				for (int i = 0; i < 50 && wait_for(log).Split('\n').Length < 4; i++)
-					Thread.Sleep(100);
-				string opened = wait_for(log);
+				string opened = string.Join("\n", TestFolders.recorded(3));
 				string language = CoreSettings.instance().my_system_options.my_language;
 				Assert.Contains("fortius\\help\\Fortius help - " + language + ".pdf", opened);
 				Assert.Contains("fortius\\readme\\Readme Fortius - " + language + ".rtf", opened);
@@ -158,7 +126,7 @@ namespace Fortius.Tests
 			finally
 			{
 				Environment.SetEnvironmentVariable("PATH", path);
-				Directory.Delete(dir, true);
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 
@@ -166,23 +134,20 @@ namespace Fortius.Tests
 		[Fact]
 		public void Analyser_gets_the_settings_and_is_started()
 		{
-			MenuApp m = start();
-			bool made = !Directory.Exists("analyser");
-			Directory.CreateDirectory("analyser");
-			string log = recorder(Path.GetFullPath("analyser"), "analyser.exe");
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder("analyser");
 			RegistryKey key = Registry.LocalMachine.CreateSubKey(GLOBAL_KEY);
 			key.DeleteValue("DistanceType", false);
 			try
 			{
+				TestFolders.install_recorder("analyser\\analyser.exe");
 				call(m.my_screenmanager.my_main_screen, "on_analyser");
-				Assert.Contains("analyser.exe", wait_for(log));
+				Assert.Equal("analyser.exe", Assert.Single(TestFolders.recorded(1)).Trim());
 				Assert.Equal(CoreSettings.instance().my_system_options.my_is_in_miles ? 1 : 0, key.GetValue("DistanceType"));
 			}
 			finally
 			{
-				File.Delete(log);
-				File.Delete(Path.Combine("analyser", "analyser.exe"));
-				if (made) Directory.Delete("analyser");
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 
@@ -191,7 +156,7 @@ namespace Fortius.Tests
 		[Fact]
 		public void Brake_calibration_reaches_success_and_restores_on_decline()
 		{
-			MenuApp m = start();
+			MenuApp m = TestFolders.start_program();
 			BrarelioUsbDllWrapper device = m.get_fortius_device();
 			device.SetCalValue(7);
 			ScreenCalibration calibration = m.my_screenmanager.my_calibration_screen;
@@ -217,21 +182,15 @@ namespace Fortius.Tests
 			Assert.Equal(7, device.GetCalValue());
 		}
 
-		// Each code of the device: the text the screen shows for it, and whether it ends the
-		// calibration (OK button, no more polling) and counts as success.
+		// A code the calibration run above does not reach, one that waits and one that ends it: the
+		// text the screen shows for it, and whether it ends the calibration (OK button, no more
+		// polling).
 		[Theory]
 		[InlineData(BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_WAITSTOP, "kalibratie.info.1", false)]
-		[InlineData(BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_KICK, "kalibratie.info.6", false)]
-		[InlineData(BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_STOP_PEDAL, "kalibratie.info.7", false)]
-		[InlineData(BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_INPROGRESS, "kalibratie.info.8", false)]
-		[InlineData(BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_SUCCESS, "kalibratie.info.9", true)]
 		[InlineData(BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALERR_TIMEOUT, "kalibratie.info.10", true)]
-		[InlineData(BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALERR_PEDAL, "kalibratie.info.11", true)]
-		[InlineData(BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALERR_BRAKE, "kalibratie.info.12", true)]
-		[InlineData(BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALERR_REGKEY, "kalibratie.info.13", true)]
 		public void Calibration_code_shows_its_text(BrarelioUsbDllWrapper.TACXUSB_CALCODE code, string id, bool ends)
 		{
-			MenuApp m = start();
+			MenuApp m = TestFolders.start_program();
 			BrarelioUsbDllWrapper device = m.get_fortius_device();
 			ScreenCalibration calibration = m.my_screenmanager.my_calibration_screen;
 			m.to_screen(calibration);

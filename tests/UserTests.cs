@@ -9,22 +9,6 @@ using Fortius.core.user;
 
 namespace Fortius.Tests
 {
-	/// <summary>
-	/// Tests that change the current folder or the shared settings run one at a time.
-	/// </summary>
-	[CollectionDefinition("current folder", DisableParallelization = true)]
-	public class CurrentFolderCollection {}
-
-	/// <summary>
-	/// A UserManager that reads the users folder afresh, as the program's start does, and becomes the
-	/// program's one (the singleton that Team.rename and User.get_team ask).
-	/// </summary>
-	class FreshUserManager : UserManager
-	{
-		public static UserManager load() { the_singleton = new FreshUserManager(); return the_singleton; }
-		public static UserManager program_one { get {return the_singleton;} set {the_singleton = value;} }
-	}
-
 	[Collection("current folder")]
 	public class UserTests
 	{
@@ -46,26 +30,27 @@ namespace Fortius.Tests
 			return user;
 		}
 
-		[Fact]
-		public void RiderIsSavedChosenReloadedAndRemoved()
+		private static UserManager next_start()
 		{
-			string old_dir = Environment.CurrentDirectory;
-			UserManager program_one = FreshUserManager.program_one;
-			string dir = Path.Combine(Path.GetTempPath(), "usertest_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			Environment.CurrentDirectory = dir;
+			UserManagerReset.reset();
+			return UserManager.instance();
+		}
+
+		[Fact]
+		public void Rider_is_saved_chosen_read_back_and_removed()
+		{
+			string dir = TestFolders.make_run_folder();
 			try
 			{
 				// the files UserManager reads at its start, under the names the program gives them;
 				// Anna is on the read-only list
-				Directory.CreateDirectory("fortius\\users");
 				using (TextWriter w = new StreamWriter("fortius\\users\\teams.xml"))
 					new XmlSerializer(typeof(ArrayList), new Type[] { typeof(Team) }).Serialize(w, new ArrayList());
 				using (TextWriter w = new StreamWriter("fortius\\users\\read_only.xml"))
 					new XmlSerializer(typeof(ArrayList), new Type[] { typeof(string) }).Serialize(w, new ArrayList(new string[] { "Anna" }));
 
 				// as the team screen and the ID card store them
-				UserManager manager = FreshUserManager.load();
+				UserManager manager = next_start();
 				Team team = new Team();
 				team.name = "Club";
 				team.shirt = "Red";
@@ -80,7 +65,7 @@ namespace Fortius.Tests
 				Assert.False(File.Exists("fortius\\users\\.usrf"));
 
 				// the next start
-				manager = FreshUserManager.load();
+				manager = next_start();
 				Assert.Equal("Zoe", manager.current_user.name);
 				Assert.Equal("Red", manager.current_user.team.shirt);
 				User loaded = manager.get_user("Anna");
@@ -103,20 +88,18 @@ namespace Fortius.Tests
 				Assert.True(File.Exists("fortius\\users\\Anna.usrf"));
 				Assert.False(File.Exists("fortius\\users\\Zoe.usrf"));
 				Assert.False(File.Exists("fortius\\users\\Zoe.usrf.xtr"));
-				manager = FreshUserManager.load();
+				manager = next_start();
 				Assert.Null(manager.get_user("Zoe"));
 				Assert.Equal("Anna", manager.current_user.name);
 			}
 			finally
 			{
-				FreshUserManager.program_one = program_one;
-				Environment.CurrentDirectory = old_dir;
-				Directory.Delete(dir, true);
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 
 		[Fact]
-		public void HeartRatesFollowAgeAndTurnover()
+		public void Heart_rates_follow_age_and_turnover()
 		{
 			User user = new User();
 			user.birthday = DateTime.Today.AddYears(-40).AddDays(-1);
@@ -146,7 +129,7 @@ namespace Fortius.Tests
 		}
 
 		[Fact]
-		public void LengthAndWeightAreConverted()
+		public void Length_and_weight_are_converted()
 		{
 			User user = new User();
 			user.set_length(5, 10);

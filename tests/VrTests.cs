@@ -67,7 +67,6 @@ namespace Fortius.Tests
 	class VrStart : VirtualReality
 	{
 		public static VrStart fresh() { VrStart vr = new VrStart(); our_singleton = vr; vr.init(); return vr; }
-		public static void drop() { our_singleton = null; }
 		public void write_start() { write_to_registry(""); }
 	}
 
@@ -77,24 +76,15 @@ namespace Fortius.Tests
 		const string HILLS = "<Terrain><my_name>Hills</my_name><my_day_map>hills</my_day_map><my_night_map></my_night_map>" +
 			"<my_startpoints><StartPoint><name>Village</name><position><X>0</X><Y>0</Y><Z>0</Z></position></StartPoint></my_startpoints></Terrain>";
 
-		// Job 9 and 10: with the VR program's data installed, a terrain and its routes are listed, a
-		// route is chosen, renamed and another removed, and the start writes the choice where the VR
-		// program (and the next start) reads it.
+		// With the VR program's data installed, a terrain and its routes are listed, a route is
+		// chosen, renamed and another removed, and the start writes the choice where the VR program
+		// (and the next start) reads it.
 		[Fact]
 		public void Terrain_and_route_are_chosen_renamed_removed_and_written_for_the_start()
 		{
-			string old_dir = Environment.CurrentDirectory;
-			string dir = Path.Combine(Path.GetTempPath(), "vrjob_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			Environment.CurrentDirectory = dir;
+			string dir = TestFolders.make_run_folder("fortius\\terrains");
 			try
 			{
-				// the rider of a new installation
-				Directory.CreateDirectory("fortius\\users");
-				foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fortius", "users")))
-					File.Copy(file, Path.Combine("fortius", "users", Path.GetFileName(file)));
-				UserManagerDrop.drop();
-				Directory.CreateDirectory("fortius\\terrains");
 				File.WriteAllText("fortius\\terrains\\hills.xml", HILLS);
 				// a description whose map the VR program does not have is left out
 				File.WriteAllText("fortius\\terrains\\moon.xml", HILLS.Replace(">hills<", ">moon<"));
@@ -138,15 +128,12 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				Environment.CurrentDirectory = old_dir;
-				VrStart.drop();
-				UserManagerDrop.drop();
-				try { Directory.Delete(dir, true); } catch { }
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 
 		[Fact]
-		public void RouteLengthIsLapsTimesLapDistanceOnALapTerrain()
+		public void Route_length_is_laps_times_lap_distance_on_a_lap_terrain()
 		{
 			Fortius.core.vr.VrRoute route = new Fortius.core.vr.VrRoute();
 			route.set_length(1234);
@@ -164,7 +151,7 @@ namespace Fortius.Tests
 		}
 
 		[Fact]
-		public void ARouteFileIsReadBackAndRenamedByCopy()
+		public void A_route_file_is_read_back_and_renamed_by_copy()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "vrtest_" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
 			Directory.CreateDirectory(dir);
@@ -206,19 +193,17 @@ namespace Fortius.Tests
 		}
 
 		[Fact]
-		public void AMissingTerrainDescriptionGivesNoTerrain()
+		public void A_missing_terrain_description_gives_no_terrain()
 		{
-			Assert.Null(Terrain.load("no_such_terrain_" + Guid.NewGuid().ToString("N") + ".xml"));
-
-			string name = "vrtest_" + Guid.NewGuid().ToString("N") + ".xml";
-			Directory.CreateDirectory("fortius\\terrains");
-			File.WriteAllText("fortius\\terrains\\" + name,
-				"<Terrain><my_name>Velodrome</my_name><my_day_map>track</my_day_map><my_night_map>trackduister</my_night_map>" +
-				"<my_is_indoor>true</my_is_indoor><my_lap_distance>250</my_lap_distance>" +
-				"<my_startpoints><StartPoint><name>finish</name><position><X>1</X><Y>2</Y><Z>3</Z></position></StartPoint></my_startpoints></Terrain>");
+			string dir = TestFolders.make_run_folder("fortius\\terrains");
 			try
 			{
-				Terrain terrain = Terrain.load(name);
+				Assert.Null(Terrain.load("no_such_terrain.xml"));
+				File.WriteAllText("fortius\\terrains\\velodrome.xml",
+					"<Terrain><my_name>Velodrome</my_name><my_day_map>track</my_day_map><my_night_map>trackduister</my_night_map>" +
+					"<my_is_indoor>true</my_is_indoor><my_lap_distance>250</my_lap_distance>" +
+					"<my_startpoints><StartPoint><name>finish</name><position><X>1</X><Y>2</Y><Z>3</Z></position></StartPoint></my_startpoints></Terrain>");
+				Terrain terrain = Terrain.load("velodrome.xml");
 				Assert.NotNull(terrain);
 				Assert.Equal("Velodrome", terrain.name);
 				Assert.True(terrain.is_indoor());
@@ -232,7 +217,7 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				File.Delete("fortius\\terrains\\" + name);
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 	}

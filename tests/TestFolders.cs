@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+using Fortius.core;
+using Fortius.core.catalyst;
+using Fortius.core.cosmos;
+using Fortius.core.rlv;
+using Fortius.core.user;
+using Fortius.core.vr;
+
+namespace Fortius.Tests
+{
+	/// <summary>
+	/// Tests that change the current folder, the program's singletons or the shared settings run one
+	/// at a time; before the first of them the master server gets a free port (MasterPort).
+	/// </summary>
+	[CollectionDefinition("current folder", DisableParallelization = true)]
+	public class CurrentFolderCollection : ICollectionFixture<MasterPort> {}
+
+	/// <summary>
+	/// MultiPlayCore makes its master once, from FORTIUS_MASTER_URL: without that setting the tests
+	/// point it at a free port of 127.0.0.1, where they start the master stand-in.
+	/// </summary>
+	public class MasterPort
+	{
+		public MasterPort()
+		{
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("FORTIUS_MASTER_URL")))
+				Environment.SetEnvironmentVariable("FORTIUS_MASTER_URL", "http://127.0.0.1:" + TestFolders.free_port() + "/");
+		}
+	}
+
+	// The singletons read the current folder when they are made; these drop them so that the next
+	// use makes them afresh, as a new start does.
+	class CatalystReset : Catalyst { public static void reset() { our_singleton = null; } }
+	class UserManagerReset : UserManager { public static void reset() { the_singleton = null; } }
+	class CosmosReset : Cosmos { public static void reset() { the_singleton = null; } }
+	class RlvReset : RealLifeVideo { public static void reset() { our_singleton = null; } }
+	class VrReset : VirtualReality { public static void reset() { our_singleton = null; } }
+	class CoreSettingsReset : CoreSettings { public static void reset() { the_singleton = null; } }
+
+	static class TestFolders
+	{
+		public static void reset()
+		{
+			CatalystReset.reset();
+			UserManagerReset.reset();
+			CosmosReset.reset();
+			RlvReset.reset();
+			VrReset.reset();
+		}
+
+		/// <summary>
+		/// A run folder of its own as the current folder, with the users folder of a new installation
+		/// (one rider and team) and the given folders; the singletons are made afresh there.
+		/// </summary>
+		public static string make_run_folder(params string[] folders)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "fortius_test_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(dir, "fortius", "users"));
+			foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fortius", "users")))
+				File.Copy(file, Path.Combine(dir, "fortius", "users", Path.GetFileName(file)));
+			Environment.CurrentDirectory = dir;
+			foreach (string folder in folders)
+				Directory.CreateDirectory(folder);
+			reset();
+			return dir;
+		}
+
+		/// <summary>
+		/// Back to the build's run folder; the singletons are made afresh there on their next use.
+		/// </summary>
+		public static void leave_run_folder(string dir)
+		{
+			Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+			reset();
+			Directory.Delete(dir, true);
+		}
+
+		/// <summary>
+		/// The recorder stand-in installed in the current folder under the names of the programs the
+		/// menu starts; it appends "name arguments" to standins.log here.
+		/// </summary>
+		public static void install_recorder(params string[] names)
+		{
+			foreach (string name in names)
+				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Recorder.exe"), name);
+		}
+
+		/// <summary>
+		/// What the recorder stand-ins recorded, once count lines are there (or after 10 s).
+		/// </summary>
+		public static string[] recorded(int count)
+		{
+			for (int i = 0; i < 100 && (!File.Exists("standins.log") || File.ReadAllLines("standins.log").Length < count); i++)
+				Thread.Sleep(100);
+			return File.Exists("standins.log") ? File.ReadAllLines("standins.log") : new string[0];
+		}
+
+		/// <summary>
+		/// A port p free for TCP and UDP, with p + 1 free for TCP too.
+		/// </summary>
+		public static int free_port()
+		{
+			for (int tries = 0; tries < 50; tries++)
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				if (port >= 65534)
+					continue;
+				try
+				{
+					new UdpClient(new IPEndPoint(IPAddress.Loopback, port)).Close();
+					TcpListener next = new TcpListener(IPAddress.Loopback, port + 1);
+					next.Start();
+					next.Stop();
+					return port;
+				}
+				catch (SocketException)
+				{
+				}
+			}
+			throw new InvalidOperationException("no free port");
+		}
+
+		/// <summary>
+		/// The program as MainClass.Main starts it, in the build's run folder with the device stand-in
+		/// connected; made once for all tests.
+		/// </summary>
+		public static MenuApp start_program()
+		{
+			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+			MenuApp m = MenuApp.instance();
+			if (m.my_screenmanager == null)
+				m.Init();
+			for (int i = 0; i < 50 && !m.get_fortius_device().interface_is_connected(); i++)
+				Thread.Sleep(100);
+			return m;
+		}
+	}
+}
