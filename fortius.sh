@@ -24,6 +24,8 @@ test)
 	x=(); [ -n "${DISPLAY:-}" ] || x=(xvfb-run -a -s "-screen 0 1280x1024x24")
 	export MONO_REGISTRY_PATH=$(mktemp -d)
 	trap 'rm -rf "$MONO_REGISTRY_PATH"' EXIT
+	# the tests start the master stand-in on a free port of their own, not on that of a running program
+	unset FORTIUS_MASTER_URL
 	LD_PRELOAD=$iomap "${x[@]}" dotnet test "$here/Fortius.sln"
 	;;
 start)

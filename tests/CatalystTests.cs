@@ -4,7 +4,6 @@ using System.IO;
 using Xunit;
 
 using Fortius.brarelio;
-using Fortius.core;
 using Fortius.core.catalyst;
 using Fortius.core.common;
 using Fortius.core.user;
@@ -129,47 +128,30 @@ namespace Fortius.Tests
 		}
 
 		// The start: the active program, the chosen opponent and the rider are written where the
-		// catalyst program reads them, and the program is started; a machine whose speed is not known
-		// (as under Mono here) hands the start to the executor, with the way back into the menu.
+		// catalyst program reads them, and the program is started through the executor, with the
+		// way back into the menu.
 		[Fact]
 		public void Start_writes_program_opponent_and_rider_and_starts_the_program()
 		{
-			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
-			uint speed = FortiusDevice.instance().my_cpu_speed;
+			string dir = TestFolders.make_training_folder("Climb");
 			try
 			{
-				TestFolders.install_recorder("executor.exe", "catalyst\\Catalyst_Fortius.exe");
-				SingleRoute climb = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
-				climb.add_bar(1000, 2.0);
-				climb.name = "Climb";
-				climb.save();
 				save_ride("catalyst\\runs\\Eddy_Climb.caf", "Eddy", "Climb", 500, 20);
 				Catalyst catalyst = Catalyst.instance();
 				catalyst.select_program("Climb");
 				catalyst.activate_selected();
 				catalyst.selected_opponent = catalyst.selected_opponent + (Opponent) catalyst.active_program.opponents[0];
-
-				FortiusDevice.instance().my_cpu_speed = 0;
 				catalyst.start_it();
 				// Mono splits the arguments shell-style: the backslash is lost
 				Assert.Equal(new string[] { "executor.exe catalystCatalyst_Fortius.exe,Fortius.exe catalyst" }, TestFolders.recorded(1));
-				string program = "", opponent = "", rider = "";
-				int count = 0;
-				new RegSettings("Catalyst").Load("currentprog", ref program);
-				new RegSettings("Catalyst").Load("oppocount", ref count);
-				new RegSettings("Catalyst").Load("oppo0", ref opponent);
-				new RegSettings("PlayerSettings").Load("PlayerName", ref rider);
-				Assert.Equal("Climb", program);
-				Assert.Equal(1, count);
-				Assert.Equal("Eddy_Climb.caf", opponent);
-				Assert.Equal("Rider", rider);
+				Assert.Equal("Climb", TestFolders.setting("Catalyst", "currentprog"));
+				Assert.Equal(1, TestFolders.setting("Catalyst", "oppocount"));
+				Assert.Equal("Eddy_Climb.caf", TestFolders.setting("Catalyst", "oppo0"));
+				Assert.Equal("Rider", TestFolders.setting("PlayerSettings", "PlayerName"));
 			}
 			finally
 			{
-				FortiusDevice.instance().my_cpu_speed = speed;
-				// the menu of the other tests takes its device back
-				FortiusDevice.instance().letMenuAppDo(FortiusDevice.MenuAppEvent.INIT_DEVICE);
-				TestFolders.leave_run_folder(dir);
+				TestFolders.leave_training_folder(dir);
 			}
 		}
 

@@ -4,6 +4,10 @@ using System.IO;
 using System.Security.Cryptography;
 using Xunit;
 
+using Fortius.core.catalyst;
+using Fortius.screen.multi;
+using ralsavik.gui;
+
 namespace Fortius.Tests
 {
 	// The multiplayer classes keep their instances in statics and the join changes the current
@@ -161,6 +165,37 @@ namespace Fortius.Tests
 			{
 				game.Stop();
 				TestFolders.leave_run_folder(folder);
+			}
+		}
+
+		// A server started from its screen: the settings entered are kept where the training program
+		// reads them, and the program chosen there is started as the server through the executor,
+		// with the way back into the menu.
+		[Fact]
+		public void Start_server_keeps_its_settings_and_starts_the_program_as_server()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_training_folder("Hills");
+			try
+			{
+				MultiPlayCore.instance().set_game_mode(MultiPlayCore.GAME_MODE.CL);
+				ScreenStartServer screen = m.my_screenmanager.multi_startserver_screen;
+				m.to_screen(screen);
+				((EditButton)TestFolders.field(typeof(ScreenStartServer), screen, "my_server_name")).set_value("Club ride");
+				((EditButton)TestFolders.field(typeof(ScreenStartServer), screen, "my_port")).set_value("5002");
+				((SelectButton)TestFolders.field(typeof(ScreenStartServer), screen, "my_game_type")).set_value(1);
+				((EditButton)TestFolders.field(typeof(ScreenStartServer), screen, "my_password")).set_value("secret");
+				((SelectButton)TestFolders.field(typeof(ScreenStartServer), screen, "my_brake_type")).set_value(2);
+				TestFolders.call(screen, "on_start_server");
+				Assert.Equal(new string[] { "executor.exe catalystCatalyst_Fortius.exe,Fortius.exe catalyst_mp" }, TestFolders.recorded(1));
+				Assert.Equal("Club ride", TestFolders.setting("MultiPlayer", "ServerName"));
+				Assert.Equal(5002, TestFolders.setting("MultiPlayer", "Port"));
+				Assert.Equal("secret", TestFolders.setting("MultiPlayer", "Password"));
+				Assert.Equal("Hills", TestFolders.setting("Catalyst", "currentprog"));
+			}
+			finally
+			{
+				TestFolders.leave_training_folder(dir);
 			}
 		}
 

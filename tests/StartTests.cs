@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Reflection;
 using Fortius;
 using Fortius.screen;
 using ralsavik.gui;
@@ -20,8 +19,8 @@ namespace Fortius.Tests
 			m.set_screen(main);
 			main.draw(MenuApp.GetDevice());
 
-			ContentBox info = (ContentBox)typeof(ScreenMain).GetField("my_info", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
-			ArrayList texts = (ArrayList)typeof(ContentBox).GetField("my_texts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(info);
+			ContentBox info = (ContentBox)TestFolders.field(typeof(ScreenMain), main, "my_info");
+			ArrayList texts = (ArrayList)TestFolders.field(typeof(ContentBox), info, "my_texts");
 			Assert.Equal("Rider", texts[0]);
 			Assert.Equal("Team", texts[1]);
 			Assert.Equal(" Fortius", texts[2]);

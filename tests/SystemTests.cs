@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Microsoft.Win32;
 using Xunit;
+using static Fortius.Tests.TestFolders;
 
 using Fortius;
 using Fortius.brarelio;
@@ -22,18 +22,7 @@ namespace Fortius.Tests
 	[Collection("current folder")]
 	public class SystemTests
 	{
-		const BindingFlags ANY = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
 		const string GLOBAL_KEY = @"Software\Brarelio\Fortius\GlobalSettings";
-
-		private static object call(object screen, string method, params object[] args)
-		{
-			return screen.GetType().GetMethod(method, ANY).Invoke(screen, args);
-		}
-
-		private static object field(Type type, object obj, string name)
-		{
-			return type.GetField(name, ANY).GetValue(obj);
-		}
 
 		private static string dialog_text(UIScreen screen)
 		{

@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
+using Microsoft.Win32;
 using Xunit;
 
 using Fortius.core;
@@ -45,6 +47,24 @@ namespace Fortius.Tests
 
 	static class TestFolders
 	{
+		public const BindingFlags ANY = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+
+		/// <summary>
+		/// A handler of a screen, called as its button calls it.
+		/// </summary>
+		public static object call(object screen, string method, params object[] args)
+		{
+			return screen.GetType().GetMethod(method, ANY).Invoke(screen, args);
+		}
+
+		/// <summary>
+		/// What a screen or control keeps in a field of its own.
+		/// </summary>
+		public static object field(Type type, object obj, string name)
+		{
+			return type.GetField(name, ANY).GetValue(obj);
+		}
+
 		public static void reset()
 		{
 			CatalystReset.reset();
@@ -82,6 +102,37 @@ namespace Fortius.Tests
 		}
 
 		/// <summary>
+		/// A run folder where a training can start: catalyst installed with one slope program of 2 %
+		/// over 1 km, and the recorder as the executor and the catalyst program. The machine's speed
+		/// is not known (as under Mono here), so a start goes through the executor.
+		/// </summary>
+		public static string make_training_folder(string program)
+		{
+			string dir = make_run_folder("catalyst\\programs", "catalyst\\runs");
+			install_recorder("executor.exe", "catalyst\\Catalyst_Fortius.exe");
+			SingleRoute climb = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
+			climb.add_bar(1000, 2.0);
+			climb.name = program;
+			climb.save();
+			our_cpu_speed = FortiusDevice.instance().my_cpu_speed;
+			FortiusDevice.instance().my_cpu_speed = 0;
+			return dir;
+		}
+
+		private static uint our_cpu_speed;
+
+		/// <summary>
+		/// Back from the training folder; the menu of the other tests takes its device back, as after
+		/// a training.
+		/// </summary>
+		public static void leave_training_folder(string dir)
+		{
+			FortiusDevice.instance().my_cpu_speed = our_cpu_speed;
+			FortiusDevice.instance().letMenuAppDo(FortiusDevice.MenuAppEvent.INIT_DEVICE);
+			leave_run_folder(dir);
+		}
+
+		/// <summary>
 		/// The recorder stand-in installed in the current folder under the names of the programs the
 		/// menu starts; it appends "name arguments" to standins.log here.
 		/// </summary>
@@ -99,6 +150,14 @@ namespace Fortius.Tests
 			for (int i = 0; i < 100 && (!File.Exists("standins.log") || File.ReadAllLines("standins.log").Length < count); i++)
 				Thread.Sleep(100);
 			return File.Exists("standins.log") ? File.ReadAllLines("standins.log") : new string[0];
+		}
+
+		/// <summary>
+		/// A value of the program's settings in the registry, where the training programs read them.
+		/// </summary>
+		public static object setting(string group, string name)
+		{
+			return Registry.LocalMachine.OpenSubKey(@"Software\Brarelio\Fortius\" + group).GetValue(name);
 		}
 
 		/// <summary>
