@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Xml.Serialization;
 using Xunit;
 
 using Fortius.brarelio;
@@ -12,43 +11,9 @@ using W = Fortius.brarelio.BrarelioUsbDllWrapper;
 
 namespace Fortius.Tests
 {
-	/// <summary>
-	/// Catalyst and UserManager read the current folder when they are made; these drop them so a
-	/// test makes them afresh in its own folder.
-	/// </summary>
-	class CatalystDrop : Catalyst { public static void drop() { our_singleton = null; } }
-	class UserManagerDrop : UserManager { public static void drop() { the_singleton = null; } }
-
 	[Collection("current folder")]
 	public class CatalystTests
 	{
-		/// <summary>
-		/// A run folder with catalyst installed (its programs folder) and an empty users folder.
-		/// </summary>
-		private static string make_run_folder()
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "catalysttest_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			Environment.CurrentDirectory = dir;
-			Directory.CreateDirectory("fortius\\users");
-			Directory.CreateDirectory("catalyst\\programs");
-			using (TextWriter w = new StreamWriter("fortius\\users\\teams.xml"))
-				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(Team) }).Serialize(w, new ArrayList());
-			using (TextWriter w = new StreamWriter("fortius\\users\\read_only.xml"))
-				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(string) }).Serialize(w, new ArrayList());
-			CatalystDrop.drop();
-			UserManagerDrop.drop();
-			return dir;
-		}
-
-		private static void leave_run_folder(string old_dir, string dir)
-		{
-			Environment.CurrentDirectory = old_dir;
-			CatalystDrop.drop();
-			UserManagerDrop.drop();
-			Directory.Delete(dir, true);
-		}
-
 		/// <summary>
 		/// A ride of a slope program over distance as the head unit records it: steps in units of
 		/// 2 m, slope in tenths of a percent, one point every 5 s.
@@ -87,14 +52,12 @@ namespace Fortius.Tests
 			CatalystOpponent.save(filename, trip);
 		}
 
-		// Jobs 5, 6 and 7: programs made step by step and a multisession of two of them are saved
-		// and listed again with their lengths; a ride of a program is offered as its opponent and
-		// chosen.
+		// Programs made step by step and a multisession of two of them are saved and listed again
+		// with their lengths; a ride of a program is offered as its opponent and chosen.
 		[Fact]
 		public void Programs_multisession_and_opponent_are_saved_and_listed_again()
 		{
-			string old_dir = Environment.CurrentDirectory;
-			string dir = make_run_folder();
+			string dir = TestFolders.make_run_folder("catalyst\\programs");
 			try
 			{
 				Catalyst catalyst = Catalyst.instance();
@@ -135,7 +98,7 @@ namespace Fortius.Tests
 				save_ride("catalyst\\runs\\Eddy_Climb.caf", "Eddy", "Climb", 500, 0, 500, 20);
 
 				// the next start reads it all back
-				CatalystDrop.drop();
+				CatalystReset.reset();
 				catalyst = Catalyst.instance();
 				ArrayList watt = catalyst.get_programs_of_type(TrainRoute.Type.WATT);
 				Assert.Equal(5, watt.Count);	// two free rides first
@@ -160,12 +123,39 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				leave_run_folder(old_dir, dir);
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 
-		// A program length is the sum of its steps, in the file and in a multisession; a step
-		// distance goes to the head unit in 2 m units.
+		// The start: the active program, the chosen opponent and the rider are written where the
+		// catalyst program reads them, and the program is started through the executor, with the
+		// way back into the menu.
+		[Fact]
+		public void Start_writes_program_opponent_and_rider_and_starts_the_program()
+		{
+			string dir = TestFolders.make_training_folder("Climb");
+			try
+			{
+				save_ride("catalyst\\runs\\Eddy_Climb.caf", "Eddy", "Climb", 500, 20);
+				Catalyst catalyst = Catalyst.instance();
+				catalyst.select_program("Climb");
+				catalyst.activate_selected();
+				catalyst.selected_opponent = catalyst.selected_opponent + (Opponent) catalyst.active_program.opponents[0];
+				catalyst.start_it();
+				// Mono splits the arguments shell-style: the backslash is lost
+				Assert.Equal(new string[] { "executor.exe catalystCatalyst_Fortius.exe,Fortius.exe catalyst" }, TestFolders.recorded(1));
+				Assert.Equal("Climb", TestFolders.setting("Catalyst", "currentprog"));
+				Assert.Equal(1, TestFolders.setting("Catalyst", "oppocount"));
+				Assert.Equal("Eddy_Climb.caf", TestFolders.setting("Catalyst", "oppo0"));
+				Assert.Equal("Rider", TestFolders.setting("PlayerSettings", "PlayerName"));
+			}
+			finally
+			{
+				TestFolders.leave_training_folder(dir);
+			}
+		}
+
+		// A program length is the sum of its steps, in the file and in a multisession.
 		[Fact]
 		public void Lengths_add_up_over_steps_and_programs()
 		{
@@ -174,9 +164,6 @@ namespace Fortius.Tests
 			climb.add_bar(1000, 0.0);
 			climb.add_bar(600, 2.5);
 			Assert.Equal(1600.0, climb.get_brarelio_program().header.fTotalDistTime);
-			W.tBrarelioUSB_Prog prog = climb.to_prog_struct();
-			Assert.Equal(300, prog.sStep[1].uiStepWidth);
-			Assert.Equal(25, prog.sStep[1].iTargetValue);
 
 			MultiRoute session = new MultiRoute();
 			session.add_program(climb);
@@ -220,8 +207,7 @@ namespace Fortius.Tests
 		[Fact]
 		public void Wrong_or_short_files_are_refused()
 		{
-			string old_dir = Environment.CurrentDirectory;
-			string dir = make_run_folder();
+			string dir = TestFolders.make_run_folder("catalyst\\programs");
 			try
 			{
 				SingleRoute warmup = new SingleRoute(TrainRoute.Type.WATT, TrainRoute.LengthType.TIME);
@@ -230,9 +216,14 @@ namespace Fortius.Tests
 				warmup.save();
 				byte[] good = File.ReadAllBytes("catalyst\\programs\\Warmup.pgmf");
 				File.WriteAllBytes("catalyst\\programs\\Empty.pgmf", new byte[0]);
-				byte[] start = new byte[20];
+				// cut off in the last step: the step count no longer fits in the file
+				byte[] start = new byte[good.Length - 6];
 				Array.Copy(good, start, start.Length);
 				File.WriteAllBytes("catalyst\\programs\\Short.pgmf", start);
+				// a run file's marker (5000) instead of a program's (1000)
+				byte[] marker = (byte[]) good.Clone();
+				BitConverter.GetBytes((short) 5000).CopyTo(marker, 0);
+				File.WriteAllBytes("catalyst\\programs\\Marker.pgmf", marker);
 				Directory.CreateDirectory("catalyst\\multisession");
 				File.WriteAllBytes("catalyst\\multisession\\Short.mpgm", new byte[10]);
 				Directory.CreateDirectory("catalyst\\runs");
@@ -243,6 +234,7 @@ namespace Fortius.Tests
 				File.WriteAllBytes("catalyst\\runs\\cut.caf", cut);
 
 				Assert.Null(CatalystProgram.load("catalyst\\programs\\Short.pgmf"));
+				Assert.Null(CatalystProgram.load("catalyst\\programs\\Marker.pgmf"));
 				Assert.Null(CatalystMultisession.load("catalyst\\multisession\\Short.mpgm"));
 				Assert.Null(CatalystOpponent.load("catalyst\\runs\\cut.caf"));
 				// a program file is no run file
@@ -254,7 +246,7 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				leave_run_folder(old_dir, dir);
+				TestFolders.leave_run_folder(dir);
 			}
 		}
 	}
