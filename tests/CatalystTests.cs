@@ -32,6 +32,7 @@ namespace Fortius.Tests
 			Environment.CurrentDirectory = dir;
 			Directory.CreateDirectory("fortius\\users");
 			Directory.CreateDirectory("catalyst\\programs");
+			Directory.CreateDirectory("catalyst\\runs");
 			using (TextWriter w = new StreamWriter("fortius\\users\\teams.xml"))
 				new XmlSerializer(typeof(ArrayList), new Type[] { typeof(Team) }).Serialize(w, new ArrayList());
 			using (TextWriter w = new StreamWriter("fortius\\users\\read_only.xml"))

@@ -65,6 +65,9 @@ namespace ralsavik
 				my_right_icons = new System.Collections.ArrayList();
 				left_topic_font_size = right_topic_font_size = 0.7;
 				left_text_font_size = right_text_font_size = input_text_font_size = 0.5;
+				// Topics white and text purple, as on the InfoBox beside it.
+				left_topic_font_color = right_topic_font_color = Color.FromArgb(255, 255, 255);
+				left_text_font_color = right_text_font_color = input_text_font_color = Color.FromArgb(79, 31, 145);
 				set_screen_location(new Point(0, 0));
 			}
 

@@ -325,9 +325,9 @@ namespace Fortius.core
 			my_soldetro_collisions = 1 - my_soldetro_collisions;
 			regsettings.Load("bike", ref my_soldetro_bike );
 			// The same field as the Catalyst sound setting, so reading soldeTro overwrites the value
-			// read from the Catalyst key.
-			regsettings.Load("sound", ref my_catalyst_sound);
-			my_catalyst_sound = 1 - my_catalyst_sound;
+			// read from the Catalyst key; only a value that soldeTro holds is inverted.
+			if (regsettings.Load("sound", ref my_catalyst_sound))
+				my_catalyst_sound = 1 - my_catalyst_sound;
 			regsettings.Load("cyclistspos", ref my_soldetro_cyclist_pos );
 			my_soldetro_cyclist_pos = 1 - my_soldetro_cyclist_pos;
 			regsettings.Load("traininginfo", ref my_soldetro_traininginfo );

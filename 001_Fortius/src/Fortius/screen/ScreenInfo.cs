@@ -370,10 +370,13 @@ namespace Fortius.screen
 
     /// <summary>
     /// Hands a document or URL to the desktop's opener. Mono's shell execute does not reach
-    /// xdg-open, so on Unix the opener is started by name (quoted, so the name stays whole).
+    /// xdg-open, so on Unix the opener is started by name (quoted, so the name stays whole). A
+    /// missing local file fails as Process.Start fails on it.
     /// </summary>
     public static void open(string name)
     {
+      if (!name.Contains("://") && !File.Exists(name))
+        throw new System.ComponentModel.Win32Exception(2);
       if (Environment.OSVersion.Platform == PlatformID.Unix)
         System.Diagnostics.Process.Start("xdg-open", "\"" + name + "\"");
       else

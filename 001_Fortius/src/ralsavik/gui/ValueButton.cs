@@ -407,8 +407,8 @@ namespace ralsavik.gui
         {
             if (is_down())
             {
-                // Only digits, separators and minus reach the edit box.
-                if (c == '.' || c == ',' || c == '-' || (c >= '0' && c <= '9'))
+                // Only digits, separators, minus and the ':' of a time reach the edit box.
+                if (c == '.' || c == ',' || c == '-' || c == ':' || (c >= '0' && c <= '9'))
                 {
                     my_editbox.handle_key_event(c);
                 }

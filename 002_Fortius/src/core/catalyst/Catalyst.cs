@@ -262,10 +262,6 @@ namespace Fortius.core.catalyst
 				route.clear_opponents();
 			}
 			// And then load
-			if (!Directory.Exists("catalyst\\runs\\"))
-			{	// No rides yet
-				Directory.CreateDirectory("catalyst\\runs\\");
-			}
 			DirectoryInfo dir_inf = new DirectoryInfo("catalyst\\runs\\");
 			FileInfo[] files = dir_inf.GetFiles("*.caf");
 

@@ -257,8 +257,9 @@ namespace Fortius.screen.catalyst
 
 				case Action.REMOVE:
 					// The dialog only asks for confirmation; removal happens in on_remove_ok,
-					// which acts on the program selected just above.
-					open_remove_dialog();
+					// which acts on the program selected just above. Free rides are kept, as in
+					// MODIFY.
+					if(i >= 2) open_remove_dialog();
 					set_no_action();
 					break;
 

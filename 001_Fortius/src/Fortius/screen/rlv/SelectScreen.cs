@@ -216,6 +216,10 @@ namespace Fortius.screen.rlv
                     }
                     my_remove_button.set_selectable(true);
                     my_remove_button.set_state(Component.State.NORMAL);
+                    // Remove mode ends here whatever the dialog's outcome, and the routes of the
+                    // video now selected are shown.
+                    my_action = Action.NONE;
+                    on_video_change(i);
                     break;
             }
         }
@@ -358,6 +362,7 @@ namespace Fortius.screen.rlv
 
                     my_remove_button.set_selectable(true);
                     my_remove_button.set_state(Component.State.NORMAL);
+                    my_action = Action.NONE;
                     break;
             }
 
@@ -367,14 +372,12 @@ namespace Fortius.screen.rlv
         }
 
         /// <summary>
-        /// Marks multi-part session rows with an icon drawn just left of the row. A video picked
-        /// for removal is selected before the table shows its routes, so rows past its routes get
-        /// no icon.
+        /// Marks multi-part session rows with an icon drawn just left of the row.
         /// </summary>
         protected void on_draw_item(int x, int y, int item_nr)
         {
             ArrayList arr = RealLifeVideo.instance().selected_video.routes;
-            if (item_nr < arr.Count && arr[item_nr] is MultiRoute)
+            if (arr[item_nr] is MultiRoute)
             {
                 App.SEngine.SetTexture(Resources.instance().my_image_bundle3);
                 App.SEngine.AddToBuffer(new Rectangle(547, 515, 23, 21), new Rectangle(x - 27, y + 7, 23, 21));
@@ -560,7 +563,7 @@ namespace Fortius.screen.rlv
                     // The new highlight range goes to every route like the old one. Scaled copies
                     // therefore keep the same section as their source. It is saved before the
                     // rename question is asked.
-                    PartRoute old_route = (PartRoute)video.partroutes[my_parcours_table.get_selection()];
+                    PartRoute old_route = (PartRoute)video.selected_route;
 
                     ArrayList routes = video.get_routes_like(old_route);
                     foreach (PartRoute route in routes)

@@ -13,6 +13,14 @@ namespace Fortius.screen.user
     /// </summary>
     protected void on_save_ok()
     {
+      // A name that another rider already has is refused, as ScreenTeam refuses a team name, and
+      // nothing is saved.
+      Fortius.core.user.User other = Fortius.core.user.UserManager.instance().get_user(my_name.get_value());
+      if (other != null && other != my_user)
+      {
+        open_error_dialog("\"" + my_name.get_value() + "\" " + Language.get_text("trainingsprogrammanieuw.dialoog.1"));
+        return;
+      }
       // Name, e-mail, country and notes have no validate handler, so they are taken from their
       // fields here; the other fields were already taken over when they were validated.
       on_validate_name();

@@ -638,6 +638,12 @@ namespace Fortius.screen.vr
 
         protected void on_name_ok()
         {
+            // A blank name is refused as the catalyst and video screens refuse it.
+            if (my_dialog_name.get_value().Trim() == "")
+            {
+                open_name_dialog(Language.get_text("trainingsprogrammanieuw.dialoog.0"));
+                return;
+            }
             set_no_action();
 
             int selected = my_parcours.get_selection();
