@@ -2,12 +2,15 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Xml.Serialization;
+using System.Windows.Forms;
 using Xunit;
 
 using Fortius.brarelio;
+using Fortius.screen.catalyst;
 using Fortius.core.catalyst;
 using Fortius.core.common;
 using Fortius.core.user;
+using ralsavik.gui;
 using W = Fortius.brarelio.BrarelioUsbDllWrapper;
 
 namespace Fortius.Tests
@@ -162,6 +165,42 @@ namespace Fortius.Tests
 			finally
 			{
 				leave_run_folder(old_dir, dir);
+			}
+		}
+
+		// Job 5: on the programs screen a free ride is not offered for removal, and a step time is
+		// typed as "m:ss".
+		[Fact]
+		public void Free_rides_stay_and_step_times_are_typed_with_a_colon()
+		{
+			MenuApp m = SystemTests.start();
+			string old_dir = Environment.CurrentDirectory;
+			string dir = make_run_folder();
+			try
+			{
+				ScreenTrainProgram programs = m.my_screenmanager.my_train_program;
+				m.to_screen(programs);
+				SystemTests.call(programs, "on_type_change", (int)TrainRoute.Type.WATT);
+				SystemTests.call(programs, "on_remove");
+				SystemTests.call(programs, "on_program_change", 0);
+				Assert.Null(SystemTests.dialog_text(programs));
+
+				ValueButton time = new ValueButton(0, 0, "Time");
+				time.set_has_time(true);
+				time.set_border_values(0, 3600);
+				time.set_value(60);
+				time.activate(true);
+				for (int i = 0; i < 5; i++)
+					time.handle_key_event(new KeyEventArgs(Keys.Delete), true);
+				foreach (char c in "5:00")
+					time.handle_key_event(c);
+				time.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Equal(300, time.get_value());
+			}
+			finally
+			{
+				leave_run_folder(old_dir, dir);
+				m.set_screen(m.my_screenmanager.my_main_screen);
 			}
 		}
 

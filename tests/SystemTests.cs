@@ -33,7 +33,7 @@ namespace Fortius.Tests
 		const BindingFlags ANY = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
 		const string GLOBAL_KEY = @"Software\Brarelio\Fortius\GlobalSettings";
 
-		private static MenuApp start()
+		internal static MenuApp start()
 		{
 			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
 			MenuApp m = MenuApp.instance();
@@ -44,17 +44,17 @@ namespace Fortius.Tests
 			return m;
 		}
 
-		private static object call(object screen, string method, params object[] args)
+		internal static object call(object screen, string method, params object[] args)
 		{
 			return screen.GetType().GetMethod(method, ANY).Invoke(screen, args);
 		}
 
-		private static object field(Type type, object obj, string name)
+		internal static object field(Type type, object obj, string name)
 		{
 			return type.GetField(name, ANY).GetValue(obj);
 		}
 
-		private static string dialog_text(UIScreen screen)
+		internal static string dialog_text(UIScreen screen)
 		{
 			Dialog dialog = (Dialog)field(typeof(UIScreen), screen, "my_dialog");
 			return dialog == null ? null : string.Join(" ", (string[])((ArrayList)field(typeof(Dialog), dialog, "my_text")).ToArray(typeof(string)));

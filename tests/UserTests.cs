@@ -6,6 +6,8 @@ using Xunit;
 
 using Fortius.core;
 using Fortius.core.user;
+using Fortius.screen.user;
+using ralsavik.gui;
 
 namespace Fortius.Tests
 {
@@ -112,6 +114,34 @@ namespace Fortius.Tests
 				FreshUserManager.program_one = program_one;
 				Environment.CurrentDirectory = old_dir;
 				Directory.Delete(dir, true);
+			}
+		}
+
+		// Job 2: the ID card refuses a new rider under the name of another rider with the dialog
+		// of a taken team name, and that rider's file stays as it was.
+		[Fact]
+		public void ATakenRiderNameIsRefused()
+		{
+			MenuApp m = SystemTests.start();
+			UserManagerDrop.drop();
+			byte[] rider = File.ReadAllBytes("fortius\\users\\Rider.usrf");
+			ScreenIdCard card = m.my_screenmanager.my_id_card;
+			ScreenIdCard.my_user = new User();
+			ScreenIdCard.my_user.team_name = "Team";
+			ScreenIdCard.my_action = ScreenIdCard.Action.NEW;
+			try
+			{
+				m.to_screen(card);
+				((EditButton)SystemTests.field(typeof(ScreenIdCard), card, "my_name")).set_value("Rider");
+				SystemTests.call(card, "on_save_ok");
+				Assert.Equal("\"Rider\" " + Language.get_text("trainingsprogrammanieuw.dialoog.1"), SystemTests.dialog_text(card));
+				Assert.Equal(rider, File.ReadAllBytes("fortius\\users\\Rider.usrf"));
+			}
+			finally
+			{
+				ScreenIdCard.my_action = ScreenIdCard.Action.VIEW;
+				m.set_screen(m.my_screenmanager.my_main_screen);
+				UserManagerDrop.drop();
 			}
 		}
 
