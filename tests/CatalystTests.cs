@@ -1,12 +1,15 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 using Fortius.brarelio;
 using Fortius.core.catalyst;
 using Fortius.core.common;
 using Fortius.core.user;
+using Fortius.screen.catalyst;
+using ralsavik.gui;
 using W = Fortius.brarelio.BrarelioUsbDllWrapper;
 
 namespace Fortius.Tests
@@ -57,7 +60,7 @@ namespace Fortius.Tests
 		[Fact]
 		public void Programs_multisession_and_opponent_are_saved_and_listed_again()
 		{
-			string dir = TestFolders.make_run_folder("catalyst\\programs");
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
 			try
 			{
 				Catalyst catalyst = Catalyst.instance();
@@ -155,6 +158,41 @@ namespace Fortius.Tests
 			}
 		}
 
+		// On the programs screen a free ride is not offered for removal, and a step time is typed
+		// as "m:ss".
+		[Fact]
+		public void Free_rides_stay_and_step_times_are_typed_with_a_colon()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
+			try
+			{
+				ScreenTrainProgram programs = m.my_screenmanager.my_train_program;
+				m.to_screen(programs);
+				TestFolders.call(programs, "on_type_change", (int)TrainRoute.Type.WATT);
+				TestFolders.call(programs, "on_remove");
+				TestFolders.call(programs, "on_program_change", 0);
+				Assert.Null(SystemTests.dialog_text(programs));
+
+				ValueButton time = new ValueButton(0, 0, "Time");
+				time.set_has_time(true);
+				time.set_border_values(0, 3600);
+				time.set_value(60);
+				time.activate(true);
+				for (int i = 0; i < 5; i++)
+					time.handle_key_event(new KeyEventArgs(Keys.Delete), true);
+				foreach (char c in "5:00")
+					time.handle_key_event(c);
+				time.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Equal(300, time.get_value());
+			}
+			finally
+			{
+				m.set_screen(m.my_screenmanager.my_main_screen);
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
 		// A program length is the sum of its steps, in the file and in a multisession.
 		[Fact]
 		public void Lengths_add_up_over_steps_and_programs()
@@ -207,7 +245,7 @@ namespace Fortius.Tests
 		[Fact]
 		public void Wrong_or_short_files_are_refused()
 		{
-			string dir = TestFolders.make_run_folder("catalyst\\programs");
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
 			try
 			{
 				SingleRoute warmup = new SingleRoute(TrainRoute.Type.WATT, TrainRoute.LengthType.TIME);

@@ -62,7 +62,7 @@ namespace Fortius.Tests
 		public void Rider_program_and_score_go_to_the_device_and_come_back()
 		{
 			// the device stand-in keeps its memory in "trainer" there
-			string dir = TestFolders.make_run_folder("catalyst\\programs", "cosmos\\runs");
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs", "cosmos\\runs");
 			try
 			{
 				Cosmos cosmos = Cosmos.instance();

@@ -24,7 +24,7 @@ namespace Fortius.Tests
 	{
 		const string GLOBAL_KEY = @"Software\Brarelio\Fortius\GlobalSettings";
 
-		private static string dialog_text(UIScreen screen)
+		internal static string dialog_text(UIScreen screen)
 		{
 			Dialog dialog = (Dialog)field(typeof(UIScreen), screen, "my_dialog");
 			return dialog == null ? null : string.Join(" ", (string[])((ArrayList)field(typeof(Dialog), dialog, "my_text")).ToArray(typeof(string)));
@@ -76,7 +76,7 @@ namespace Fortius.Tests
 		}
 
 		// Info shows the versions of versions.txt, and hands help, readme and web site to the
-		// desktop's opener.
+		// desktop's opener; a help file that is missing shows the screen's message instead.
 		[Fact]
 		public void Info_shows_versions_and_opens_help_readme_and_site()
 		{
@@ -91,7 +91,12 @@ namespace Fortius.Tests
 			Assert.Equal("1.0.0", texts[1]);
 
 			// the opener as the start script installs it: the recorder run by a script on the PATH
-			string dir = TestFolders.make_run_folder();
+			string language = CoreSettings.instance().my_system_options.my_language;
+			string help = "fortius\\help\\Fortius help - " + language + ".pdf";
+			string readme = "fortius\\readme\\Readme Fortius - " + language + ".rtf";
+			string dir = TestFolders.make_run_folder("fortius\\help", "fortius\\readme");
+			File.WriteAllText(help, "");
+			File.WriteAllText(readme, "");
 			string path = Environment.GetEnvironmentVariable("PATH");
 			Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
 			try
@@ -106,11 +111,14 @@ namespace Fortius.Tests
 				TestFolders.recorded(2);
 				call(info, "on_brarelio");
 				string opened = string.Join("\n", TestFolders.recorded(3));
-				string language = CoreSettings.instance().my_system_options.my_language;
-				Assert.Contains("fortius\\help\\Fortius help - " + language + ".pdf", opened);
-				Assert.Contains("fortius\\readme\\Readme Fortius - " + language + ".rtf", opened);
+				Assert.Contains(help, opened);
+				Assert.Contains(readme, opened);
 				Assert.Contains("http://www.brarelio.example", opened);
 				Assert.Null(field(typeof(UIScreen), info, "my_dialog"));
+
+				File.Delete(help);
+				call(info, "on_help");
+				Assert.Equal(text("info.info.12"), dialog_text(info));
 			}
 			finally
 			{

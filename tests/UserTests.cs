@@ -6,6 +6,8 @@ using Xunit;
 
 using Fortius.core;
 using Fortius.core.user;
+using Fortius.screen.user;
+using ralsavik.gui;
 
 namespace Fortius.Tests
 {
@@ -94,6 +96,34 @@ namespace Fortius.Tests
 			}
 			finally
 			{
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
+		// The ID card refuses a new rider under the name of another rider with the dialog
+		// of a taken team name, and that rider's file stays as it was.
+		[Fact]
+		public void Taken_rider_name_is_refused()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder();
+			byte[] rider = File.ReadAllBytes("fortius\\users\\Rider.usrf");
+			ScreenIdCard card = m.my_screenmanager.my_id_card;
+			ScreenIdCard.my_user = new User();
+			ScreenIdCard.my_user.team_name = "Team";
+			ScreenIdCard.my_action = ScreenIdCard.Action.NEW;
+			try
+			{
+				m.to_screen(card);
+				((EditButton)TestFolders.field(typeof(ScreenIdCard), card, "my_name")).set_value("Rider");
+				TestFolders.call(card, "on_save_ok");
+				Assert.Equal("\"Rider\" " + Language.get_text("trainingsprogrammanieuw.dialoog.1"), SystemTests.dialog_text(card));
+				Assert.Equal(rider, File.ReadAllBytes("fortius\\users\\Rider.usrf"));
+			}
+			finally
+			{
+				ScreenIdCard.my_action = ScreenIdCard.Action.VIEW;
+				m.set_screen(m.my_screenmanager.my_main_screen);
 				TestFolders.leave_run_folder(dir);
 			}
 		}
