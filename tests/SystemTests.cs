@@ -41,7 +41,9 @@ namespace Fortius.Tests
 		public void Options_are_saved_and_read_back_at_the_next_start()
 		{
 			MenuApp m = TestFolders.start_program();
-			string settings = File.ReadAllText("fortius\\settings.xml");
+			string dir = TestFolders.make_run_folder("fortius\\languages");
+			foreach (string file in new string[] { "settings.xml", "languages\\en.xml", "languages\\nl.xml" })
+				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fortius\\" + file), "fortius\\" + file);
 			RegistryKey key = Registry.LocalMachine.CreateSubKey(GLOBAL_KEY);
 			object[] old = { key.GetValue("Language"), key.GetValue("WeightType"), key.GetValue("DistanceType") };
 			try
@@ -63,7 +65,7 @@ namespace Fortius.Tests
 			}
 			finally
 			{
-				File.WriteAllText("fortius\\settings.xml", settings);
+				TestFolders.leave_run_folder(dir);
 				string[] names = { "Language", "WeightType", "DistanceType" };
 				for (int i = 0; i < names.Length; i++)
 				{
