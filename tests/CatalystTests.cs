@@ -172,7 +172,7 @@ namespace Fortius.Tests
 				TestFolders.call(programs, "on_type_change", (int)TrainRoute.Type.WATT);
 				TestFolders.call(programs, "on_remove");
 				TestFolders.call(programs, "on_program_change", 0);
-				Assert.Null(SystemTests.dialog_text(programs));
+				Assert.Null(TestFolders.dialog_text(programs));
 
 				ValueButton time = new ValueButton(0, 0, "Time");
 				time.set_has_time(true);

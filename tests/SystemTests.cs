@@ -24,12 +24,6 @@ namespace Fortius.Tests
 	{
 		const string GLOBAL_KEY = @"Software\Brarelio\Fortius\GlobalSettings";
 
-		internal static string dialog_text(UIScreen screen)
-		{
-			Dialog dialog = (Dialog)field(typeof(UIScreen), screen, "my_dialog");
-			return dialog == null ? null : string.Join(" ", (string[])((ArrayList)field(typeof(Dialog), dialog, "my_text")).ToArray(typeof(string)));
-		}
-
 		private static string text(string id)
 		{
 			return Language.get_text(id);

@@ -13,6 +13,8 @@ using Fortius.core.cosmos;
 using Fortius.core.rlv;
 using Fortius.core.user;
 using Fortius.core.vr;
+using ralsavik;
+using ralsavik.gui;
 
 namespace Fortius.Tests
 {
@@ -63,6 +65,15 @@ namespace Fortius.Tests
 		public static object field(Type type, object obj, string name)
 		{
 			return type.GetField(name, ANY).GetValue(obj);
+		}
+
+		/// <summary>
+		/// The text of the dialog a screen shows, or null when it shows none.
+		/// </summary>
+		public static string dialog_text(UIScreen screen)
+		{
+			Dialog dialog = (Dialog)field(typeof(UIScreen), screen, "my_dialog");
+			return dialog == null ? null : string.Join(" ", (string[])((System.Collections.ArrayList)field(typeof(Dialog), dialog, "my_text")).ToArray(typeof(string)));
 		}
 
 		public static void reset()

@@ -117,7 +117,7 @@ namespace Fortius.Tests
 				m.to_screen(card);
 				((EditButton)TestFolders.field(typeof(ScreenIdCard), card, "my_name")).set_value("Rider");
 				TestFolders.call(card, "on_save_ok");
-				Assert.Equal("\"Rider\" " + Language.get_text("trainingsprogrammanieuw.dialoog.1"), SystemTests.dialog_text(card));
+				Assert.Equal("\"Rider\" " + Language.get_text("trainingsprogrammanieuw.dialoog.1"), TestFolders.dialog_text(card));
 				Assert.Equal(rider, File.ReadAllBytes("fortius\\users\\Rider.usrf"));
 			}
 			finally
