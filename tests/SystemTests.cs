@@ -49,6 +49,10 @@ namespace Fortius.Tests
 				call(options, "on_change_weight", 1);
 				call(options, "on_close");
 				Assert.Equal("Systeemopties", text("systeemopties.naam"));
+				// the VR switches while the VR program has not written its registry key
+				Registry.LocalMachine.DeleteSubKeyTree(@"Software\Brarelio\Fortius\soldeTro", false);
+				Func<int[]> vr = () => { CoreSettings c = CoreSettings.instance(); return new int[] { c.my_soldetro_collisions, c.my_soldetro_cyclist_pos, c.my_soldetro_traininginfo, c.my_soldetro_guide, c.my_soldetro_steer }; };
+				int[] switches = vr();
 				CoreSettings.instance().save();
 
 				CoreSettingsReset.reset();
@@ -56,6 +60,7 @@ namespace Fortius.Tests
 				Assert.Equal("nl", read.my_language);
 				Assert.True(read.my_is_in_miles);
 				Assert.True(read.my_is_in_lbs);
+				Assert.Equal(switches, vr());
 			}
 			finally
 			{

@@ -319,25 +319,25 @@ namespace Fortius.core
 			regsettings.Load("steerleft", ref my_steering_left);
 			regsettings.Load("steermiddle", ref my_steering_straight);
 			regsettings.Load("cameraposition", ref my_soldetro_camerastand);
-			regsettings.Load("collisions", ref my_soldetro_collisions);
 			// The soldeTro key stores these flags inverted. 1 - x maps 0 to 1 and 1 to 0, matching
-			// the 1 - x used when writing.
-			my_soldetro_collisions = 1 - my_soldetro_collisions;
+			// the 1 - x used when writing; only a value that the key holds is inverted.
+			if (regsettings.Load("collisions", ref my_soldetro_collisions))
+				my_soldetro_collisions = 1 - my_soldetro_collisions;
 			regsettings.Load("bike", ref my_soldetro_bike );
 			// The same field as the Catalyst sound setting, so reading soldeTro overwrites the value
-			// read from the Catalyst key; only a value that soldeTro holds is inverted.
+			// read from the Catalyst key.
 			if (regsettings.Load("sound", ref my_catalyst_sound))
 				my_catalyst_sound = 1 - my_catalyst_sound;
-			regsettings.Load("cyclistspos", ref my_soldetro_cyclist_pos );
-			my_soldetro_cyclist_pos = 1 - my_soldetro_cyclist_pos;
-			regsettings.Load("traininginfo", ref my_soldetro_traininginfo );
-			my_soldetro_traininginfo = 1 - my_soldetro_traininginfo;
-			regsettings.Load("guide", ref my_soldetro_guide );
-			my_soldetro_guide = 1 - my_soldetro_guide;
+			if (regsettings.Load("cyclistspos", ref my_soldetro_cyclist_pos ))
+				my_soldetro_cyclist_pos = 1 - my_soldetro_cyclist_pos;
+			if (regsettings.Load("traininginfo", ref my_soldetro_traininginfo ))
+				my_soldetro_traininginfo = 1 - my_soldetro_traininginfo;
+			if (regsettings.Load("guide", ref my_soldetro_guide ))
+				my_soldetro_guide = 1 - my_soldetro_guide;
 			// The countdown is shared with Catalyst; the soldeTro value wins when both are read.
 			regsettings.Load("countdown", ref my_catalyst_countdown );
-			regsettings.Load("steer", ref my_soldetro_steer );
-			my_soldetro_steer = 1 - my_soldetro_steer;
+			if (regsettings.Load("steer", ref my_soldetro_steer ))
+				my_soldetro_steer = 1 - my_soldetro_steer;
 			regsettings.Load("winddirection", ref my_soldetro_winddirection);
 			regsettings.Load("windstrength", ref my_soldetro_windspeed);
 			regsettings.Load("weather", ref my_soldetro_weather);
