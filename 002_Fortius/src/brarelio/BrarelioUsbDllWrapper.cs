@@ -49,9 +49,11 @@ namespace Fortius.brarelio
             Trace.WriteLine("------BrarelioUsbWrapper construction --------");
             Trace.Flush();
 
-            // Due time 0 with an infinite period gives a single immediate tick. OnTimer re-arms
+            // The timer is made stopped and then given due time 0, so its single immediate tick
+            // comes only after m_Timer is assigned (OnTimer returns while it is null). OnTimer re-arms
             // the timer itself each time, and the first tick is the one that opens the device.
-            m_Timer = new Timer(new TimerCallback(OnTimer), null, 0, Timeout.Infinite);
+            m_Timer = new Timer(new TimerCallback(OnTimer), null, Timeout.Infinite, Timeout.Infinite);
+            m_Timer.Change(0, Timeout.Infinite);
         }
 
         public void Dispose()
