@@ -6,6 +6,7 @@ using Xunit;
 using Fortius.brarelio;
 using Fortius.core;
 using Fortius.core.catalyst;
+using Fortius.core.common;
 using Fortius.core.cosmos;
 using Fortius.core.user;
 using W = Fortius.brarelio.BrarelioUsbDllWrapper;
@@ -123,7 +124,9 @@ namespace Fortius.Tests
 				Assert.True(File.Exists("cosmos\\runs\\Morning.cof"));
 				// on the program's next start the run belongs to the program it was ridden on
 				CatalystReset.reset();
-				Assert.Equal(1, ((SingleRoute)Catalyst.instance().get_program("Hills")).get_cosmos_opponents().Count);
+				Opponent morning = (Opponent)Assert.Single(((SingleRoute)Catalyst.instance().get_program("Hills")).get_cosmos_opponents().ToArray());
+				// exported again as the export screen hands it on, with the device's whole watts
+				Assert.Equal(210, morning.to_tacxusb_struct().aTripPoints[0].uiPower);
 
 				cosmos.remove_opponent(0);
 				Assert.Equal(0, device.get_trips().Count);

@@ -76,7 +76,7 @@ namespace Fortius.brarelio
             public float            position;               // Meters travelled
             public byte             heartRate;              // Heart rate in BPM
             public byte             cadence;                // Cadence in RPM
-            public short            wattage;                // Watts
+            public short            wattage;                // Power in watts * 10
             public short            speed;                  // Speed in kmh * 10
         }
 

@@ -219,7 +219,8 @@ namespace Fortius.core.common
 				item.uiDistIncr = (ushort)((log_item.position - runDepartureDistance)*100.0f);
 				runDepartureDistance = log_item.position;
 
-				item.uiPower = (ushort)log_item.wattage;
+				// The run holds tenths of a watt, the device whole watts (the import multiplies by 10).
+				item.uiPower = (ushort)(log_item.wattage / 10);
 				item.ucCadence = log_item.cadence;
 				item.ucHeart = log_item.heartRate;
 				my_trip_struct.aTripPoints.set_point_at(i, item);
