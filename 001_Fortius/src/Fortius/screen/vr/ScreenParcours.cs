@@ -183,7 +183,8 @@ namespace Fortius.screen.vr
             {
                 my_show_free_ride = false;
                 on_terrain_change(my_terraintable.get_selection());
-                my_remove_button.enable(false);
+                // no steering any more, so removing is enabled again (the rule of restart)
+                my_remove_button.enable(true);
             }
 
             draw_background();
@@ -651,9 +652,6 @@ namespace Fortius.screen.vr
             if (!my_show_free_ride)
             {
                 VirtualReality.instance().rename_route(selected+1, my_dialog_name.get_value());
-                // The list is rebuilt only in this branch, so a rename in free-ride mode shows in
-                // the list only after the next terrain change or restart.
-                on_terrain_change(my_terraintable.get_selection());
             }
             else
             {
@@ -665,6 +663,8 @@ namespace Fortius.screen.vr
                     VirtualReality.instance().rename_route(k, my_dialog_name.get_value());
                 }
             }
+            // The list is rebuilt in both modes, so it shows the new name at once.
+            on_terrain_change(my_terraintable.get_selection());
 
             my_dialog = null;
         }
