@@ -94,8 +94,13 @@ namespace Fortius.Tests
 				session.program -= 2;
 				session.name = "Session";
 				session.save();
+				// the add sorts the list; the chosen and active program stay the same programs
+				catalyst.select_program("Warmup");
+				catalyst.activate_selected();
 				catalyst.program_no_crc += session;
 				Assert.NotNull(catalyst.get_program("Session"));
+				Assert.Equal("Warmup", catalyst.selected_program.name);
+				Assert.Equal("Warmup", catalyst.active_program.name);
 
 				Directory.CreateDirectory("catalyst\\runs");
 				save_ride("catalyst\\runs\\Eddy_Climb.caf", "Eddy", "Climb", 500, 0, 500, 20);

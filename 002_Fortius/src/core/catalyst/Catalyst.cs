@@ -323,10 +323,13 @@ namespace Fortius.core.catalyst
 			}
 			if (!exists)
 			{
+				TrainRoute selected = get_program(my_selected_program), active = get_program(my_active_program);
 				my_routes.Add(prog);
-				// Sorting by name can move entries, including the free programs, so stored indexes
-				// such as my_selected_program may then point at a different program.
+				// Sorting by name can move entries, including the free programs, so the selected and
+				// active indexes are looked up again: they stay on the same programs.
 				my_routes.Sort();
+				my_selected_program = Math.Max(0, my_routes.IndexOf(selected));
+				my_active_program = Math.Max(0, my_routes.IndexOf(active));
 			}
 		}
 
