@@ -50,7 +50,9 @@ namespace ralsavik
 				my_icons.init();
 				my_font = new AimFont(Fortius.MenuApp.instance().ConsoleFont);
 				my_editbox = new EditBox();
-				my_left_column_width = 500;
+				// Sized for ScreenServer (board at 700, 560): the riders' column takes x 847 to
+				// 1147, right of the field values and left of the InfoBox at 1150.
+				my_left_column_width = 100;
 				my_right_column_width = 300;
 				my_up_column_height = 40;
 				my_mid_column_height = 300;
@@ -64,7 +66,9 @@ namespace ralsavik
 				my_right_text = new System.Collections.ArrayList();
 				my_right_icons = new System.Collections.ArrayList();
 				left_topic_font_size = right_topic_font_size = 0.7;
-				left_text_font_size = right_text_font_size = input_text_font_size = 0.5;
+				left_text_font_size = input_text_font_size = 0.5;
+				// the riders' names as large as the InfoBox's text
+				right_text_font_size = 1.0;
 				// Topics white and text purple, as on the InfoBox beside it.
 				left_topic_font_color = right_topic_font_color = Color.FromArgb(255, 255, 255);
 				left_text_font_color = right_text_font_color = input_text_font_color = Color.FromArgb(79, 31, 145);
