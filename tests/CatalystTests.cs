@@ -97,7 +97,9 @@ namespace Fortius.Tests
 				// the add sorts the list; the chosen and active program stay the same programs
 				catalyst.select_program("Warmup");
 				catalyst.activate_selected();
+				((TrainRoute) catalyst.programs[0]).name = "Free ride";	// as the catalyst main screen names it
 				catalyst.program_no_crc += session;
+				Assert.Equal("Free ride", ((TrainRoute) catalyst.programs[0]).name);
 				Assert.NotNull(catalyst.get_program("Session"));
 				Assert.Equal("Warmup", catalyst.selected_program.name);
 				Assert.Equal("Warmup", catalyst.active_program.name);
@@ -128,6 +130,14 @@ namespace Fortius.Tests
 				catalyst.selected_opponent = catalyst.selected_opponent + eddy;
 				Assert.Same(eddy, Assert.Single(catalyst.selected_opponents.ToArray()));
 				Assert.Equal("Eddy_Climb.caf", eddy.get_filename());
+
+				// a program listed before the active one is removed: the active program stays
+				catalyst.select_program(catalyst.programs.Count - 1);
+				catalyst.activate_selected();
+				TrainRoute last = catalyst.active_program;
+				catalyst.select_program(6);
+				catalyst.remove_selected_program();
+				Assert.Same(last, catalyst.active_program);
 			}
 			finally
 			{

@@ -129,6 +129,14 @@ namespace Fortius.Tests
 		[Fact]
 		public void Join_by_ip_reads_the_server_and_downloads_its_route()
 		{
+			// the server info screen lists its riders: a long name wraps with every letter kept
+			TestFolders.start_program();
+			ChatBoard riders = new ChatBoard();
+			riders.add_right_text("Bob Wolfeschlegelsteinhausenbergerdorffwelche Ann", ChatBoard.Icon_colors.RED);
+			ArrayList lines = (ArrayList) TestFolders.field(typeof(ChatBoard), riders, "my_right_text");
+			Assert.Equal("BobWolfeschlegelsteinhausenbergerdorffwelcheAnn", string.Concat(lines.ToArray()).Replace(" ", ""));
+			Assert.Equal(lines.Count, ((ArrayList) TestFolders.field(typeof(ChatBoard), riders, "my_right_icons")).Count);
+
 			string folder = TestFolders.make_run_folder("catalyst");
 			byte[] route = new byte[20000];
 			new Random(5).NextBytes(route);

@@ -359,14 +359,14 @@ namespace ralsavik
 					else if ((my_font.get_text_extend(new_text.Substring(last_return, index - last_return)).Width > max_width)
 							&& (last_space != -1))
 					{
-						// A line wrapped after the first gets no icon entry here, so
-						// my_right_icons can end up shorter than my_right_text.
 						my_right_text.Add(new_text.Substring(last_return, last_space - last_return));
 						if (last_return == 0)
 							my_right_icons.Add((int)color);
+						else
+							my_right_icons.Add((int)Icon_colors.NONE);
 						
 						last_return = last_space + 1;
-
+						last_space = -1;
 					}
 					else if ((my_font.get_text_extend(new_text.Substring(last_return, index - last_return)).Width > max_width)
 							&& (last_space == -1))
@@ -374,8 +374,11 @@ namespace ralsavik
 						my_right_text.Add(new_text.Substring(last_return, index - 1 - last_return));
 						if (last_return == 0)
 							my_right_icons.Add((int)color);
+						else
+							my_right_icons.Add((int)Icon_colors.NONE);
 						
-						last_return = index;
+						// the letter that made the line too wide starts the next one
+						last_return = index - 1;
 					}
 				}
 			}

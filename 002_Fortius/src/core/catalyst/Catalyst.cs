@@ -325,9 +325,12 @@ namespace Fortius.core.catalyst
 			{
 				TrainRoute selected = get_program(my_selected_program), active = get_program(my_active_program);
 				my_routes.Add(prog);
-				// Sorting by name can move entries, including the free programs, so the selected and
-				// active indexes are looked up again: they stay on the same programs.
-				my_routes.Sort();
+				// The free programs stay first, as init lays them out; the rest is sorted by name,
+				// so the selected and active indexes are looked up again: they stay on the same programs.
+				int free_count = 0;
+				while (my_routes[free_count] is FreeProgram)
+					free_count++;
+				my_routes.Sort(free_count, my_routes.Count - free_count, null);
 				my_selected_program = Math.Max(0, my_routes.IndexOf(selected));
 				my_active_program = Math.Max(0, my_routes.IndexOf(active));
 			}
@@ -532,7 +535,9 @@ namespace Fortius.core.catalyst
 			// The route tidies up its own data before it leaves the list.
 			route.harakiri();
 
+			TrainRoute active = get_active_program();
 			my_routes.RemoveAt(my_selected_program);
+			my_active_program = Math.Max(0, my_routes.IndexOf(active));
 		}
 
 		/// <summary>
