@@ -137,7 +137,7 @@ namespace Fortius.Tests
 			Assert.Equal("BobWolfeschlegelsteinhausenbergerdorffwelcheAnn", string.Concat(lines.ToArray()).Replace(" ", ""));
 			Assert.Equal(lines.Count, ((ArrayList) TestFolders.field(typeof(ChatBoard), riders, "my_right_icons")).Count);
 
-			string folder = TestFolders.make_run_folder("catalyst");
+			string folder = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
 			byte[] route = new byte[20000];
 			new Random(5).NextBytes(route);
 			string route_file = Path.Combine(folder, "hills.xyz");
@@ -167,6 +167,13 @@ namespace Fortius.Tests
 				Assert.True(mp.download_route());
 				mp.set_direct(false);
 				string saved = Path.Combine(folder, "catalyst", "multiplay", md5);
+				Assert.Equal(md5, CMD5Checksum.GetMD5(saved));
+
+				// a route already among the rider's programs is kept in the multiplayer folder too
+				File.Move(saved, Path.Combine(folder, "catalyst", "programs", "hills.pgmf"));
+				mp.set_direct(true);
+				Assert.True(mp.download_route());
+				mp.set_direct(false);
 				Assert.Equal(md5, CMD5Checksum.GetMD5(saved));
 			}
 			finally

@@ -66,7 +66,8 @@ public partial class FortiusHash
 
 	/// <summary>
 	/// Looks for a route file whose MD5 checksum (hexadecimal, any case) is md5 in RouteDir and
-	/// MPRouteDir. Returns 0 when one is there, 1 when the route has to be fetched.
+	/// MPRouteDir. Returns 0 when one is there (one from RouteDir is kept in MPRouteDir, where the
+	/// multiplayer ride reads it), 1 when the route has to be fetched.
 	/// </summary>
 	public long HaveRoute(string md5)
 	{
@@ -81,6 +82,10 @@ public partial class FortiusHash
 			{
 				if (string.Equals(CMD5Checksum.GetMD5(file), md5, StringComparison.OrdinalIgnoreCase))
 				{
+					if (dir == this.m_RouteDir)
+					{
+						this.SaveRoute(md5, File.ReadAllBytes(file));
+					}
 					return 0;
 				}
 			}
