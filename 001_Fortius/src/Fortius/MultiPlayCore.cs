@@ -949,12 +949,13 @@ namespace Fortius
 
 		public int get_server_directly(string ip, string port)
 		{
+			int port_num = Convert.ToInt32(port);
 			while (System.Threading.Interlocked.Exchange(ref usingResource, 1) != 0)
 			{
 				// Do nothing.
 				System.Threading.Thread.Sleep(10);
 			}
-			int result = CFortiusClient.GetInstance().ConnectRoute(ip,0,(UInt32)(Convert.ToInt32(port) + 1),"");
+			int result = CFortiusClient.GetInstance().ConnectRoute(ip,0,(UInt32)(port_num + 1),"");
 			if( result < 0 )
 			{
 				System.Threading.Interlocked.Exchange(ref usingResource, 0);
