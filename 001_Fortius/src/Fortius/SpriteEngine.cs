@@ -51,12 +51,12 @@ namespace Fortius
 
 		/// <summary>
 		/// Records the sprite render state once into m_spritestate and makes m_savedstate a
-		/// vertex-state block, so Render can snapshot the caller's state, switch to sprite state
+		/// full state block, so Render can snapshot the caller's state, switch to sprite state
 		/// and put the caller's state back.
 		/// </summary>
 		private void InitState()
 		{
-			m_savedstate = new Microsoft.DirectX.Direct3D.StateBlock(m_device,Microsoft.DirectX.Direct3D.StateBlockType.VertexState);
+			m_savedstate = new Microsoft.DirectX.Direct3D.StateBlock(m_device,Microsoft.DirectX.Direct3D.StateBlockType.All);
 			// Everything set between BeginStateBlock and EndStateBlock is recorded into the block,
 			// not kept as device state.
 			m_device.BeginStateBlock();
