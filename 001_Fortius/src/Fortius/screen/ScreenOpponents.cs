@@ -364,7 +364,7 @@ namespace Fortius.screen {
 		protected void on_selected_opponents_change( int i ) {
 			// Virtual rows come after the recorded opponents, so their indexes fail this check and
 			// open no ID card.
-			if (my_action == Action.ID && i < my_application.selected_opponents.Count ) {
+			if (my_action == Action.ID && i >= 0 && i < my_application.selected_opponents.Count ) {
 				ScreenIdCard.my_user = ( (Opponent) my_application.selected_opponents[i] ).user;
 				ScreenIdCard.my_action= ScreenIdCard.Action.VIEW;
 				my_id_button.set_selectable(true);
