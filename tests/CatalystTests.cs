@@ -173,8 +173,8 @@ namespace Fortius.Tests
 			}
 		}
 
-		// On the programs screen a free ride is not offered for removal, and a step time is typed
-		// as "m:ss".
+		// On the programs screen a free ride is not offered for removal, the chosen program stays
+		// chosen without the free rides, and a step time is typed as "m:ss".
 		[Fact]
 		public void Free_rides_stay_and_step_times_are_typed_with_a_colon()
 		{
@@ -188,6 +188,18 @@ namespace Fortius.Tests
 				TestFolders.call(programs, "on_remove");
 				TestFolders.call(programs, "on_program_change", 0);
 				Assert.Null(TestFolders.dialog_text(programs));
+				// opened from the Cosmos, without the free rides, the chosen program stays chosen
+				foreach (string name in new string[] { "Aaa", "Bbb", "Ccc" })
+				{
+					SingleRoute program = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
+					program.insert_new_at(0);
+					program.name = name;
+					Catalyst.instance().add_program_no_crc(program);
+				}
+				Catalyst.instance().select_program("Bbb");
+				ScreenTrainProgram.my_show_freeride = false;
+				m.to_screen(programs);
+				Assert.Equal("Bbb", Catalyst.instance().selected_program.name);
 
 				ValueButton time = new ValueButton(0, 0, "Time");
 				time.set_has_time(true);
@@ -203,6 +215,7 @@ namespace Fortius.Tests
 			}
 			finally
 			{
+				ScreenTrainProgram.my_show_freeride = true;
 				m.set_screen(m.my_screenmanager.my_main_screen);
 				TestFolders.leave_run_folder(dir);
 			}

@@ -106,9 +106,9 @@ namespace Fortius.screen.catalyst
 			my_type_table.set_selection((int)type);
 			on_type_change((int)type);
 
-			// on_type_change above has just rebuilt the rows for this category, so this index
-			// refers to the new list.
-			my_program_table.set_selection(nr_in_type);
+			// on_type_change above has just rebuilt the rows for this category. With the free-ride
+			// rows hidden, row 0 is index 2 of the type, and a selected free ride shows row 0.
+			my_program_table.set_selection(my_show_freeride ? nr_in_type : System.Math.Max(nr_in_type - 2, 0));
 			on_program_highlight(my_program_table.get_selection());
 
 			my_multi_button.set_visible(my_is_in_catalyst);
@@ -192,7 +192,7 @@ namespace Fortius.screen.catalyst
 			// row number is shifted by the two free-ride slots to index the program list, which
 			// always counts them; row 0 becomes index 2.
 			if(!my_show_freeride) item_nr += 2;
-			ArrayList programs = Catalyst.instance().get_programs_of_type(Catalyst.instance().selected_program.type);
+			ArrayList programs = Catalyst.instance().get_programs_of_type((TrainRoute.Type)my_type_table.get_selection());
 			if (programs[item_nr] is MultiRoute) {
 				App.SEngine.SetTexture(Resources.instance().my_image_bundle3);
 				App.SEngine.AddToBuffer(new System.Drawing.Rectangle(0 * 25, 20 * 25, 23, 21), new System.Drawing.Rectangle(x - 27, y + 7 + 0 * 25, 23, 21));
