@@ -182,6 +182,7 @@ namespace Fortius.screen.cosmos
                     my_user_table.add_row(l);
                 }
             }
+            my_user_table.validate_selection();
         }
 
         protected void update_selection_table()
