@@ -275,20 +275,26 @@ namespace Fortius.screen.multi
 			{
 				Thread.Sleep(10);
 			}
-			// Update the server list
-			// Set the timer so two updates won't be executed at the same time
-			MultiPlayCore.instance().Discover();
-			time_begin = (float)System.Environment.TickCount;
-			// Elapsed time since the previous update is passed in seconds: TickCount is in
-			// milliseconds, so a 2500 ms gap gives 2.5.
-			MultiPlayCore.instance().update_client((time_begin-time_update) / 1000);
-			MultiPlayCore.instance().update_remote_servers();
+			try
+			{
+				// Update the server list
+				// Set the timer so two updates won't be executed at the same time
+				MultiPlayCore.instance().Discover();
+				time_begin = (float)System.Environment.TickCount;
+				// Elapsed time since the previous update is passed in seconds: TickCount is in
+				// milliseconds, so a 2500 ms gap gives 2.5.
+				MultiPlayCore.instance().update_client((time_begin-time_update) / 1000);
+				MultiPlayCore.instance().update_remote_servers();
 
-			time_update = (float)System.Environment.TickCount;
-			this.refresh_servers_table();
-			// Release the lock last, after the table has been rebuilt from the refreshed server
-			// list.
-			Interlocked.Exchange(ref this.update_lock, 0);
+				time_update = (float)System.Environment.TickCount;
+				this.refresh_servers_table();
+			}
+			finally
+			{
+				// Release the lock last, after the table has been rebuilt from the refreshed server
+				// list.
+				Interlocked.Exchange(ref this.update_lock, 0);
+			}
 		}
 
 		public override void draw(Microsoft.DirectX.Direct3D.Device device)
@@ -543,8 +549,8 @@ namespace Fortius.screen.multi
 							{
 								tmp.Add(ss.ride_name.Substring(0, ss.ride_name.LastIndexOf('.')));
 								// A ride name containing "mpgmf" past index 0 marks a multi-route
-								// program; this static flag is later read by init_cl when joining
-								// by IP. The last row listed wins.
+								// program. The last row listed wins; init_cl here and on the server
+								// screen set this static flag again from the server joined.
 								if (ss.ride_name.LastIndexOf("mpgmf") > 0)
 									cl_is_single = false;
 								else
@@ -1037,6 +1043,8 @@ namespace Fortius.screen.multi
 		{
 			// The multi-route case leaves multiplayer_m_cl unset, so no route is written to the
 			// registry before the ride starts.
+			string joined_ride = MultiPlayCore.instance().direct_server.ride_name;
+			cl_is_single = joined_ride == null || joined_ride.LastIndexOf("mpgmf") <= 0;
 			if (cl_is_single == true)
 			{
 				multiplayer_m_cl = null;
