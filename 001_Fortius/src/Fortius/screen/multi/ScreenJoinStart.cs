@@ -130,6 +130,7 @@ namespace Fortius.screen.multi {
 			draw_background();
 			draw_name();
 			App.SEngine.SetTexture(my_texture);
+			my_rect = new Rectangle(0, 0, my_texture.GetLevelDescription(0).Width, my_texture.GetLevelDescription(0).Height);
 			// my_rect is copied, so only its size is used for the target, and the picture is drawn
 			// at 50,100.
 			Rectangle rectangle2 = my_rect;
