@@ -378,25 +378,31 @@ namespace Fortius.screen.multi
         protected void update_servers()
         {
             // Spin until this thread swaps the lock from 0 to 1, so only one caller at a time runs
-            // discovery and replaces cur_server; the lock is released only at the end of this
-            // method, so an exception in between leaves it held and later callers spin forever.
+            // discovery and replaces cur_server; the lock is released when this method leaves,
+            // also when an exception is thrown in between.
             while (Interlocked.Exchange(ref this.update_lock, 1) != 0)
                 Thread.Sleep(10);
 
-            MultiPlayCore.instance().Discover();
-            time_begin = Environment.TickCount;
-            // The elapsed time is passed in seconds: TickCount values are milliseconds, so a gap
-            // of 2500 between the last update and now gives 2.5.
-            MultiPlayCore.instance().update_client((time_begin - time_update) / 1000);
-            MultiPlayCore.instance().update_remote_servers();
+            try
+            {
+                MultiPlayCore.instance().Discover();
+                time_begin = Environment.TickCount;
+                // The elapsed time is passed in seconds: TickCount values are milliseconds, so a gap
+                // of 2500 between the last update and now gives 2.5.
+                MultiPlayCore.instance().update_client((time_begin - time_update) / 1000);
+                MultiPlayCore.instance().update_remote_servers();
 
-            // reset the cur data
-            if (MultiPlayCore.instance().remote_servers.Count > 0)
-                MultiPlayCore.instance().cur_server = (MultiPlayCore.ServerStruct)MultiPlayCore.instance().remote_servers[0];
+                // reset the cur data
+                if (MultiPlayCore.instance().remote_servers.Count > 0)
+                    MultiPlayCore.instance().cur_server = (MultiPlayCore.ServerStruct)MultiPlayCore.instance().remote_servers[0];
 
 
-            time_update = Environment.TickCount;
-            Interlocked.Exchange(ref this.update_lock, 0);
+                time_update = Environment.TickCount;
+            }
+            finally
+            {
+                Interlocked.Exchange(ref this.update_lock, 0);
+            }
         }
 
 
@@ -994,6 +1000,8 @@ namespace Fortius.screen.multi
 
         protected void init_cl()
         {
+            string ride = MultiPlayCore.instance().cur_server.ride_name;
+            ScreenJoinServer.cl_is_single = ride == null || ride.LastIndexOf("mpgmf") <= 0;
             if (ScreenJoinServer.cl_is_single)
             {
                 multiplayer_m_cl = null;
