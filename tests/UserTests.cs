@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Windows.Forms;
 using System.Xml.Serialization;
 using Xunit;
 
@@ -123,6 +124,35 @@ namespace Fortius.Tests
 			finally
 			{
 				ScreenIdCard.my_action = ScreenIdCard.Action.VIEW;
+				m.set_screen(m.my_screenmanager.my_main_screen);
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
+		// With Remove armed on the riders' options, moving through the teams asks nothing; the
+		// team chosen is the one asked about.
+		[Fact]
+		public void Remove_asks_about_the_team_chosen_not_passed()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder();
+			ScreenUserOptions options = m.my_screenmanager.my_user_options;
+			try
+			{
+				Team club = new Team();
+				club.name = "Club";
+				UserManager.instance().add_team(club);
+				m.to_screen(options);
+				TestFolders.call(options, "on_remove");
+				Table teams = (Table)TestFolders.field(typeof(ScreenUserOptions), options, "my_teams");
+				teams.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				teams.handle_key_event(new KeyEventArgs(Keys.Up), true);
+				Assert.Null(TestFolders.dialog_text(options));
+				teams.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Equal(Language.get_text("janeedialoog.dialoog.2"), TestFolders.dialog_text(options));
+			}
+			finally
+			{
 				m.set_screen(m.my_screenmanager.my_main_screen);
 				TestFolders.leave_run_folder(dir);
 			}

@@ -36,10 +36,10 @@ namespace Fortius.screen.user
 			data.Add(Language.get_text("gebruikersopties.info.0"));
 			my_teams.add_row(data);
 			this.add_control(my_teams);
-			// Both plain selection changes and highlight moves go to on_change_team, so in NONE
-			// mode the rider list follows the cursor through the teams.
+			// Plain selection changes go to on_change_team; highlight moves do so only in NONE
+			// mode, so the rider list follows the cursor through the teams.
 			my_teams.on_select_change += new Table.SelectChange(this.on_change_team);
-			my_teams.on_select_highlight += new Table.SelectChange(this.on_change_team);
+			my_teams.on_select_highlight += new Table.SelectChange(this.on_highlight_team);
 
 			my_users = new Table(520, 200, 450, 900);
 			my_users.add_column_width(200);
@@ -246,6 +246,14 @@ namespace Fortius.screen.user
 			}
 		}
 		
+		private void on_highlight_team(int i)
+		{
+			if (my_action == Action.NONE)
+			{
+				this.on_change_team(i);
+			}
+		}
+
 		/// <summary>
 		/// The rider index is my_users.get_selection(), used directly as an index into
 		/// get_users_of_team for the selected team name.
