@@ -2,7 +2,10 @@ using System;
 using System.Collections;
 using System.IO;
 using Fortius.brarelio;
+using Fortius.core;
 using Fortius.core.vr;
+using Fortius.screen.vr;
+using ralsavik.gui;
 using Xunit;
 
 namespace Fortius.Tests
@@ -82,6 +85,7 @@ namespace Fortius.Tests
 		[Fact]
 		public void Terrain_and_route_are_chosen_renamed_removed_and_written_for_the_start()
 		{
+			TestFolders.start_program();
 			string dir = TestFolders.make_run_folder("fortius\\terrains");
 			try
 			{
@@ -122,12 +126,22 @@ namespace Fortius.Tests
 				Assert.Equal("hills", level);
 				Assert.Equal("lowland.imf", route);
 
-				// the next start comes back with the same choice
+				// the next start comes back with the same choice, and the 3D settings' density
+				Screen3DSettings settings = new Screen3DSettings();
+				settings.Init();
+				settings.restart();
+				ValueButton density = (ValueButton)TestFolders.field(typeof(Screen3DSettings), settings, "my_density");
+				density.set_value(3);
+				TestFolders.call(settings, "write_settings");
 				vr = VrStart.fresh();
 				Assert.Equal("lowland", vr.selected_route.get_name());
+				settings.restart();
+				Assert.Equal(3, density.get_value());
 			}
 			finally
 			{
+				// the menu takes its device back, as after the VR program
+				FortiusDevice.instance().letMenuAppDo(FortiusDevice.MenuAppEvent.INIT_DEVICE);
 				TestFolders.leave_run_folder(dir);
 			}
 		}

@@ -238,10 +238,10 @@ namespace Fortius.screen.vr
             my_slipstream.set_value(
                 l_settings.Slipstream ? 0 : 1 );
 
-            // Density maps the 0..2048 replication level onto the 0..10 slider with integer
-            // division, so 1024 reads as 5 and 1000 reads as 4 (10000/2048 truncates).
+            // Density maps the 0..2048 replication level onto the 0..10 slider rounding to the
+            // nearest step, so 1024 reads as 5, 614 reads as 3 and 1000 reads as 5.
             my_density.set_value(
-                l_settings.ReplicationLevel * 10 / 2048);
+                (l_settings.ReplicationLevel * 10 + 1024) / 2048);
         }
 
         /// <summary>
@@ -263,9 +263,9 @@ namespace Fortius.screen.vr
             l_settings.TextureFilter = my_texture_filter.get_value();
             l_settings.Multisampling = my_multisampling.get_value();
             l_settings.Slipstream = my_slipstream.get_value() == 0 ? true : false;
-            // Inverse of the read mapping, also truncating: slider 5 gives 10240/10 = 1024, slider
-            // 3 gives 614. Load and save round trips can drift down by one step for levels that
-            // were not written by this screen.
+            // Inverse of the read mapping, truncating: slider 5 gives 10240/10 = 1024, slider
+            // 3 gives 614. Levels that were not written by this screen are snapped to the nearest
+            // step on a load and save round trip.
             l_settings.ReplicationLevel = my_density.get_value() * 2048 / 10;
 
             // save into ini file
