@@ -52,9 +52,9 @@ namespace ralsavik
 			{
 				my_topics.Add(topic);
 				my_texts.Add(text);
-				// The 20 pixels are added after the Max on every call. The left column therefore
-				// grows by 20 for each entry, even when the topic is narrower.
-				my_left_column_width = (int) System.Math.Max(my_left_column_width, my_font.get_text_extend(topic).Width) + 20;
+				// The 20 pixels are added to the topic width before the Max, so the left column
+				// only grows when a wider topic is added.
+				my_left_column_width = (int) System.Math.Max(my_left_column_width, my_font.get_text_extend(topic).Width + 20);
 				my_right_column_width = (int) System.Math.Max(my_right_column_width, my_font.get_text_extend(text).Width);
 				my_column_height += (int) System.Math.Max(my_font.get_text_extend(text).Height, my_font.get_text_extend(topic).Height);
 				my_multi_place.set_width_at(my_left_column_width, 1);
