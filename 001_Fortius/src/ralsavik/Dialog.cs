@@ -67,6 +67,7 @@ namespace ralsavik
 					{
 						my_text.Add(text.Substring(last_return, char_index - last_return));
 						last_return = char_index + 1;
+						last_space = -1;
 					}
 					else
 					{
@@ -80,6 +81,7 @@ namespace ralsavik
 						{
 							my_text.Add(text.Substring(last_return, last_space - last_return));
 							last_return = last_space + 1;
+							last_space = -1;
 						}
 					}
 				}
