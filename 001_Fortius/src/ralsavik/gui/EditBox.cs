@@ -130,11 +130,12 @@ namespace ralsavik.gui
 			string val;
 			if( my_is_scrollable )
 			{
+				string src = masked ? masked_value : my_value;
 				if( my_cursorpos < my_window_begin )
 				{
 					my_window_begin = my_cursorpos;
 				}
-				val = my_value.Substring( my_window_begin );
+				val = src.Substring( my_window_begin );
 				
 				while( my_font.get_text_extend( val ).Width > my_width )
 				{
@@ -145,7 +146,7 @@ namespace ralsavik.gui
 				{
 					my_window_begin++;
 
-					val = my_value.Substring( my_window_begin );
+					val = src.Substring( my_window_begin );
 					
 					while( my_font.get_text_extend( val ).Width > my_width )
 					{
@@ -317,6 +318,7 @@ namespace ralsavik.gui
 			if( x < -5 || y < -5 ) return;	//buiten box
 			
 			string value = my_value;
+			int offset = my_is_multiline ? 0 : my_window_begin;
 			if( my_is_multiline )
 			{
 				value = to_newlines( my_value, my_width );
@@ -335,8 +337,8 @@ namespace ralsavik.gui
 				int x2 = (int) my_font.get_text_extend( value.Substring( line_begin, i+1 - line_begin )).Width;
 				if( x < x2 && y < linespace )
 				{
-					if( x - x1 < x2 - x ) { my_cursorpos = i - num_nl; }
-					else { my_cursorpos = i+1 - num_nl; }
+					if( x - x1 < x2 - x ) { my_cursorpos = i - num_nl + offset; }
+					else { my_cursorpos = i+1 - num_nl + offset; }
 					return;
 				}
 				if( my_is_multiline && value[i] == '\n' )
@@ -350,7 +352,7 @@ namespace ralsavik.gui
 			{
 				if( x < my_font.get_text_extend(value).Width + 10 )
 				{
-					my_cursorpos = value.Length;
+					my_cursorpos = value.Length + offset;
 				}
 			}
 		}
