@@ -159,6 +159,7 @@ namespace ralsavik.gui
                 public void clear()
                 {
                         my_values = new ArrayList();
+                        my_current_value = 0;
                 }
                 public void value_down()
                 {
