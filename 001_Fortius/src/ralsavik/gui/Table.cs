@@ -220,6 +220,8 @@ namespace ralsavik.gui
 						return KeyEvent.TO_NEXT;
 					}
 					Sounds.play_change();
+					if(my_selected < 0)
+						my_selected = -1;
 					my_selected ++;
 					// Index Count-1 is one past the last data row: the selection stays put and
 					// focus moves to the next component.
@@ -399,9 +401,11 @@ namespace ralsavik.gui
 			Trace.Assert(my_top_element >= 0);
 			my_top_element ++;
 			// The largest top element is Count - max_rows - 1, the scroll that fills the last
-			// page; with fewer rows than a page this goes negative and trips the assert.
+			// page; with fewer rows than a page the top stays at zero.
 			if(my_top_element > my_rows.Count - my_max_rows - 1)
 				my_top_element = my_rows.Count - my_max_rows - 1;
+			if(my_top_element < 0)
+				my_top_element = 0;
 			Trace.Assert(my_top_element >= 0);
 		}
 
@@ -565,9 +569,8 @@ namespace ralsavik.gui
 		public string get_selected(int column)
 		{
 			Trace.Assert(my_top_element >= 0);
-			// Falls back to the first row when the selection is past the end; a negative selection
-			// still fails the index.
-			if(my_selected >= my_rows.Count - 1)
+			// Falls back to the first row when the selection is past the end or negative.
+			if(my_selected >= my_rows.Count - 1 || my_selected < 0)
 				my_selected = 0;
 			Trace.Assert(my_top_element >= 0);
 			return (string)(((ArrayList)my_rows[my_selected + 1])[column]);
