@@ -61,8 +61,8 @@ namespace Fortius
 		{
 			try
 			{
-				RegistryKey RegKey = Registry.LocalMachine.CreateSubKey( RegName+SubReg );
-				object objVariable = RegKey.GetValue(VarName);
+				RegistryKey RegKey = Registry.LocalMachine.OpenSubKey( RegName+SubReg );
+				object objVariable = (RegKey==null ? null : RegKey.GetValue(VarName));
 				// A value of any other registry type counts as not found and leaves VarValue
 				// unchanged.
 				if (objVariable!=null && objVariable.GetType() == typeof(int))
@@ -84,8 +84,8 @@ namespace Fortius
 		{
 			try
 			{
-				RegistryKey RegKey = Registry.LocalMachine.CreateSubKey( RegName+SubReg );
-				object objVariable = RegKey.GetValue(VarName);
+				RegistryKey RegKey = Registry.LocalMachine.OpenSubKey( RegName+SubReg );
+				object objVariable = (RegKey==null ? null : RegKey.GetValue(VarName));
 				if (objVariable!=null && objVariable.GetType() == typeof(string))
 				{
 					VarValue = (string)objVariable;
