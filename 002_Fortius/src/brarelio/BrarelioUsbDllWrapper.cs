@@ -354,8 +354,8 @@ namespace Fortius.brarelio
         }
 
         /// <summary>
-        /// Unlike get_programs, the find-first/find-next results here are only compared with
-        /// END_OF_LIST. Any other error code is added as a header and the loop continues.
+        /// As in get_programs, the find-first/find-next results end the list at END_OF_LIST, and
+        /// any other negative code throws.
         /// </summary>
         public ArrayList get_trips()
         {
@@ -365,13 +365,16 @@ namespace Fortius.brarelio
                 ArrayList l_trips = new ArrayList();
 
                 tBrarelioUSB_TripHdr l_trip = new tBrarelioUSB_TripHdr();
-                if (BrarelioUSB_TripFindFirst(m_hDevice, ref l_trip) != TACXUSB_RETURNCODE.END_OF_LIST)
+                TACXUSB_RETURNCODE l_retc = BrarelioUSB_TripFindFirst(m_hDevice, ref l_trip);
+                if (l_retc != TACXUSB_RETURNCODE.END_OF_LIST)
                 {
+                    HandleError("get_trips-BrarelioUSB_TripFindFirst", l_retc);
                     l_trips.Add(l_trip);
                     l_trip = new tBrarelioUSB_TripHdr();
 
-                    while (BrarelioUSB_TripFindNext(m_hDevice, ref l_trip) != TACXUSB_RETURNCODE.END_OF_LIST)
+                    while ((l_retc = BrarelioUSB_TripFindNext(m_hDevice, ref l_trip)) != TACXUSB_RETURNCODE.END_OF_LIST)
                     {
+                        HandleError("get_trips-BrarelioUSB_TripFindNext", l_retc);
                         l_trips.Add(l_trip);
                         l_trip = new tBrarelioUSB_TripHdr();
                     }
