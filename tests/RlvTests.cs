@@ -182,6 +182,11 @@ namespace Fortius.Tests
 			Assert.Equal(2500, sync.CalcFrame(1000));
 			// past frame 2501 the video runs at 0.8 m a frame: 1000 m more is 1250 frames more
 			Assert.InRange(sync.CalcFrame(2000), 3750, 3752);
+			// a record without distance, where the video stands still, is passed over
+			RlvProgram.RlvItemFrameDist still = new RlvProgram.RlvItemFrameDist();
+			still.nFrame = 1000;
+			dists.Insert(1, still);
+			Assert.Equal(250, new VideoSync(dists).CalcFrame(100));
 		}
 
 		[Fact]

@@ -98,11 +98,20 @@ namespace Fortius.core.rlv
 				}
 				RlvProgram.RlvItemFrameDist item = (RlvProgram.RlvItemFrameDist)frameDistList[pPosFrameDist];
 				pPosFrameDist++;
-				// Records with a distance of 0 or less are skipped, so the next item keeps its old
-				// value.
+				// Records with a distance of 0 or less are skipped and the following record is read;
+				// if none is left, the records count as ended.
+				while (item.fDist <= 0 && pPosFrameDist < frameDistList.Count)
+				{
+					item = (RlvProgram.RlvItemFrameDist)frameDistList[pPosFrameDist];
+					pPosFrameDist++;
+				}
 				if (item.fDist > 0)
 				{
 					itemFrameDistNext = item;
+				}
+				else
+				{
+					pPosFrameDist = -1;	// end of records
 				}
 			}
 		}
