@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 
 // The state of an MD5 computation: the 64-byte input block, the bit count in two words and the four
-// words of the digest. Module's helpers (ace to acm) work its rounds.
+// words of the digest. Module's helpers (FF, GG, HH, II, ByteToDWord, DWordToByte) work its rounds.
 [StructLayout(LayoutKind.Sequential)]
 public unsafe struct CMD5Checksum
 {
@@ -57,75 +57,75 @@ public unsafe struct CMD5Checksum
 		uint c = self->m_lMD5[2];
 		uint d = self->m_lMD5[3];
 		uint* X = stackalloc uint[16];
-		Module.acj(self, X, Block, 64);
+		Module.ByteToDWord(self, X, Block, 64);
 
-		Module.acf(self, &a, b, c, d, X[0], 7, 0xD76AA478);
-		Module.acf(self, &d, a, b, c, X[1], 12, 0xE8C7B756);
-		Module.acf(self, &c, d, a, b, X[2], 17, 0x242070DB);
-		Module.acf(self, &b, c, d, a, X[3], 22, 0xC1BDCEEE);
-		Module.acf(self, &a, b, c, d, X[4], 7, 0xF57C0FAF);
-		Module.acf(self, &d, a, b, c, X[5], 12, 0x4787C62A);
-		Module.acf(self, &c, d, a, b, X[6], 17, 0xA8304613);
-		Module.acf(self, &b, c, d, a, X[7], 22, 0xFD469501);
-		Module.acf(self, &a, b, c, d, X[8], 7, 0x698098D8);
-		Module.acf(self, &d, a, b, c, X[9], 12, 0x8B44F7AF);
-		Module.acf(self, &c, d, a, b, X[10], 17, 0xFFFF5BB1);
-		Module.acf(self, &b, c, d, a, X[11], 22, 0x895CD7BE);
-		Module.acf(self, &a, b, c, d, X[12], 7, 0x6B901122);
-		Module.acf(self, &d, a, b, c, X[13], 12, 0xFD987193);
-		Module.acf(self, &c, d, a, b, X[14], 17, 0xA679438E);
-		Module.acf(self, &b, c, d, a, X[15], 22, 0x49B40821);
+		Module.FF(self, &a, b, c, d, X[0], 7, 0xD76AA478);
+		Module.FF(self, &d, a, b, c, X[1], 12, 0xE8C7B756);
+		Module.FF(self, &c, d, a, b, X[2], 17, 0x242070DB);
+		Module.FF(self, &b, c, d, a, X[3], 22, 0xC1BDCEEE);
+		Module.FF(self, &a, b, c, d, X[4], 7, 0xF57C0FAF);
+		Module.FF(self, &d, a, b, c, X[5], 12, 0x4787C62A);
+		Module.FF(self, &c, d, a, b, X[6], 17, 0xA8304613);
+		Module.FF(self, &b, c, d, a, X[7], 22, 0xFD469501);
+		Module.FF(self, &a, b, c, d, X[8], 7, 0x698098D8);
+		Module.FF(self, &d, a, b, c, X[9], 12, 0x8B44F7AF);
+		Module.FF(self, &c, d, a, b, X[10], 17, 0xFFFF5BB1);
+		Module.FF(self, &b, c, d, a, X[11], 22, 0x895CD7BE);
+		Module.FF(self, &a, b, c, d, X[12], 7, 0x6B901122);
+		Module.FF(self, &d, a, b, c, X[13], 12, 0xFD987193);
+		Module.FF(self, &c, d, a, b, X[14], 17, 0xA679438E);
+		Module.FF(self, &b, c, d, a, X[15], 22, 0x49B40821);
 
-		Module.acg(self, &a, b, c, d, X[1], 5, 0xF61E2562);
-		Module.acg(self, &d, a, b, c, X[6], 9, 0xC040B340);
-		Module.acg(self, &c, d, a, b, X[11], 14, 0x265E5A51);
-		Module.acg(self, &b, c, d, a, X[0], 20, 0xE9B6C7AA);
-		Module.acg(self, &a, b, c, d, X[5], 5, 0xD62F105D);
-		Module.acg(self, &d, a, b, c, X[10], 9, 0x02441453);
-		Module.acg(self, &c, d, a, b, X[15], 14, 0xD8A1E681);
-		Module.acg(self, &b, c, d, a, X[4], 20, 0xE7D3FBC8);
-		Module.acg(self, &a, b, c, d, X[9], 5, 0x21E1CDE6);
-		Module.acg(self, &d, a, b, c, X[14], 9, 0xC33707D6);
-		Module.acg(self, &c, d, a, b, X[3], 14, 0xF4D50D87);
-		Module.acg(self, &b, c, d, a, X[8], 20, 0x455A14ED);
-		Module.acg(self, &a, b, c, d, X[13], 5, 0xA9E3E905);
-		Module.acg(self, &d, a, b, c, X[2], 9, 0xFCEFA3F8);
-		Module.acg(self, &c, d, a, b, X[7], 14, 0x676F02D9);
-		Module.acg(self, &b, c, d, a, X[12], 20, 0x8D2A4C8A);
+		Module.GG(self, &a, b, c, d, X[1], 5, 0xF61E2562);
+		Module.GG(self, &d, a, b, c, X[6], 9, 0xC040B340);
+		Module.GG(self, &c, d, a, b, X[11], 14, 0x265E5A51);
+		Module.GG(self, &b, c, d, a, X[0], 20, 0xE9B6C7AA);
+		Module.GG(self, &a, b, c, d, X[5], 5, 0xD62F105D);
+		Module.GG(self, &d, a, b, c, X[10], 9, 0x02441453);
+		Module.GG(self, &c, d, a, b, X[15], 14, 0xD8A1E681);
+		Module.GG(self, &b, c, d, a, X[4], 20, 0xE7D3FBC8);
+		Module.GG(self, &a, b, c, d, X[9], 5, 0x21E1CDE6);
+		Module.GG(self, &d, a, b, c, X[14], 9, 0xC33707D6);
+		Module.GG(self, &c, d, a, b, X[3], 14, 0xF4D50D87);
+		Module.GG(self, &b, c, d, a, X[8], 20, 0x455A14ED);
+		Module.GG(self, &a, b, c, d, X[13], 5, 0xA9E3E905);
+		Module.GG(self, &d, a, b, c, X[2], 9, 0xFCEFA3F8);
+		Module.GG(self, &c, d, a, b, X[7], 14, 0x676F02D9);
+		Module.GG(self, &b, c, d, a, X[12], 20, 0x8D2A4C8A);
 
-		Module.ach(self, &a, b, c, d, X[5], 4, 0xFFFA3942);
-		Module.ach(self, &d, a, b, c, X[8], 11, 0x8771F681);
-		Module.ach(self, &c, d, a, b, X[11], 16, 0x6D9D6122);
-		Module.ach(self, &b, c, d, a, X[14], 23, 0xFDE5380C);
-		Module.ach(self, &a, b, c, d, X[1], 4, 0xA4BEEA44);
-		Module.ach(self, &d, a, b, c, X[4], 11, 0x4BDECFA9);
-		Module.ach(self, &c, d, a, b, X[7], 16, 0xF6BB4B60);
-		Module.ach(self, &b, c, d, a, X[10], 23, 0xBEBFBC70);
-		Module.ach(self, &a, b, c, d, X[13], 4, 0x289B7EC6);
-		Module.ach(self, &d, a, b, c, X[0], 11, 0xEAA127FA);
-		Module.ach(self, &c, d, a, b, X[3], 16, 0xD4EF3085);
-		Module.ach(self, &b, c, d, a, X[6], 23, 0x04881D05);
-		Module.ach(self, &a, b, c, d, X[9], 4, 0xD9D4D039);
-		Module.ach(self, &d, a, b, c, X[12], 11, 0xE6DB99E5);
-		Module.ach(self, &c, d, a, b, X[15], 16, 0x1FA27CF8);
-		Module.ach(self, &b, c, d, a, X[2], 23, 0xC4AC5665);
+		Module.HH(self, &a, b, c, d, X[5], 4, 0xFFFA3942);
+		Module.HH(self, &d, a, b, c, X[8], 11, 0x8771F681);
+		Module.HH(self, &c, d, a, b, X[11], 16, 0x6D9D6122);
+		Module.HH(self, &b, c, d, a, X[14], 23, 0xFDE5380C);
+		Module.HH(self, &a, b, c, d, X[1], 4, 0xA4BEEA44);
+		Module.HH(self, &d, a, b, c, X[4], 11, 0x4BDECFA9);
+		Module.HH(self, &c, d, a, b, X[7], 16, 0xF6BB4B60);
+		Module.HH(self, &b, c, d, a, X[10], 23, 0xBEBFBC70);
+		Module.HH(self, &a, b, c, d, X[13], 4, 0x289B7EC6);
+		Module.HH(self, &d, a, b, c, X[0], 11, 0xEAA127FA);
+		Module.HH(self, &c, d, a, b, X[3], 16, 0xD4EF3085);
+		Module.HH(self, &b, c, d, a, X[6], 23, 0x04881D05);
+		Module.HH(self, &a, b, c, d, X[9], 4, 0xD9D4D039);
+		Module.HH(self, &d, a, b, c, X[12], 11, 0xE6DB99E5);
+		Module.HH(self, &c, d, a, b, X[15], 16, 0x1FA27CF8);
+		Module.HH(self, &b, c, d, a, X[2], 23, 0xC4AC5665);
 
-		Module.aci(self, &a, b, c, d, X[0], 6, 0xF4292244);
-		Module.aci(self, &d, a, b, c, X[7], 10, 0x432AFF97);
-		Module.aci(self, &c, d, a, b, X[14], 15, 0xAB9423A7);
-		Module.aci(self, &b, c, d, a, X[5], 21, 0xFC93A039);
-		Module.aci(self, &a, b, c, d, X[12], 6, 0x655B59C3);
-		Module.aci(self, &d, a, b, c, X[3], 10, 0x8F0CCC92);
-		Module.aci(self, &c, d, a, b, X[10], 15, 0xFFEFF47D);
-		Module.aci(self, &b, c, d, a, X[1], 21, 0x85845DD1);
-		Module.aci(self, &a, b, c, d, X[8], 6, 0x6FA87E4F);
-		Module.aci(self, &d, a, b, c, X[15], 10, 0xFE2CE6E0);
-		Module.aci(self, &c, d, a, b, X[6], 15, 0xA3014314);
-		Module.aci(self, &b, c, d, a, X[13], 21, 0x4E0811A1);
-		Module.aci(self, &a, b, c, d, X[4], 6, 0xF7537E82);
-		Module.aci(self, &d, a, b, c, X[11], 10, 0xBD3AF235);
-		Module.aci(self, &c, d, a, b, X[2], 15, 0x2AD7D2BB);
-		Module.aci(self, &b, c, d, a, X[9], 21, 0xEB86D391);
+		Module.II(self, &a, b, c, d, X[0], 6, 0xF4292244);
+		Module.II(self, &d, a, b, c, X[7], 10, 0x432AFF97);
+		Module.II(self, &c, d, a, b, X[14], 15, 0xAB9423A7);
+		Module.II(self, &b, c, d, a, X[5], 21, 0xFC93A039);
+		Module.II(self, &a, b, c, d, X[12], 6, 0x655B59C3);
+		Module.II(self, &d, a, b, c, X[3], 10, 0x8F0CCC92);
+		Module.II(self, &c, d, a, b, X[10], 15, 0xFFEFF47D);
+		Module.II(self, &b, c, d, a, X[1], 21, 0x85845DD1);
+		Module.II(self, &a, b, c, d, X[8], 6, 0x6FA87E4F);
+		Module.II(self, &d, a, b, c, X[15], 10, 0xFE2CE6E0);
+		Module.II(self, &c, d, a, b, X[6], 15, 0xA3014314);
+		Module.II(self, &b, c, d, a, X[13], 21, 0x4E0811A1);
+		Module.II(self, &a, b, c, d, X[4], 6, 0xF7537E82);
+		Module.II(self, &d, a, b, c, X[11], 10, 0xBD3AF235);
+		Module.II(self, &c, d, a, b, X[2], 15, 0x2AD7D2BB);
+		Module.II(self, &b, c, d, a, X[9], 21, 0xEB86D391);
 
 		self->m_lMD5[0] += a;
 		self->m_lMD5[1] += b;
@@ -168,7 +168,7 @@ public unsafe struct CMD5Checksum
 	private static string Final(CMD5Checksum* self)
 	{
 		byte* Bits = stackalloc byte[8];
-		Module.acm(self, Bits, self->m_nCount, 8);
+		Module.DWordToByte(self, Bits, self->m_nCount, 8);
 
 		// Padding up to 56 bytes of the block: one 0x80 byte, then zeros; then the bit count.
 		uint nIndex = (self->m_nCount[0] >> 3) & 0x3f;
@@ -183,7 +183,7 @@ public unsafe struct CMD5Checksum
 		CMD5Checksum.Update(self, Bits, 8);
 
 		byte* lpszMD5 = stackalloc byte[16];
-		Module.acm(self, lpszMD5, self->m_lMD5, 16);
+		Module.DWordToByte(self, lpszMD5, self->m_lMD5, 16);
 		StringBuilder strMD5 = new StringBuilder();
 		for (int k = 0; k < 16; k++)
 		{

@@ -962,13 +962,13 @@ internal partial class Module {
         System.Runtime.InteropServices.Marshal.FreeHGlobal(second);
     }
 
-    public static unsafe uint ace(CMD5Checksum* self, uint value, int bits) {
+    public static unsafe uint RotateLeft(CMD5Checksum* self, uint value, int bits) {
         // This is a 32-bit left rotation. Bits must be between 1 and 31, because a shift by 32 is
         // masked to 0 in C#. For example, 0x80000001 rotated by 1 gives 0x00000003.
         return ((uint)((((uint)(value >> ((int)(32 - bits))))) | ((uint)((value << bits)))));
     }
 
-    public static unsafe void acf(CMD5Checksum* self, uint* A, uint B, uint C, uint D, uint X, uint S, uint T) {
+    public static unsafe void FF(CMD5Checksum* self, uint* A, uint B, uint C, uint D, uint X, uint S, uint T) {
         // This is the first MD5 round function, F = (B & C) | (~B & D). The sum wraps modulo 2^32,
         // then is rotated left by S and has B added.
         A[0] = A[0] + (((~B) & D) | (B & C)) + X + T;
@@ -978,7 +978,7 @@ internal partial class Module {
         A[0] = ((value >> ((int)(32 - S))) | (value << ((int)(S)))) + B;
     }
 
-    public static unsafe void acg(CMD5Checksum* self, uint* A, uint B, uint C, uint D, uint X, uint S, uint T) {
+    public static unsafe void GG(CMD5Checksum* self, uint* A, uint B, uint C, uint D, uint X, uint S, uint T) {
         // This is the second MD5 round function, G = (B & D) | (C & ~D). It uses the same add,
         // rotate and add-B step as the other rounds.
         A[0] = A[0] + (((~D) & C) | (B & D)) + X + T;
@@ -986,14 +986,14 @@ internal partial class Module {
         A[0] = ((value >> ((int)(32 - S))) | (value << ((int)(S)))) + B;
     }
 
-    public static unsafe void ach(CMD5Checksum* self, uint* A, uint B, uint C, uint D, uint X, uint S, uint T) {
+    public static unsafe void HH(CMD5Checksum* self, uint* A, uint B, uint C, uint D, uint X, uint S, uint T) {
         // This is the third MD5 round function, H = B ^ C ^ D.
         A[0] = A[0] + ((B ^ C ^ D) + X + T);
         uint value = A[0];
         A[0] = ((value >> ((int)(32 - S))) | (value << ((int)(S)))) + B;
     }
 
-    public static unsafe void aci(CMD5Checksum* self, uint* A, uint B, uint C, uint D, uint X, uint S, uint T) {
+    public static unsafe void II(CMD5Checksum* self, uint* A, uint B, uint C, uint D, uint X, uint S, uint T) {
         // This is the fourth MD5 round function, I = C ^ (B | ~D).
         A[0] = A[0] + ((((~D) | B) ^ C) + X + T);
         uint value = A[0];
@@ -1004,7 +1004,7 @@ internal partial class Module {
     /// This turns a byte block into 32-bit words for the checksum rounds. Output must have room for
     /// the rounded-up word count, and a zero length writes nothing.
     /// </summary>
-    public static unsafe void acj(CMD5Checksum* self, uint* Output, byte* Input, uint nLength) {
+    public static unsafe void ByteToDWord(CMD5Checksum* self, uint* Output, byte* Input, uint nLength) {
         if ((0u < nLength)) {
             byte* input;
             uint count;
@@ -1031,7 +1031,7 @@ internal partial class Module {
     /// This is the reverse of the byte-to-word packing. Each word is written out lowest byte first,
     /// and the count is rounded up to whole words in the same way.
     /// </summary>
-    public static unsafe void acm(CMD5Checksum* self, byte* Output, uint* Input, uint nLength) {
+    public static unsafe void DWordToByte(CMD5Checksum* self, byte* Output, uint* Input, uint nLength) {
         if ((0u < nLength)) {
             byte* input;
             // Both cursors are offset, the output by 1 and the input by 2, so each group of four
