@@ -514,8 +514,9 @@ namespace Fortius.brarelio
             inv_object_type  = header_un_object.nType;
             inv_version      = header_un_object.nVersion;
             count            = header_un_object.nItemsCount;
-            // This section must hold one 2-byte entry per embedded program, so its count has to
-            // equal nPrgCnt. The entries themselves are not read here.
+            // This section announces one 2-byte entry per embedded program, so its count has to
+            // equal nPrgCnt. No entries follow it (CatalystMultisession.save writes none); the
+            // programs come next.
             if ((inv_object_type   != -1000) || 
                 (inv_version       != 100) ||
                 (count             != result.multisession.header.nPrgCnt) ||

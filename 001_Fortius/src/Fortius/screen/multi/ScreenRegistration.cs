@@ -106,8 +106,8 @@ namespace Fortius.screen.multi
 			cnt++;
 
 
-			// Typing is limited to digits; separators and the day/month order are handled by
-			// date_format when focus leaves the field.
+			// Typing is limited to digits and the separators . , - /; the day/month order is handled
+			// by date_format when focus leaves the field.
 			my_birthday = new EditButton(my_multi_place.get_x() + 38, my_multi_place.get_y() + hoogte * cnt + margin, Language.get_text("registration.knop.5") + "(dd/mm/yyyy)", "", breedte, 800);
 			add_control(my_birthday);
 			my_birthday.set_filter(EditButton.Filter.NUMBERS_ONLY);

@@ -28,7 +28,8 @@ namespace Fortius.screen.user {
 
 			ArrayList arraylist;
 			
-			// The first row is a header, so row 0 does not match a shirt name.
+			// The first row is the table's title; the table's selection counts from the row after it,
+			// so selection 0 is the first shirt.
 			my_shirts = new Table( 830, 70, 500, 700 );
 			my_shirts.add_column_width( 200 );
 			arraylist = new ArrayList();
@@ -41,7 +42,7 @@ namespace Fortius.screen.user {
 				my_shirts.add_row( arraylist );
 			}
 			// Shirts change both when selected and when just highlighted, so the preview follows
-			// the cursor. The table index is passed on unchanged, header row included.
+			// the cursor. The table index is the shirt's index.
 			my_shirts.on_select_change += new Table.SelectChange( on_shirt_change );
 			// Selecting a shirt also gives it to the team of the team screen.
 			my_shirts.on_select_change += new Table.SelectChange( on_shirt_select );
