@@ -35,9 +35,16 @@ namespace Fortius.Tests
 		public void Options_are_saved_and_read_back_at_the_next_start()
 		{
 			MenuApp m = TestFolders.start_program();
-			string dir = TestFolders.make_run_folder("fortius\\languages");
-			foreach (string file in new string[] { "settings.xml", "languages\\en.xml", "languages\\nl.xml" })
-				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fortius\\" + file), "fortius\\" + file);
+			// the program's files, as a new language makes every screen again from them
+			string dir = TestFolders.make_run_folder();
+			string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fortius");
+			foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+			{
+				string copy = "fortius" + file.Substring(data.Length);
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				if (!File.Exists(copy))
+					File.Copy(file, copy);
+			}
 			RegistryKey key = Registry.LocalMachine.CreateSubKey(GLOBAL_KEY);
 			object[] old = { key.GetValue("Language"), key.GetValue("WeightType"), key.GetValue("DistanceType") };
 			try
