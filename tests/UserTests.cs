@@ -112,10 +112,18 @@ namespace Fortius.Tests
 			ScreenIdCard card = m.my_screenmanager.my_id_card;
 			ScreenIdCard.my_user = new User();
 			ScreenIdCard.my_user.team_name = "Team";
+			ScreenIdCard.my_user.heart_max = 190;
+			ScreenIdCard.my_user.heart_omslag = 175;
+			ScreenIdCard.my_user.set_heart_zone(2, 140);
 			ScreenIdCard.my_action = ScreenIdCard.Action.NEW;
 			try
 			{
 				m.to_screen(card);
+				// leaving the heart fields unedited keeps the turning point and zones set by hand
+				((EditButton)TestFolders.field(typeof(ScreenIdCard), card, "my_max_hf")).handle_key_event(new KeyEventArgs(Keys.Down), true);
+				((EditButton)TestFolders.field(typeof(ScreenIdCard), card, "my_turningpoint")).handle_key_event(new KeyEventArgs(Keys.Down), true);
+				Assert.Equal(175, ScreenIdCard.my_user.heart_omslag);
+				Assert.Equal(140, ScreenIdCard.my_user.get_heart_zone(2));
 				((EditButton)TestFolders.field(typeof(ScreenIdCard), card, "my_name")).set_value("Rider");
 				TestFolders.call(card, "on_save_ok");
 				Assert.Equal("\"Rider\" " + Language.get_text("trainingsprogrammanieuw.dialoog.1"), TestFolders.dialog_text(card));

@@ -426,21 +426,25 @@ namespace Fortius.screen.user
     protected void on_validate_max_hf()
     {
       string hf = my_max_hf.get_value();
+      bool modified = my_max_hf.was_modified();
       try
       {
         // A parse is attempted only when the user changed the field, so the formatted text is not
         // reread. An unparsable entry recomputes the value from age.
-        if (my_max_hf.was_modified())
+        if (modified)
           my_user.heart_max = int.Parse(hf);
       }
       catch (FormatException)
       {
         my_user.calc_heart_max();
       }
-      // Turning point and zones depend on max heart rate, so they are recomputed even when max was
-      // not edited.
-      my_user.calc_heart_turn();
-      my_user.calc_heart_zones();
+      // Turning point and zones depend on max heart rate, so they are recomputed only when max was
+      // edited; a turning point set by hand stays otherwise.
+      if (modified)
+      {
+        my_user.calc_heart_turn();
+        my_user.calc_heart_zones();
+      }
 
       update_fields();
     }
@@ -471,19 +475,21 @@ namespace Fortius.screen.user
     protected void on_validate_turningpoint()
     {
       string hf = my_turningpoint.get_value();
+      bool modified = my_turningpoint.was_modified();
 
       try
       {
-        // A non-numeric turning point is recomputed. Zones are recomputed afterwards in either
-        // case.
-        if (my_turningpoint.was_modified())
+        // A non-numeric turning point is recomputed. Zones are recomputed afterwards only when the
+        // turning point was edited.
+        if (modified)
           my_user.heart_omslag = int.Parse(hf);
       }
       catch (FormatException)
       {
         my_user.calc_heart_turn();
       }
-      my_user.calc_heart_zones();
+      if (modified)
+        my_user.calc_heart_zones();
       update_fields();
     }
 
