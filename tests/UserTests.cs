@@ -150,9 +150,31 @@ namespace Fortius.Tests
 				Team club = new Team();
 				club.name = "Club";
 				UserManager.instance().add_team(club);
+				User ada = new User();
+				ada.name = "Ada";
+				ada.team_name = "Velo";
+				UserManager.instance().add_user(ada);
+				User bea = new User();
+				bea.name = "Bea";
+				bea.team_name = "Velo";
+				UserManager.instance().add_user(bea);
+				ScreenUserOptions.my_selected = null;
 				m.to_screen(options);
-				TestFolders.call(options, "on_remove");
 				Table teams = (Table)TestFolders.field(typeof(ScreenUserOptions), options, "my_teams");
+				Table users = (Table)TestFolders.field(typeof(ScreenUserOptions), options, "my_users");
+				// Velo's second rider, then Team with one rider: Down leaves the riders list
+				teams.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				users.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				teams.handle_key_event(new KeyEventArgs(Keys.Up), true);
+				Assert.Equal(Component.KeyEvent.TO_NEXT, users.handle_key_event(new KeyEventArgs(Keys.Down), true));
+				// Club has no riders: Change and Remove on the empty riders list do nothing
+				teams.handle_key_event(new KeyEventArgs(Keys.Up), true);
+				TestFolders.call(options, "on_change");
+				users.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				TestFolders.call(options, "on_remove");
+				users.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Null(TestFolders.dialog_text(options));
+				TestFolders.call(options, "on_remove");
 				teams.handle_key_event(new KeyEventArgs(Keys.Down), true);
 				teams.handle_key_event(new KeyEventArgs(Keys.Up), true);
 				Assert.Null(TestFolders.dialog_text(options));

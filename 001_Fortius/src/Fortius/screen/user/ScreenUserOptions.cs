@@ -212,6 +212,7 @@ namespace Fortius.screen.user
 						data.Add(u.name);
 						my_users.add_row(data);
 					}
+					my_users.validate_selection();
 					break;
 
 				case Action.REMOVE:
@@ -271,6 +272,8 @@ namespace Fortius.screen.user
 					break;
 
 				case Action.REMOVE:
+					if (my_users.get_selection() < 0)
+						break;
 					if (!UserManager.instance().get_user_at(my_teams.get_selected(0), my_users.get_selection()).my_is_readonly)
 					{
 						this.open_user_remove_dialog();
@@ -283,6 +286,8 @@ namespace Fortius.screen.user
 					break;
 
 				case Action.CHANGE:
+					if (my_users.get_selection() < 0)
+						break;
 					my_selected = (User)UserManager.instance().get_users_of_team(my_teams.get_selected(0))[my_users.get_selection()];
 					ScreenIdCard.my_action = ScreenIdCard.Action.EDIT;
 					ArrayList users = UserManager.instance().get_users_of_team(my_teams.get_selected(0));
