@@ -85,6 +85,16 @@ namespace Fortius.Tests
 				Assert.Equal(48, loaded.heart_rest);
 				Assert.Equal(168, loaded.heart_omslag);
 
+				// removing another rider or another team keeps the current rider
+				manager.add_user(make_user("Bob"));
+				User abe = make_user("Abe");
+				abe.team_name = "Velo";
+				manager.add_user(abe);
+				manager.remove_user("Bob");
+				Assert.Equal("Zoe", manager.current_user.name);
+				manager.remove_team_at(manager.teams.IndexOf(manager.get_team("Velo")));
+				Assert.Equal("Zoe", manager.current_user.name);
+
 				// a read-only rider stays; the other goes with his files
 				manager.remove_user("Anna");
 				manager.remove_user("Zoe");

@@ -253,7 +253,10 @@ namespace Fortius.core.user
 				{
 					File.Delete("fortius\\users\\" + user.get_name() + ".usrf");
 					File.Delete("fortius\\users\\" + user.get_name() + ".usrf.xtr");
+					User current = get_current_user();
 					my_users.Remove(user);
+					// The current user stays current; when he is the one removed, the first user is.
+					my_current_user_index = my_users.IndexOf(current);
 					validate_current_user();
 					return;
 				}
@@ -470,10 +473,8 @@ namespace Fortius.core.user
 			// make sure that we update the current user, or set it back to 0 if the user is removed
 
 			int i=0;
-			// original counts positions in the list as it was before removal, i counts them in the
-			// shrinking list, so the current user index follows its user. For example, with users
+			// remove_user_only keeps the current user index on its user. For example, with users
 			// A,B,C, current 2 and B removed, current becomes 1.
-			int original = 0;
 			while(i < my_users.Count)
 			{
 				User u = (User)my_users[i];
@@ -486,13 +487,8 @@ namespace Fortius.core.user
 				}
 				else
 				{
-					if (original == my_current_user_index)
-					{
-						my_current_user_index = i;
-					}
 					i++;
 				}
-				original++;
 			}
 			validate_current_user();
 			save_teams();
