@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using Microsoft.Win32;
 using Xunit;
@@ -36,7 +38,7 @@ namespace Fortius.Tests
 		{
 			MenuApp m = TestFolders.start_program();
 			// the program's files, as a new language makes every screen again from them
-			string dir = TestFolders.make_run_folder();
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
 			string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fortius");
 			foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
 			{
@@ -46,7 +48,12 @@ namespace Fortius.Tests
 					File.Copy(file, copy);
 			}
 			RegistryKey key = Registry.LocalMachine.CreateSubKey(GLOBAL_KEY);
-			object[] old = { key.GetValue("Language"), key.GetValue("WeightType"), key.GetValue("DistanceType") };
+			object[] old = { key.GetValue("Language"), key.GetValue("WeightType"), key.GetValue("DistanceType"), key.GetValue("ShowCatalyst") };
+			// catalyst installed: the screens have the wheel circumference button
+			key.SetValue("ShowCatalyst", 1);
+			m.init_screens();
+			FieldInfo wrapper = typeof(FortiusDevice).GetField("my_fortius_device", ANY);
+			object device = wrapper.GetValue(FortiusDevice.instance());
 			try
 			{
 				ScreenSystemOptions options = m.my_screenmanager.my_sysops_screen;
@@ -56,6 +63,18 @@ namespace Fortius.Tests
 				call(options, "on_change_weight", 1);
 				call(options, "on_close");
 				Assert.Equal("Systeemopties", text("systeemopties.naam"));
+				// without a brake (a wrapper that never opens the device) the wheel circumference goes
+				// km/h -> mph -> km/h back to the same mm
+				wrapper.SetValue(FortiusDevice.instance(), FormatterServices.GetUninitializedObject(typeof(BrarelioUsbDllWrapper)));
+				options = m.my_screenmanager.my_sysops_screen;
+				m.to_screen(options);
+				options.draw(MenuApp.GetDevice());
+				call(options, "on_change_speed", 0);
+				call(options, "on_change_speed", 1);
+				call(options, "on_change_speed", 0);
+				ValueButton wheel = (ValueButton)field(typeof(ScreenSystemOptions), options, "my_scalingfactor");
+				Assert.Equal(CoreSettings.instance().my_system_options.my_wheellength, wheel.get_value());
+				call(options, "on_change_speed", 1);
 				// the VR switches while the VR program has not written its registry key
 				Registry.LocalMachine.DeleteSubKeyTree(@"Software\Brarelio\Fortius\soldeTro", false);
 				Func<int[]> vr = () => { CoreSettings c = CoreSettings.instance(); return new int[] { c.my_soldetro_collisions, c.my_soldetro_cyclist_pos, c.my_soldetro_traininginfo, c.my_soldetro_guide, c.my_soldetro_steer }; };
@@ -71,8 +90,9 @@ namespace Fortius.Tests
 			}
 			finally
 			{
+				wrapper.SetValue(FortiusDevice.instance(), device);
 				TestFolders.leave_run_folder(dir);
-				string[] names = { "Language", "WeightType", "DistanceType" };
+				string[] names = { "Language", "WeightType", "DistanceType", "ShowCatalyst" };
 				for (int i = 0; i < names.Length; i++)
 				{
 					if (old[i] == null) key.DeleteValue(names[i], false);

@@ -324,14 +324,13 @@ namespace Fortius.screen
                 if (CoreSettings.instance().my_system_options.my_is_in_miles)
                 {
                     my_scalingfactor.set_border_values((int)StringFormatter.mm_to_inch(1528.0), (int)StringFormatter.mm_to_inch(2141.0));
-                    // Each round-trip between mm and inches truncates, so toggling units back and
-                    // forth can lose about a millimetre.
+                    // The inch value is truncated for display; the setting keeps the millimetres.
                     my_scalingfactor.set_value((int)StringFormatter.mm_to_inch(my_scalingfactor.get_value()));
                 }
                 else
                 {
                     my_scalingfactor.set_border_values(1528, 2141);
-                    my_scalingfactor.set_value((int)StringFormatter.inch_to_mm(my_scalingfactor.get_value()));
+                    my_scalingfactor.set_value(CoreSettings.instance().my_system_options.my_wheellength);
                 }
             }
         }
