@@ -212,6 +212,16 @@ namespace Fortius.Tests
 					time.handle_key_event(c);
 				time.handle_key_event(new KeyEventArgs(Keys.Enter), true);
 				Assert.Equal(300, time.get_value());
+				// whole hours stay in the minutes
+				time = new ValueButton(0, 0, "Time");
+				time.set_has_time(true);
+				time.set_border_values(0, 7200);
+				time.activate(true);
+				foreach (char c in "75:00")
+					time.handle_key_event(c);
+				time.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Equal(4500, time.get_value());
+				Assert.Equal("75:00", time.my_editbox.get_value());
 			}
 			finally
 			{

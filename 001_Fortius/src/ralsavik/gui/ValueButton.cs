@@ -176,8 +176,9 @@ namespace ralsavik.gui
             } 
             else 
             {
-                // In time mode the value counts seconds, as parsed from "m:ss" on Enter.
-                my_editbox.set_value(StringFormatter.format_time(my_current_value,false));
+                // In time mode the value counts seconds, shown as total minutes and seconds, as
+                // parsed from "m:ss" on Enter: 4500 s shows "75:00".
+                my_editbox.set_value((my_current_value / 60).ToString("00") + ":" + (my_current_value % 60).ToString("00"));
             }
         }
 
