@@ -277,9 +277,11 @@ namespace Fortius.screen.catalyst
 
 		protected void on_multisession()
 		{
-			// More than two entries means at least one real program besides the two free-ride
-			// slots, so there is something to combine.
-			if(Catalyst.instance().get_programs_of_type((TrainRoute.Type)my_type_table.get_selection()).Count > 2) {
+			// Only single programs can be combined; free rides and multisessions are not counted.
+			int singles = 0;
+			foreach(TrainRoute program in Catalyst.instance().get_programs_of_type((TrainRoute.Type)my_type_table.get_selection()))
+				if(program is SingleRoute) singles++;
+			if(singles > 0) {
 				MenuApp.instance().my_screenmanager.my_cat_multi_screen.my_multiroute = new MultiRoute();
 				// A new multi-part session always starts as distance based, of the currently shown
 				// category.
