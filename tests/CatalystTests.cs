@@ -231,6 +231,67 @@ namespace Fortius.Tests
 			}
 		}
 
+		// On the multisession screen an armed Insert or Remove waits for a row to be chosen; with
+		// no single program left to combine, Multisession opens nothing and Modify opens the
+		// session with an empty route list.
+		[Fact]
+		public void Multisession_acts_on_the_row_chosen_and_opens_without_routes()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
+			try
+			{
+				foreach (string name in new string[] { "p1", "p2" })
+				{
+					SingleRoute program = new SingleRoute(TrainRoute.Type.SLOPE, TrainRoute.LengthType.DISTANCE);
+					program.insert_new_at(0);
+					program.name = name;
+					Catalyst.instance().add_program_no_crc(program);
+				}
+				ScreenTrainProgram programs = m.my_screenmanager.my_train_program;
+				MultisessionScreen multi = m.my_screenmanager.my_cat_multi_screen;
+				Table session = (Table)TestFolders.field(typeof(MultisessionScreen), multi, "my_multi_table");
+				Table routes = (Table)TestFolders.field(typeof(MultisessionScreen), multi, "my_parcours_table");
+				m.to_screen(programs);
+				TestFolders.call(programs, "on_type_change", (int)TrainRoute.Type.SLOPE);
+				TestFolders.call(programs, "on_multisession");
+				TestFolders.call(multi, "on_append");
+				TestFolders.call(multi, "on_append");
+				TestFolders.call(multi, "on_insert");
+				routes.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				Assert.Equal(2, multi.my_multiroute.programs.Count);
+				TestFolders.call(multi, "on_remove");
+				session.handle_key_event(new KeyEventArgs(Keys.Up), true);
+				Assert.Equal(2, multi.my_multiroute.programs.Count);
+				session.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Single(multi.my_multiroute.programs);
+
+				MultiRoute both = new MultiRoute();
+				both.program += (SingleRoute)Catalyst.instance().get_program("p1");
+				both.program += (SingleRoute)Catalyst.instance().get_program("p2");
+				both.name = "Both";
+				Catalyst.instance().program_no_crc += both;
+				foreach (string name in new string[] { "p1", "p2" })
+				{
+					Catalyst.instance().select_program(name);
+					Catalyst.instance().remove_selected_program();
+				}
+				m.to_screen(programs);
+				TestFolders.call(programs, "on_type_change", (int)TrainRoute.Type.SLOPE);
+				TestFolders.call(programs, "on_multisession");
+				Assert.Same(programs, m.my_screenmanager.get_active_screen());
+				TestFolders.call(programs, "on_change");
+				TestFolders.call(programs, "on_program_change", 2);
+				Assert.Same(multi, m.my_screenmanager.get_active_screen());
+				Assert.Equal(0, routes.get_size());
+			}
+			finally
+			{
+				m.set_screen(m.my_screenmanager.my_main_screen);
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
 		// A program length is the sum of its steps, in the file and in a multisession.
 		[Fact]
 		public void Lengths_add_up_over_steps_and_programs()

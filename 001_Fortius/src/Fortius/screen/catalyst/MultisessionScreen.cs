@@ -51,7 +51,7 @@ namespace Fortius.screen.catalyst
             my_multi_table.add_row(headers);
             add_control(my_multi_table);
             my_multi_table.on_select_change += on_multi_change;
-            my_multi_table.on_select_highlight += on_multi_change;
+            my_multi_table.on_select_highlight += on_multi_highlight;
 
             my_parcours_table = new Table(430,725,700,400);
             my_parcours_table.add_column_width(430);
@@ -62,7 +62,7 @@ namespace Fortius.screen.catalyst
             my_parcours_table.add_row(headers);
             add_control(my_parcours_table);
             my_parcours_table.on_select_change += on_parcours_change;
-            my_parcours_table.on_select_highlight += on_parcours_change;
+            my_parcours_table.on_select_highlight += on_parcours_highlight;
             // Activating a route row appends that route to the end of the session.
             my_parcours_table.on_activate += on_append;
 
@@ -160,8 +160,11 @@ namespace Fortius.screen.catalyst
             my_left_heightsmap.set_program(my_multiroute);
             update_multisession();
             // Selecting the first row also loads that route's height profile on the right.
-            my_parcours_table.set_selection(0);
-            on_parcours_change(0);
+            if (my_parcours_table.get_size() > 0)
+            {
+                my_parcours_table.set_selection(0);
+                on_parcours_change(0);
+            }
         }
 
         protected void update_multisession()
@@ -181,6 +184,26 @@ namespace Fortius.screen.catalyst
             // default.
             my_multi_table.set_selection(my_multi_table.get_size());
             on_multi_change(my_multi_table.get_size());
+        }
+
+        /// <summary>
+        /// Highlight moves act only when no action is armed; an armed action waits for a row to
+        /// be chosen.
+        /// </summary>
+        protected void on_multi_highlight(int selected_nr)
+        {
+            if (my_action == Action.NONE)
+            {
+                on_multi_change(selected_nr);
+            }
+        }
+
+        protected void on_parcours_highlight(int i)
+        {
+            if (my_action == Action.NONE)
+            {
+                on_parcours_change(i);
+            }
         }
 
         public void on_multi_change(int selected_nr)
