@@ -86,7 +86,7 @@ namespace Fortius.screen.vr
             row.Add(Language.get_text("parcours.info.2"));
             my_parcours.add_row(row);
             my_parcours.on_select_change += new Table.SelectChange(my_parcours_on_select);
-            my_parcours.on_select_highlight += new Table.SelectChange(my_parcours_on_select);
+            my_parcours.on_select_highlight += new Table.SelectChange(my_parcours_on_highlight);
             my_parcours.on_activate += new Component.ButtonActivate(my_parcours_on_activate);
             add_control(my_parcours);
 
@@ -142,6 +142,7 @@ namespace Fortius.screen.vr
         {
             base.restart();
             my_route_points = null;
+            set_no_action();
 
             // Removing is only enabled in free-ride mode or when no steering is present, the same
             // rule draw keeps when the mode flips.
@@ -443,6 +444,12 @@ namespace Fortius.screen.vr
                     open_name_dialog(Language.get_text("trainingsprogrammanieuw.dialoog.0"));
                     break;
             }
+        }
+
+        protected void my_parcours_on_highlight(int i)
+        {
+            if (my_action == Action.NONE)
+                my_parcours_on_select(i);
         }
 
         protected void my_parcours_on_activate()
