@@ -92,14 +92,6 @@ namespace Fortius.screen.vr
     {
       base.restart();
 
-      // The opponents screen reads selected_route.name and opponents, so it is only enabled when a
-      // route exists and it has real or virtual opponents.
-      bool opponents_are_selectable= VirtualReality.instance().selected_route!= null &&
-                                     (VirtualReality.instance().selected_route.opponents.Count> 0 || VirtualReality.instance().has_virtual_opponents());
-      my_opponents_button.enable(opponents_are_selectable);
-
-      update_opponents();
-
       // Starting requires either steering or a route, so with steering off and routes available a
       // route is picked to make the start button usable.
       if (VirtualReality.instance().selected_route== null &&
@@ -108,6 +100,14 @@ namespace Fortius.screen.vr
       {
         VirtualReality.instance().select_route(1);
       }
+
+      // The opponents screen reads selected_route.name and opponents, so it is only enabled when a
+      // route exists and it has real or virtual opponents.
+      bool opponents_are_selectable= VirtualReality.instance().selected_route!= null &&
+                                     (VirtualReality.instance().selected_route.opponents.Count> 0 || VirtualReality.instance().has_virtual_opponents());
+      my_opponents_button.enable(opponents_are_selectable);
+
+      update_opponents();
 
       // The startpoint index is used as given. It must be valid for the selected terrain's
       // startpoints list.
