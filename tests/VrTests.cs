@@ -1,9 +1,13 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Windows.Forms;
 using Fortius.brarelio;
 using Fortius.core;
+using Fortius.core.common;
+using Fortius.core.user;
 using Fortius.core.vr;
+using Fortius.screen;
 using Fortius.screen.vr;
 using ralsavik.gui;
 using Xunit;
@@ -85,7 +89,8 @@ namespace Fortius.Tests
 		[Fact]
 		public void Terrain_and_route_are_chosen_renamed_removed_and_written_for_the_start()
 		{
-			TestFolders.start_program();
+			MenuApp m = TestFolders.start_program();
+			int steer = CoreSettings.instance().my_soldetro_steer;
 			string dir = TestFolders.make_run_folder("fortius\\terrains");
 			try
 			{
@@ -137,9 +142,48 @@ namespace Fortius.Tests
 				Assert.Equal("lowland", vr.selected_route.get_name());
 				settings.restart();
 				Assert.Equal(3, density.get_value());
+
+				// with steering off and no route chosen, the VR screen picks one before it sets the
+				// Opponents button; on the routes screen with Remove armed, passing a row asks nothing,
+				// the row chosen is asked about, and after Close the screen opens with nothing armed
+				VrRouteFileWriter.write(routes + "ridge.imf", "ridge", "hills", 4000, 1, 3, 1);
+				File.WriteAllText("fortius\\terrains\\hills_pp.dds", "");
+				File.WriteAllText("fortius\\terrains\\vlag01.X", "");
+				vr = VrStart.fresh();
+				vr.select_route(0);
+				CoreSettings.instance().my_soldetro_steer = 1;
+				ScreenSoldeTro solo = m.my_screenmanager.my_soldetro_screen;
+				m.to_screen(solo);
+				Assert.True(((PushButton)TestFolders.field(typeof(ScreenSoldeTro), solo, "my_opponents_button")).is_selectable());
+				TestFolders.call(solo, "on_parcours");
+				ScreenParcours parcours = m.my_screenmanager.my_parcours;
+				Table list = (Table)TestFolders.field(typeof(ScreenParcours), parcours, "my_parcours");
+				TestFolders.call(parcours, "on_remove");
+				list.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				Assert.Null(TestFolders.dialog_text(parcours));
+				list.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Equal(Language.get_text("janeedialoog.dialoog.9"), TestFolders.dialog_text(parcours));
+				TestFolders.call(parcours, "on_remove_cancel");
+				TestFolders.call(parcours, "on_remove");
+				TestFolders.call(parcours, "on_close");
+				TestFolders.call(solo, "on_parcours");
+				Assert.Null(TestFolders.dialog_text(parcours));
+
+				// on the opponents screen with ID armed, removing a chosen opponent opens no ID card
+				string rider = UserManager.instance().current_user.name;
+				vr.selected_opponent = vr.selected_opponent + new Opponent(rider, vr.selected_route, DateTime.Now, 500) + new Opponent(rider, vr.selected_route, DateTime.Now, 900);
+				TestFolders.call(solo, "on_opponenten");
+				ScreenOpponents rivals = m.my_screenmanager.my_opponents_screen;
+				TestFolders.call(rivals, "on_idcard");
+				((Table)TestFolders.field(typeof(ScreenOpponents), rivals, "my_selected_opponents_table")).handle_key_event(new KeyEventArgs(Keys.Down), true);
+				TestFolders.call(rivals, "on_button_up");
+				Assert.Single(vr.selected_opponents);
+				Assert.Same(rivals, m.my_screenmanager.get_active_screen());
 			}
 			finally
 			{
+				CoreSettings.instance().my_soldetro_steer = steer;
+				m.set_screen(m.my_screenmanager.my_main_screen);
 				// the menu takes its device back, as after the VR program
 				FortiusDevice.instance().letMenuAppDo(FortiusDevice.MenuAppEvent.INIT_DEVICE);
 				TestFolders.leave_run_folder(dir);

@@ -298,7 +298,9 @@ namespace Fortius.screen {
 				my_selected_opponents_table.set_selection( at );
 			}
 			
-			on_selected_opponents_change( my_selected_opponents_table.get_selection() );
+			if (my_action == Action.NONE) {
+				on_selected_opponents_change( my_selected_opponents_table.get_selection() );
+			}
 			// The shirt box gets the total count, recorded plus virtual.
 			my_shirtbox.set_opponents( my_application.selected_opponents.Count + my_application.my_virtual_opponents_count ); //Actually, shirtbox only needs to know the opponent count.
 		}
