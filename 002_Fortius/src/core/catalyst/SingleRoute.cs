@@ -163,8 +163,8 @@ namespace Fortius.core.catalyst
 						else
 							step.uiStepWidth = (ushort)( (int)my_bars_durations[i] );
 
-						// Slope goes out in tenths: 2.5% becomes 25, truncated toward zero.
-						step.iTargetValue = (short)( ( (double)my_bars_slopes[i] ) * 10 );
+						// Slope goes out in tenths: 2.5% becomes 25, rounded to the nearest tenth.
+						step.iTargetValue = (short)Math.Round( ( (double)my_bars_slopes[i] ) * 10 );
 						break;
 					case Type.WATT:
 						if ( my_length_type == LengthType.DISTANCE )
