@@ -627,7 +627,7 @@ namespace Fortius.core.cosmos
 			int count_of_type = 0;
 			foreach ( Fortius.core.catalyst.SingleRoute the_programma in my_programmas )
 			{
-				if ( the_programma.get_type() == type )
+				if ( the_programma.get_type() == type && !programma_is_selected ( the_programma ) )
 				{
 					if ( count_of_type == pos )
 					{
@@ -851,10 +851,13 @@ namespace Fortius.core.cosmos
 				{
 					select_user ( trip2.sTripHdr.sUser.szUserName );
 				}
-				// select_program falls back to index 0 when the name is not found, so in that case
-				// the program at index 0 is queued instead.
+				// select_program falls back to index 0 when the name is not found, so the program is
+				// queued only when its name matches.
 				select_program ( trip2.sTripHdr.sProg.sHdr.szProgName );
-				add_selected_program( this.get_selected_program () );
+				if ( get_selected_program () != null && get_selected_program ().get_name() == trip2.sTripHdr.sProg.sHdr.szProgName )
+				{
+					add_selected_program( this.get_selected_program () );
+				}
 			}
 			// Users and programs are imported after all trips are processed, so every rider and
 			// program a trip refers to is present.
