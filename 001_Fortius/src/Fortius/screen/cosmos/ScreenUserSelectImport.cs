@@ -66,9 +66,9 @@ namespace Fortius.screen.cosmos
             my_team_table.add_row(l);
             this.add_control(my_team_table);
             my_team_table.on_select_change += new Table.SelectChange(on_team_change);
-            // Change and highlight share one handler, so moving the cursor over a team while
-            // REMOVE is active already opens the team dialog.
-            my_team_table.on_select_highlight += new Table.SelectChange(on_team_change);
+            // A highlight acts only when no action is armed, so moving the cursor over a team
+            // while REMOVE is active opens no team dialog.
+            my_team_table.on_select_highlight += new Table.SelectChange(on_highlight_team);
 
             my_user_table = new Table(470, 120, 450, 700);
             my_user_table.add_column_width(200);
@@ -79,7 +79,6 @@ namespace Fortius.screen.cosmos
             // Activating a rider row does the same as the right arrow button: it adds the
             // highlighted rider to the selection.
             my_user_table.on_activate += new ButtonActivate(on_right_button);
-            my_user_table.on_select_highlight += new Table.SelectChange(on_user_select);
             my_user_table.on_select_change += new Table.SelectChange(on_user_select);
             
             DirectionButton e = new DirectionButton(950, 200, DirectionButton.Type.RIGHT);
@@ -141,6 +140,14 @@ namespace Fortius.screen.cosmos
                 case Action.REMOVE:
                     open_team_remove_dialog();
                     break;
+            }
+        }
+
+        private void on_highlight_team(int i)
+        {
+            if (my_action == Action.NONE)
+            {
+                on_team_change(i);
             }
         }
 
@@ -230,7 +237,7 @@ namespace Fortius.screen.cosmos
         }
 
         /// <summary>
-        /// Plain highlighting of a rider does nothing; only in REMOVE mode does it open the delete
+        /// A plain pick of a rider does nothing; only in REMOVE mode does it open the delete
         /// dialog.
         /// </summary>
         private void on_user_select(int i)
