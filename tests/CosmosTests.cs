@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 using Fortius.brarelio;
@@ -9,6 +10,8 @@ using Fortius.core.catalyst;
 using Fortius.core.common;
 using Fortius.core.cosmos;
 using Fortius.core.user;
+using Fortius.screen.cosmos;
+using ralsavik.gui;
 using W = Fortius.brarelio.BrarelioUsbDllWrapper;
 
 namespace Fortius.Tests
@@ -130,6 +133,16 @@ namespace Fortius.Tests
 
 				cosmos.remove_opponent(0);
 				Assert.Equal(0, device.get_trips().Count);
+
+				// a ride on a program no longer on the device brings no other program of the device along
+				File.Delete("catalyst\\programs\\Hills.pgmf");
+				W.tBrarelioUSB_Prog gone = hills_back.to_prog_struct();
+				gone.sHdr.szProgName = "Gone";
+				device.upload_trip(make_trip(gone, anna_on_device));
+				cosmos.read_opponents();
+				cosmos.select_opponent(0);
+				cosmos.import_selected_opponents();
+				Assert.False(File.Exists("catalyst\\programs\\Hills.pgmf"));
 			}
 			finally
 			{
@@ -157,6 +170,70 @@ namespace Fortius.Tests
 			Assert.Equal(1000, back.get_bar_length(0));
 			Assert.Equal(3.5, back.get_bar_value(0), 5);
 			Assert.Equal(-2.0, back.get_bar_value(1), 5);
+
+			// a slope read back from a .pgmf is a float: it goes out as the nearest tenth
+			back.set_slope_at(0, (double)1.8f);
+			back.set_slope_at(1, (double)-1.4f);
+			prog = back.to_prog_struct();
+			Assert.Equal(18, prog.sStep[0].iTargetValue);
+			Assert.Equal(-14, prog.sStep[1].iTargetValue);
+		}
+
+		// On the import screens Remove asks nothing while the cursor passes a team, rider or program;
+		// the program removed is that of the row chosen, with the programs of the selection not listed.
+		[Fact]
+		public void Import_screens_remove_the_row_chosen()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder("catalyst\\programs");
+			try
+			{
+				Cosmos cosmos = Cosmos.instance();
+				string[] names = { "Alpha", "Bravo", "Charlie" };
+				for (int i = 0; i < 3; i++)
+				{
+					User rider = new User();
+					rider.name = names[i];
+					rider.team_name = i < 2 ? "Club" : "Other";
+					cosmos.add_selected_user(rider);
+					SingleRoute program = make_hills();
+					program.set_name(names[i]);
+					cosmos.add_selected_program(program);
+				}
+				cosmos.export_selected_users();
+				cosmos.export_selected_programs();
+
+				ScreenUserSelectImport users = m.my_screenmanager.my_user_import_screen;
+				m.to_screen(users);
+				string[] tables = { "my_team_table", "my_user_table" };	// their dialogs 2 and 1
+				for (int i = 0; i < 2; i++)
+				{
+					TestFolders.call(users, "on_remove");
+					Table table = (Table)TestFolders.field(typeof(ScreenUserSelectImport), users, tables[i]);
+					table.handle_key_event(new KeyEventArgs(Keys.Down), true);
+					Assert.Null(TestFolders.dialog_text(users));
+					table.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+					Assert.Equal(Language.get_text("janeedialoog.dialoog." + (2 - i)), TestFolders.dialog_text(users));
+					TestFolders.call(users, "on_remove_cancel");
+				}
+
+				ScreenProgramSelectImport programs = m.my_screenmanager.my_program_import_screen;
+				m.to_screen(programs);
+				TestFolders.call(programs, "on_button_right");		// Alpha, highlighted at the start
+				TestFolders.call(programs, "on_remove");
+				Table list = (Table)TestFolders.field(typeof(ScreenProgramSelectImport), programs, "my_program_table");
+				list.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				Assert.Null(TestFolders.dialog_text(programs));
+				TestFolders.call(programs, "on_program_highlight", 1);		// a click on Charlie
+				TestFolders.call(programs, "on_remove_ok");
+				cosmos.read_programs();
+				Assert.Equal(new string[] { "Alpha", "Bravo" }, Array.ConvertAll(cosmos.get_programs_of_type(TrainRoute.Type.SLOPE).ToArray(), p => ((SingleRoute)p).get_name()));
+			}
+			finally
+			{
+				m.set_screen(m.my_screenmanager.my_main_screen);
+				TestFolders.leave_run_folder(dir);
+			}
 		}
 
 		// A rider record: the fields the device keeps, heart zone bounds shared by neighbouring zones.

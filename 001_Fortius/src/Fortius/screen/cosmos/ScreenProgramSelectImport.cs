@@ -80,10 +80,10 @@ namespace Fortius.screen.cosmos
             l.Add(Language.get_text("trainingsprogramma.info.6"));
             my_program_table.add_row(l);
             this.add_control(my_program_table);
-            // Change and highlight go to one handler, so in REMOVE mode moving the cursor over a
-            // route opens the delete dialog.
+            // A highlight acts only when no action is armed, so in REMOVE mode moving the cursor
+            // over a route opens no delete dialog; a pick does.
             my_program_table.on_select_change += new Table.SelectChange(on_program_highlight);
-            my_program_table.on_select_highlight += new Table.SelectChange(on_program_highlight);
+            my_program_table.on_select_highlight += new Table.SelectChange(on_highlight_program);
             my_program_table.on_activate += new ButtonActivate(on_button_right);
         
             DirectionButton e = new DirectionButton(960, 300, DirectionButton.Type.RIGHT);
@@ -181,6 +181,14 @@ namespace Fortius.screen.cosmos
                 case Action.REMOVE:
                     open_remove_dialog();
                     break;
+            }
+        }
+
+        protected void on_highlight_program(int i)
+        {
+            if (my_action == Action.NONE)
+            {
+                on_program_highlight(i);
             }
         }
 
