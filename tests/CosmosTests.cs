@@ -150,6 +150,31 @@ namespace Fortius.Tests
 			}
 		}
 
+		// Export -> Programs opens on the program chosen on the PC: the free rides take no row.
+		[Fact]
+		public void Program_export_opens_on_the_chosen_program()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs", "cosmos\\runs");
+			try
+			{
+				foreach (string name in new string[] { "Alpha", "Bravo", "Charlie", "Delta", "Echo" })
+				{
+					SingleRoute program = make_hills();
+					program.set_name(name);
+					Catalyst.instance().add_program_no_crc(program);
+				}
+				Catalyst.instance().select_program("Delta");
+				m.to_screen(m.my_screenmanager.my_program_export_screen);
+				Assert.Equal("Delta", Catalyst.instance().selected_program.name);
+			}
+			finally
+			{
+				m.set_screen(m.my_screenmanager.my_main_screen);
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
 		// A program on the device: step widths of distance programs in 2 m, slope in tenths of a
 		// percent; the steps are read back from the record's raw step block.
 		[Fact]

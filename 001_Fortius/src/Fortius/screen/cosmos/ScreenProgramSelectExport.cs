@@ -114,7 +114,11 @@ namespace Fortius.screen.cosmos
             direct2.clear_selected();
 
             TrainRoute p = direct.selected_program;
-            int index_in_type = direct.selected_program_index_in_type;
+            // The table lists only the SingleRoute programs of the type: the free rides and multi
+            // routes before the chosen program take no row.
+            int index_in_type = 0;
+            foreach (TrainRoute r in direct.get_programs_of_type(p.type).GetRange(0, direct.selected_program_index_in_type))
+                if (r is SingleRoute) index_in_type++;
             // Assumes selected_program is non-null here; unlike the import screen there is no null
             // check.
             my_type_table.set_selection((int)p.type);
