@@ -189,6 +189,7 @@ namespace Fortius.screen.cosmos
 				}
 				++real_i;
 			}
+			my_scores_table.validate_selection();
 		}
 
 		/**
