@@ -175,6 +175,63 @@ namespace Fortius.Tests
 			}
 		}
 
+		// The scores screens: rides of a program the export lists no row for are not offered, and
+		// a row stays selected when a list shrinks under its last row.
+		[Fact]
+		public void Scores_screens_offer_listed_rides_and_keep_a_row_selected()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs", "cosmos\\runs");
+			try
+			{
+				W device = FortiusDevice.instance().get_fortius_device();
+				SingleRoute intervals = new SingleRoute(TrainRoute.Type.WATT, TrainRoute.LengthType.DISTANCE);
+				intervals.set_name("Intervals");
+				intervals.add_bar(1000, 200);
+				SingleRoute hills = make_hills();
+				W.tBrarelioUSB_User anna = new W.tBrarelioUSB_User();
+				anna.szUserName = "Anna";
+				foreach (string name in new string[] { "Morning", "Noon", "Evening" })
+				{
+					W.tBrarelioUSB_TripMax trip = make_trip(hills.to_prog_struct(), anna);
+					trip.sTripHdr.szTripName = name;
+					device.upload_trip(trip);
+					CatalystOpponent.save("cosmos\\runs\\" + name + ".cof", trip);
+					trip.sTripHdr.sProg = intervals.to_prog_struct();
+					CatalystOpponent.save("cosmos\\runs\\" + name + "_watt.cof", trip);
+				}
+				// Import -> Scores: the last of three rows goes down to the PC
+				ScreenScoresSelectImport import = m.my_screenmanager.my_score_import_screen;
+				m.to_screen(import);
+				Table scores = (Table)TestFolders.field(typeof(ScreenScoresSelectImport), import, "my_scores_table");
+				scores.set_selection(2);
+				TestFolders.call(import, "on_button_down");
+				Assert.Equal(1, TestFolders.field(typeof(Table), scores, "my_selected"));
+
+				// Export -> Scores with rides only on the watt program chosen in training
+				intervals.save();
+				CatalystReset.reset();
+				Catalyst.instance().select_program("Intervals");
+				ScreenScoresSelectExport export = m.my_screenmanager.my_scores_export_screen;
+				m.to_screen(export);
+				Table rides = (Table)TestFolders.field(typeof(ScreenScoresSelectExport), export, "my_opponents_table");
+				Assert.Equal(0, rides.get_size());
+				TestFolders.call(export, "on_button_right");
+				// the last of Hills' three rides goes to the Cosmos
+				hills.save();
+				CatalystReset.reset();
+				m.to_screen(export);
+				rides.set_selection(2);
+				TestFolders.call(export, "on_button_right");
+				Assert.Equal(1, TestFolders.field(typeof(Table), rides, "my_selected"));
+			}
+			finally
+			{
+				m.set_screen(m.my_screenmanager.my_main_screen);
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
 		// A program on the device: step widths of distance programs in 2 m, slope in tenths of a
 		// percent; the steps are read back from the record's raw step block.
 		[Fact]

@@ -187,7 +187,7 @@ namespace Fortius.screen.cosmos
 			my_real_index = new ArrayList();
 			int real_i = 0;
 			TrainRoute route = Catalyst.instance().selected_program;
-			if(route is SingleRoute) {
+			if(route is SingleRoute && my_program_table.get_size() > 0) {
 				SingleRoute route0 = (SingleRoute)route;
 				foreach(Opponent opp in route0.cosmos_opponents) {
 					// Opponents already selected for export are hidden here; real_i still advances
@@ -204,6 +204,7 @@ namespace Fortius.screen.cosmos
 					++real_i;
 				}
 			}
+			my_opponents_table.validate_selection();
 		}
 
 		/**
