@@ -213,6 +213,11 @@ namespace Fortius.Tests
 			part.set_end(1000f);
 			Assert.Equal(3, part.get_bar_count());
 			Assert.Equal(3.0, part.get_bar_value(2));
+
+			// a part inside one bar is end minus begin long
+			part.set_begin(120f);
+			part.set_end(170f);
+			Assert.Equal(50, part.get_bar_length(0));
 		}
 
 		[Fact]

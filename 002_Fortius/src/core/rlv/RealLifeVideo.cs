@@ -606,10 +606,12 @@ namespace Fortius.core.rlv
 
 		/// <summary>
 		/// Index 0 gives the clipped first-bar length. If the first and last bar are the same,
-		/// index 0 still returns the first-bar clip.
+		/// index 0 gives end minus begin.
 		/// </summary>
 		public override int get_bar_length(int i)
 		{
+			if (i == 0 && my_first_bar == my_last_bar)
+				return (int)(my_end - my_begin);
 			if (i == 0)
 				return my_first_bar_length;
 			if (my_first_bar + i == my_last_bar)
