@@ -1,9 +1,12 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Windows.Forms;
 using Fortius.brarelio;
 using Fortius.core.catalyst;
 using Fortius.core.rlv;
+using Fortius.screen.rlv;
+using ralsavik.gui;
 using Xunit;
 
 using MultiRoute = Fortius.core.rlv.MultiRoute;
@@ -161,6 +164,51 @@ namespace Fortius.Tests
 			}
 			finally
 			{
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
+		// On the video selection, with Remove armed, moving through the videos or routes asks
+		// nothing; the video chosen is the one asked about. Remove left with Escape is not armed on
+		// the return, and can be pressed again.
+		[Fact]
+		public void Video_remove_asks_about_the_row_chosen_not_passed()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder();
+			SelectScreen select = m.my_screenmanager.my_video_select_screen;
+			try
+			{
+				RlvInstall.install("FR_Alpe", 10, "Whole", 0f, 5000f, "Climb", 1000f, 3000f);
+				RlvInstall.install("FR_Berg", 10, "Whole", 0f, 5000f);
+				new RegSettings("GlobalSettings").Save("ShowCatalyst", true);
+				RealLifeVideo rlv = RealLifeVideo.instance();
+				rlv.set_selected_video("FR_Alpe");
+				rlv.get_selected_video().select_route(0);
+				select.Init();
+				m.to_screen(select);
+				TestFolders.call(select, "on_remove");
+				Table videos = (Table)TestFolders.field(typeof(SelectScreen), select, "my_video_table");
+				Table routes = (Table)TestFolders.field(typeof(SelectScreen), select, "my_parcours_table");
+				// FR_Berg is the row after FR_Alpe or the one before it
+				Keys to_berg = rlv.get_selected_video_index() == 0 ? Keys.Down : Keys.Up;
+				videos.handle_key_event(new KeyEventArgs(to_berg), true);
+				routes.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				Assert.Null(TestFolders.dialog_text(select));
+				videos.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Equal(Language.get_text("janeedialoog.dialoog.0"), TestFolders.dialog_text(select));
+				Assert.Equal("FR_Berg", rlv.get_selected_video().get_catalyst_programma().get_name());
+
+				TestFolders.call(select, "on_video_remove_cancel");
+				TestFolders.call(select, "on_remove");
+				select.HandleKey(new KeyEventArgs(Keys.Escape), true);
+				m.to_screen(select);
+				Assert.Null(TestFolders.dialog_text(select));
+				Assert.True(((PushButton)TestFolders.field(typeof(SelectScreen), select, "my_remove_button")).is_selectable());
+			}
+			finally
+			{
+				m.set_screen(m.my_screenmanager.my_main_screen);
 				TestFolders.leave_run_folder(dir);
 			}
 		}

@@ -88,7 +88,7 @@ namespace Fortius.screen.rlv
 
             add_control(my_video_table);
             
-            my_video_table.on_select_highlight += new Table.SelectChange(on_video_change);
+            my_video_table.on_select_highlight += new Table.SelectChange(on_video_highlight);
             my_video_table.on_select_change += new Table.SelectChange(on_video_change);
 
             
@@ -105,7 +105,7 @@ namespace Fortius.screen.rlv
             add_control(my_parcours_table);
             
             my_parcours_table.on_select_change += new Table.SelectChange(on_parcours_change);
-            my_parcours_table.on_select_highlight += new Table.SelectChange(on_parcours_change);
+            my_parcours_table.on_select_highlight += new Table.SelectChange(on_parcours_highlight);
             my_parcours_table.on_activate += new Table.ButtonActivate(on_parcours_activate);
             my_parcours_table.on_draw_item += new Table.OnDrawItem(on_draw_item);
 
@@ -159,8 +159,26 @@ namespace Fortius.screen.rlv
         {
             base.restart();
 
-            on_video_change(RealLifeVideo.instance().selected_video_index);
             my_action = Action.NONE;
+            my_change_button.set_selectable(true);
+            my_remove_button.set_selectable(true);
+            on_video_change(RealLifeVideo.instance().selected_video_index);
+        }
+
+        /// <summary>
+        /// Moving through a table acts only when no change or remove is armed; the row chosen is
+        /// then the target of the action.
+        /// </summary>
+        protected void on_video_highlight(int i)
+        {
+            if (my_action == Action.NONE)
+                on_video_change(i);
+        }
+
+        protected void on_parcours_highlight(int i)
+        {
+            if (my_action == Action.NONE)
+                on_parcours_change(i);
         }
 
         protected void on_video_change(int i)
