@@ -213,6 +213,44 @@ namespace Fortius.Tests
 			}
 		}
 
+		// On the video multisession, with Insert or Remove armed, moving through a table changes
+		// nothing; the Enter that inserts a section adds it once, and Remove takes the row chosen.
+		[Fact]
+		public void Multisession_sections_are_inserted_once_and_removed_by_the_row_chosen()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder();
+			MultisessionScreen screen = m.my_screenmanager.my_rlv_multi_screen;
+			try
+			{
+				RlvInstall.install("FR_Alpe", 10, "Whole", 0f, 5000f, "Climb", 1000f, 3000f, "Descent", 3000f, 4500f);
+				new RegSettings("GlobalSettings").Save("ShowCatalyst", true);
+				MultiRoute session = new MultiRoute();
+				screen.set_multiroute(session);
+				m.to_screen(screen);
+				Table sections = (Table)TestFolders.field(typeof(MultisessionScreen), screen, "my_parcours_table");
+				Table parts = (Table)TestFolders.field(typeof(MultisessionScreen), screen, "my_multi_table");
+				sections.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				TestFolders.call(screen, "on_insert");
+				sections.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				sections.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				sections.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Func<string> names = () => string.Join(" ", Array.ConvertAll(session.get_partroutes().ToArray(), p => ((PartRoute)p).get_name()));
+				Assert.Equal("Whole Descent", names());
+
+				TestFolders.call(screen, "on_remove");
+				parts.handle_key_event(new KeyEventArgs(Keys.Up), true);
+				Assert.Equal("Whole Descent", names());
+				parts.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Equal("Descent", names());
+			}
+			finally
+			{
+				m.set_screen(m.my_screenmanager.my_main_screen);
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
 		[Fact]
 		public void Frames_follow_the_distance_per_frame_of_the_video()
 		{

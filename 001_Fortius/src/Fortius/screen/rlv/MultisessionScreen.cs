@@ -35,6 +35,11 @@ namespace Fortius.screen.rlv
 
         //--- variables ----------------------------------------------------------
         protected Action my_action;
+        /// <summary>
+        /// True when the last section choice inserted the section, so the activation of the same
+        /// Enter does not append it again.
+        /// </summary>
+        protected bool my_inserted = false;
 
         //--- components ---------------------------------------------------------
         protected PushButton my_ok_button;
@@ -69,7 +74,7 @@ namespace Fortius.screen.rlv
             my_multi_table.add_row(tijd_title);
             add_control(my_multi_table);
             my_multi_table.on_select_change += new Table.SelectChange(on_multi_change);
-            my_multi_table.on_select_highlight += new Table.SelectChange(on_multi_change);
+            my_multi_table.on_select_highlight += new Table.SelectChange(on_multi_highlight);
 
             my_parcours_table = new Table(430, 725, 700, 400);
             my_parcours_table.add_column_width(430);
@@ -80,9 +85,9 @@ namespace Fortius.screen.rlv
             my_parcours_table.add_row(parcours_title);
             add_control(my_parcours_table);
             my_parcours_table.on_select_change += new Table.SelectChange(on_parcours_change);
-            my_parcours_table.on_select_highlight += new Table.SelectChange(on_parcours_change);
+            my_parcours_table.on_select_highlight += new Table.SelectChange(on_parcours_highlight);
             // Activating a section appends it straight to the end of the session, bypassing the
-            // insert/remove modes.
+            // insert/remove modes, unless the Enter that activates it has just inserted it.
             my_parcours_table.on_activate += new Component.ButtonActivate(on_append);
 
             // create buttons
@@ -203,6 +208,7 @@ namespace Fortius.screen.rlv
 
             // In insert mode, choosing a section on the right appends it to the end of the session
             // and leaves insert mode.
+            my_inserted = my_action == Action.INSERT;
             if (my_action == Action.INSERT)
             {
                 PartRoute my_video_pr = (PartRoute)selected.partroutes[my_parcours_table.get_selection()];
@@ -211,6 +217,22 @@ namespace Fortius.screen.rlv
                 update_multisession();
             }
         }
+        /// <summary>
+        /// Moving through a table acts only when no insert or remove is armed; the row chosen is
+        /// then the target of the action.
+        /// </summary>
+        protected void on_parcours_highlight(int i)
+        {
+            if (my_action == Action.NONE)
+                on_parcours_change(i);
+        }
+
+        protected void on_multi_highlight(int i)
+        {
+            if (my_action == Action.NONE)
+                on_multi_change(i);
+        }
+
         protected void update_multisession()
         {
             my_multi_table.clear();
@@ -293,6 +315,8 @@ namespace Fortius.screen.rlv
 
         public void on_append()
         {
+            if (my_inserted)
+                return;
             VideoParcours selected = RealLifeVideo.instance().selected_video;
             PartRoute selected_part = (PartRoute)selected.partroutes[my_parcours_table.get_selection()];
             my_multiroute.partroute += selected_part;
