@@ -201,11 +201,14 @@ namespace Fortius.Tests
 				((SelectButton)TestFolders.field(typeof(ScreenStartServer), screen, "my_game_type")).set_value(1);
 				((EditButton)TestFolders.field(typeof(ScreenStartServer), screen, "my_password")).set_value("secret");
 				((SelectButton)TestFolders.field(typeof(ScreenStartServer), screen, "my_brake_type")).set_value(2);
+				// a start time typed with the keys, focus never left by the mouse
+				((EditButton)TestFolders.field(typeof(ScreenStartServer), screen, "my_start_time")).set_value("10:00");
 				TestFolders.call(screen, "on_start_server");
 				Assert.Equal(new string[] { "executor.exe catalystCatalyst_Fortius.exe,Fortius.exe catalyst_mp" }, TestFolders.recorded(1));
 				Assert.Equal("Club ride", TestFolders.setting("MultiPlayer", "ServerName"));
 				Assert.Equal(5002, TestFolders.setting("MultiPlayer", "Port"));
 				Assert.Equal("secret", TestFolders.setting("MultiPlayer", "Password"));
+				Assert.Equal(600, TestFolders.setting("MultiPlayer", "StartTime"));
 				Assert.Equal("Hills", TestFolders.setting("Catalyst", "currentprog"));
 			}
 			finally

@@ -947,8 +947,7 @@ namespace Fortius.screen.multi {
 
       char[] delimiterChar = { ':' };
       string timer = my_start_time.get_value();
-      // Expects exactly "HH:mm:ss", the format time_format writes when edit focus is lost. Fewer
-      // parts throw an index exception.
+      // Reads "HH:mm:ss", the format time_format writes when on_check_settings runs it.
       string[] times = timer.Split(delimiterChar);
       int hour = Convert.ToInt32(times[0]);
       int min = Convert.ToInt32(times[1]);
@@ -1117,6 +1116,7 @@ namespace Fortius.screen.multi {
         }
       }
       //start time
+      time_format();
       if (my_start_time.get_value().Equals("")) {
         open_error_dialog(Language.get_text("startserver.dialoog.2"));
         return false;
