@@ -364,7 +364,7 @@ namespace Fortius.screen.multi
 
                     // heighsmap
                     // no cl heightsmap
-                    cl_heightsmap.set_visible(true);
+                    cl_heightsmap.set_visible(multiplayer_s_cl != null);
                     my_heightsmap.set_visible(false);
 
                     break;
@@ -1011,9 +1011,7 @@ namespace Fortius.screen.multi
             else
             {
                 multiplayer_s_cl = null;
-                // In multi mode the profile uses multiplayer_m_cl as it stands, since this method
-                // never loads it.
-                cl_heightsmap.set_program(multiplayer_m_cl);
+                // A multi-route program is not loaded here, so it has no profile to show.
             }
         }
 
