@@ -183,6 +183,47 @@ namespace Fortius.Tests
 			}
 		}
 
+		// More info on the join screen: a race whose route is not here is refused, full or not; the
+		// race chosen goes with a change of application; a race of a multi-route catalyst program
+		// opens without a profile.
+		[Fact]
+		public void More_info_opens_only_a_race_of_the_chosen_application_with_its_route_here()
+		{
+			MenuApp m = TestFolders.start_program();
+			MultiPlayCore mp = MultiPlayCore.instance();
+			ScreenJoinServer join = m.my_screenmanager.multi_joinserver_screen;
+			MultiPlayCore.APP_COMBINE apps = mp.current_app_combine;
+			mp.current_app_combine = MultiPlayCore.APP_COMBINE.VRC;
+			MultiPlayCore.ServerStruct race(string name, string world, string ride, byte riders)
+			{
+				MultiPlayCore.ServerStruct server = new MultiPlayCore.ServerStruct();
+				server.server_ip = "127.0.0.1"; server.server_name = name; server.world_name = world; server.ride_name = ride;
+				server.current_riders = riders; server.max_riders = 8; server.opponents = new ArrayList(); server.more_info = server.ride_length = "";
+				return server;
+			}
+			try
+			{
+				mp.set_game_mode(MultiPlayCore.GAME_MODE.VR);
+				m.to_screen(join);
+				mp.remote_servers.Add(race("Moon club", "moon.xyz", "Crater.imf", 8));
+				TestFolders.call(join, "refresh_servers_table");
+				TestFolders.call(join, "on_moreinfo");
+				Assert.Equal(Language.get_text("joinserver.info.2"), TestFolders.dialog_text(join));
+
+				TestFolders.call(join, "on_app_change", 2);
+				Assert.NotEqual("Moon club", mp.cur_server.server_name);
+				mp.cur_server = race("Tour club", "", "Tour.mpgmf", 1);
+				m.to_screen(m.my_screenmanager.multi_server_screen);
+				foreach (string map in new string[] { "my_heightsmap", "cl_heightsmap" })
+					Assert.False(((HeightsMap)TestFolders.field(typeof(ScreenServer), m.my_screenmanager.multi_server_screen, map)).is_visible());
+			}
+			finally
+			{
+				mp.current_app_combine = apps;
+				mp.remote_servers.Clear();
+			}
+		}
+
 		// A server started from its screen: the settings entered are kept where the training program
 		// reads them, and the program chosen there is started as the server through the executor,
 		// with the way back into the menu.

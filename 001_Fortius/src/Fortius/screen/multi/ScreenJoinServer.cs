@@ -658,9 +658,9 @@ namespace Fortius.screen.multi
 		{
 			if (marked_rows.Count > 0)
 			{
-				// Only mark 1 (route missing, session not full) blocks opening details; marks 2
-				// and 3 go through to the detail screen.
-				if ((int)this.marked_rows[this.selected_row] == 1)
+				// The route bit decides: marks 1 and 3 (route missing, full or not) block opening
+				// details; mark 2 (full only) goes through to the detail screen.
+				if (((int)this.marked_rows[this.selected_row] & 1) == 1)
 					this.on_warning_dialog(Language.get_text("joinserver.info.2"));
 				else
 				{
@@ -718,6 +718,9 @@ namespace Fortius.screen.multi
 			selected_row = 0;
 
 			this.my_servers_table.reset_table();
+
+			// The server chosen in the other application is dropped, as on_close does.
+			MultiPlayCore.instance().cur_server = new MultiPlayCore.ServerStruct();
 
 			switch (MultiPlayCore.instance().current_app_combine)
 			{
