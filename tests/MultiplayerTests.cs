@@ -136,6 +136,17 @@ namespace Fortius.Tests
 			ArrayList lines = (ArrayList) TestFolders.field(typeof(ChatBoard), riders, "my_right_text");
 			Assert.Equal("BobWolfeschlegelsteinhausenbergerdorffwelcheAnn", string.Concat(lines.ToArray()).Replace(" ", ""));
 			Assert.Equal(lines.Count, ((ArrayList) TestFolders.field(typeof(ChatBoard), riders, "my_right_icons")).Count);
+			// a cut word in the talk column keeps every letter too, the down arrow of a short talk keeps
+			// the top line at zero, and the pointer over the drawn board selects it
+			riders.add_left_text("hello everybody", false);
+			Assert.Equal("helloeverybody", string.Concat(((ArrayList) TestFolders.field(typeof(ChatBoard), riders, "my_left_text")).ToArray()).Replace(" ", ""));
+			TestFolders.call(riders, "on_button_down_activate");
+			Assert.Equal(0, TestFolders.field(typeof(ChatBoard), riders, "my_top_element"));
+			riders.set_screen_location(new System.Drawing.Point(700, 560));
+			riders.draw(MenuApp.GetDevice());
+			System.Drawing.Point talk = App.SEngine.Transform(new System.Drawing.Point(800, 700));
+			riders.handle_mouse_event(talk.X, talk.Y, Component.MouseState.MOVING);
+			Assert.Equal(Component.State.HIGHLIGHT, riders.get_state());
 
 			string folder = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
 			byte[] route = new byte[20000];

@@ -94,6 +94,7 @@ namespace ralsavik
 				my_multi_place.set_height_at(my_up_column_height, 1);
 				my_multi_place.set_height_at(my_mid_column_height, 3);
 				my_multi_place.set_height_at(my_down_column_height, 5);
+				my_screen_location = my_multi_place.get_rect();
 
 				// rects for content elements.
 				Rectangle left_topic_rect = my_multi_place.get_rect_at(1, 1);
@@ -310,7 +311,7 @@ namespace ralsavik
 					else
 					{
 						// A single word wider than the column is split mid-word, one character
-						// before the current one.
+						// before the current one; that character starts the next line.
 						if (my_font.get_text_extend(new_text.Substring(last_return, char_index - last_return)).Width > max_width)
 						{
 							my_left_text.Add(new_text.Substring(last_return, char_index - 1 - last_return));
@@ -319,7 +320,7 @@ namespace ralsavik
 								my_top_element++;
 							}
 							
-							last_return = char_index;
+							last_return = char_index - 1;
 						}
 					}
 				}
@@ -482,6 +483,8 @@ namespace ralsavik
 				{
 					my_top_element = my_left_text.Count - my_left_max_rows;
 				}
+				if (my_top_element < 0)
+					my_top_element = 0;
                 Trace.Assert(my_top_element >= 0);
 			}
 			/// <summary>
