@@ -287,7 +287,7 @@ namespace Fortius.Tests
 
 				ScreenUserSelectImport users = m.my_screenmanager.my_user_import_screen;
 				m.to_screen(users);
-				string[] tables = { "my_team_table", "my_user_table" };	// their dialogs 2 and 1
+				string[] tables = { "my_user_table", "my_team_table" };	// their dialogs 1 and 2
 				for (int i = 0; i < 2; i++)
 				{
 					TestFolders.call(users, "on_remove");
@@ -295,9 +295,11 @@ namespace Fortius.Tests
 					table.handle_key_event(new KeyEventArgs(Keys.Down), true);
 					Assert.Null(TestFolders.dialog_text(users));
 					table.handle_key_event(new KeyEventArgs(Keys.Enter), true);
-					Assert.Equal(Language.get_text("janeedialoog.dialoog." + (2 - i)), TestFolders.dialog_text(users));
+					Assert.Equal(Language.get_text("janeedialoog.dialoog." + (1 + i)), TestFolders.dialog_text(users));
 					TestFolders.call(users, "on_remove_cancel");
 				}
+				// the Enter that picked the rider to remove moved nobody to the PC's side
+				Assert.Empty(cosmos.get_selected_users());
 
 				ScreenProgramSelectImport programs = m.my_screenmanager.my_program_import_screen;
 				m.to_screen(programs);
@@ -306,7 +308,8 @@ namespace Fortius.Tests
 				Table list = (Table)TestFolders.field(typeof(ScreenProgramSelectImport), programs, "my_program_table");
 				list.handle_key_event(new KeyEventArgs(Keys.Down), true);
 				Assert.Null(TestFolders.dialog_text(programs));
-				TestFolders.call(programs, "on_program_highlight", 1);		// a click on Charlie
+				list.handle_key_event(new KeyEventArgs(Keys.Enter), true);		// Charlie, not moved across
+				Assert.Single(cosmos.get_selected_programs());
 				TestFolders.call(programs, "on_remove_ok");
 				cosmos.read_programs();
 				Assert.Equal(new string[] { "Alpha", "Bravo" }, Array.ConvertAll(cosmos.get_programs_of_type(TrainRoute.Type.SLOPE).ToArray(), p => ((SingleRoute)p).get_name()));

@@ -204,7 +204,8 @@ namespace Fortius.screen.cosmos
 
         protected void on_button_right()
         {
-            if (!my_program_is_selected)
+            // While Remove is armed, the Enter that picks a program only asks about its removal.
+            if (!my_program_is_selected || my_action != Action.NONE)
             {
                 return;
             }

@@ -153,8 +153,9 @@ namespace Fortius.screen.cosmos
 
         protected void on_right_button()
         {
-            // Skipped on an empty rider table, since get_selected(0) would have no row to read.
-            if (my_user_table.get_size() > 0)
+            // Skipped on an empty rider table, since get_selected(0) would have no row to read, and
+            // while Remove is armed, where the Enter that picks a rider only asks about its removal.
+            if (my_user_table.get_size() > 0 && my_action == Action.NONE)
             {
                 // The rider is keyed by team name plus rider name, both taken from column 0 of the
                 // current rows.
