@@ -231,7 +231,8 @@ namespace Fortius.Tests
 			}
 		}
 
-		// On the multisession screen an armed Insert or Remove waits for a row to be chosen; with
+		// On the multisession screen an armed Insert or Remove waits for a row to be chosen, and the
+		// Enter that inserts a route adds it once; with
 		// no single program left to combine, Multisession opens nothing and Modify opens the
 		// session with an empty route list.
 		[Fact]
@@ -260,11 +261,13 @@ namespace Fortius.Tests
 				TestFolders.call(multi, "on_insert");
 				routes.handle_key_event(new KeyEventArgs(Keys.Down), true);
 				Assert.Equal(2, multi.my_multiroute.programs.Count);
+				routes.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Equal(3, multi.my_multiroute.programs.Count);
 				TestFolders.call(multi, "on_remove");
 				session.handle_key_event(new KeyEventArgs(Keys.Up), true);
-				Assert.Equal(2, multi.my_multiroute.programs.Count);
+				Assert.Equal(3, multi.my_multiroute.programs.Count);
 				session.handle_key_event(new KeyEventArgs(Keys.Enter), true);
-				Assert.Single(multi.my_multiroute.programs);
+				Assert.Equal(2, multi.my_multiroute.programs.Count);
 
 				MultiRoute both = new MultiRoute();
 				both.program += (SingleRoute)Catalyst.instance().get_program("p1");

@@ -26,6 +26,11 @@ namespace Fortius.screen.catalyst
         protected PushButton my_remove_button;
         protected EditButton my_dialog_name;
         public MultiRoute my_multiroute = null;
+        /// <summary>
+        /// True when the last route choice inserted the route, so the activation of the same Enter
+        /// does not append it again.
+        /// </summary>
+        protected bool my_inserted = false;
         protected Icons my_icons = new Icons();
         protected AimFont my_font;
 
@@ -271,6 +276,7 @@ namespace Fortius.screen.catalyst
             
             // With insert armed, choosing a route adds it at the end of the session and then
             // clears the armed action.
+            my_inserted = my_action == Action.INSERT;
             if (my_action == Action.INSERT)
             {
                 if (Catalyst.instance().selected_program is SingleRoute)
@@ -314,6 +320,8 @@ namespace Fortius.screen.catalyst
 
         public void on_append()
         {
+            if (my_inserted)
+                return;
             if (Catalyst.instance().selected_program is SingleRoute)
             {
                 my_multiroute.program +=
