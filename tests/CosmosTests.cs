@@ -130,6 +130,13 @@ namespace Fortius.Tests
 				Opponent morning = (Opponent)Assert.Single(((SingleRoute)Catalyst.instance().get_program("Hills")).get_cosmos_opponents().ToArray());
 				// exported again as the export screen hands it on, with the device's whole watts
 				Assert.Equal(210, morning.to_tacxusb_struct().aTripPoints[0].uiPower);
+				// and sent: the trip's rider and its team record both carry the id of the rider's team
+				cosmos.add_selected_opponent(morning.to_tacxusb_struct(), morning.get_user(), hills_back);
+				cosmos.export_selected_opponents();
+				W.tBrarelioUSB_TripHdr sent = (W.tBrarelioUSB_TripHdr)Assert.Single(device.get_trips().ToArray());
+				byte club = ((W.tBrarelioUSB_Team)Assert.Single(device.get_teams().ToArray())).ucTeamId;
+				Assert.Equal(club, sent.sUser.ucTeamId);
+				Assert.Equal(club, sent.sTeam.ucTeamId);
 
 				cosmos.remove_opponent(0);
 				Assert.Equal(0, device.get_trips().Count);

@@ -876,10 +876,11 @@ namespace Fortius.core.cosmos
 			export_selected_programs();
 		 foreach ( Fortius.brarelio.BrarelioUsbDllWrapper.tBrarelioUSB_TripMax trip in my_selected_opponents )
 		 {
-			// foreach variables are read-only, so the struct is copied before its team id is
+			// foreach variables are read-only, so the struct is copied before its team ids are
 			// changed.
 			Fortius.brarelio.BrarelioUsbDllWrapper.tBrarelioUSB_TripMax the_trip = trip;
 			the_trip.sTripHdr.sUser.ucTeamId = (byte) this.get_id_of_team ( the_trip.sTripHdr.sTeam.szTeamName );
+			the_trip.sTripHdr.sTeam.ucTeamId = the_trip.sTripHdr.sUser.ucTeamId;
 			 FortiusDevice.instance ().get_fortius_device ().upload_trip ( the_trip );
 		 }
 			my_selected_opponents.Clear();
