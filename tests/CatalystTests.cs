@@ -60,7 +60,8 @@ namespace Fortius.Tests
 		[Fact]
 		public void Programs_multisession_and_opponent_are_saved_and_listed_again()
 		{
-			string dir = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
+			// a new installation: no runs folder before the first ride
+			string dir = TestFolders.make_run_folder("catalyst\\programs");
 			try
 			{
 				Catalyst catalyst = Catalyst.instance();
@@ -138,6 +139,11 @@ namespace Fortius.Tests
 				catalyst.select_program(6);
 				catalyst.remove_selected_program();
 				Assert.Same(last, catalyst.active_program);
+				// a free program stays, also past the first two
+				int count = catalyst.programs.Count;
+				catalyst.select_program(TrainRoute.Type.WATT, 0);
+				catalyst.remove_selected_program();
+				Assert.Equal(count, catalyst.programs.Count);
 			}
 			finally
 			{

@@ -263,7 +263,8 @@ namespace Fortius.core.catalyst
 			}
 			// And then load
 			DirectoryInfo dir_inf = new DirectoryInfo("catalyst\\runs\\");
-			FileInfo[] files = dir_inf.GetFiles("*.caf");
+			// Before the first ride is saved there is no runs folder, and so no opponents.
+			FileInfo[] files = dir_inf.Exists ? dir_inf.GetFiles("*.caf") : new FileInfo[0];
 
 			foreach (FileInfo file in files)
 			{
@@ -525,8 +526,8 @@ namespace Fortius.core.catalyst
 		public void remove_selected_program()
 		{
 			check_invariant();
-			// Indexes 0 and 1 are never removed.
-			if (my_selected_program < 2)
+			// The free programs are never removed, nor indexes 0 and 1.
+			if (my_selected_program < 2 || get_selected_program() is FreeProgram)
 			{
 				return;
 			}
