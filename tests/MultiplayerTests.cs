@@ -147,6 +147,12 @@ namespace Fortius.Tests
 			System.Drawing.Point talk = App.SEngine.Transform(new System.Drawing.Point(800, 700));
 			riders.handle_mouse_event(talk.X, talk.Y, Component.MouseState.MOVING);
 			Assert.Equal(Component.State.HIGHLIGHT, riders.get_state());
+			// a talk cleared after it scrolled shows the next message from its first line
+			for (int i = 0; i < 12; i++)
+				riders.add_left_text("hi", false);
+			riders.remove_left_text();
+			riders.add_left_text("again", false);
+			Assert.Equal(0, TestFolders.field(typeof(ChatBoard), riders, "my_top_element"));
 
 			string folder = TestFolders.make_run_folder("catalyst\\programs", "catalyst\\runs");
 			byte[] route = new byte[20000];

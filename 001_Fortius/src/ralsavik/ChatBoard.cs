@@ -488,11 +488,12 @@ namespace ralsavik
                 Trace.Assert(my_top_element >= 0);
 			}
 			/// <summary>
-			/// my_top_element is not reset here, so it can point past the new end of the list.
+			/// The view goes back to the top, so the next messages are shown from their first line.
 			/// </summary>
 			public void remove_left_text()
 			{
 				my_left_text.Clear();
+				my_top_element = 0;
 			}
 			public void remove_right_text()
 			{
