@@ -47,7 +47,9 @@ namespace ralsavik.gui
         // this prepares every prop before the actual line can be put down
         protected void set_prop()
         {
-            // Divides are added again on every setter call; nothing here clears the earlier ones.
+            // A setter cuts a fresh texture, so the one cell is the colour's column alone.
+            if (our_multi_texture.get_x_divide_count() > 0)
+                our_multi_texture = new TextureMultiscale("fortius\\gfx\\line_color.png");
             our_multi_texture.add_x_divide((int)line_color);
             our_multi_texture.add_x_divide((int)line_color + 1);
             our_multi_texture.add_y_divide(0);
