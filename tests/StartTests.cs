@@ -46,15 +46,20 @@ namespace Fortius.Tests
 			}
 		}
 
-		// The toolkit: a line given another colour is cut from that colour's column alone.
+		// The toolkit: a line given another colour is cut from that colour's column alone, and a
+		// button released away from the controls of a screen where nothing has focus is let be.
 		[Fact]
-		public void Line_takes_a_new_colour()
+		public void Line_takes_a_new_colour_and_a_release_without_focus_passes()
 		{
 			TestFolders.start_program();
 			HVLine line = new HVLine(new System.Drawing.Point(10, 20), 100, 2, HVLine.Line_color.Red, HVLine.H_V.H);
 			line.set_color(HVLine.Line_color.Blue);
 			Assert.Equal(new System.Drawing.Rectangle(2, 0, 1, 1), ((TextureMultiscale)TestFolders.field(typeof(HVLine), line, "our_multi_texture")).get_rect_at(0, 0));
 			Assert.Equal(new System.Drawing.Rectangle(10, 20, 100, 2), ((PlaceMultiscale)TestFolders.field(typeof(HVLine), line, "our_multi_place")).get_rect());
+
+			UIScreen loading = new LoadingScreen();
+			loading.HandleMouse(1, 1, Component.MouseState.MOVING);
+			loading.HandleMouse(2, 2, Component.MouseState.UP);
 		}
 	}
 }

@@ -397,6 +397,7 @@ namespace ralsavik.gui
         // control.
         if ((!over_component)
             &&(state == Component.MouseState.UP)
+            &&(m_selectedcontrol != -1)
             &&(GetSelectedControl().is_down()))
         {
             GetSelectedControl().activate(false);
