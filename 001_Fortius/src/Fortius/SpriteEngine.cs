@@ -261,8 +261,7 @@ namespace Fortius
 		}
 
 		/// <summary>
-		/// Rebuilds only the buffer; the state block still records the old stream source, so
-		/// RestoreDeviceObjs is the full rebuild.
+		/// Rebuilds the buffer and the state blocks, so the sprite state streams from the new buffer.
 		/// </summary>
 		public void ReInit()
 		{
@@ -271,6 +270,7 @@ namespace Fortius
 				Microsoft.DirectX.Direct3D.Usage.Dynamic | Microsoft.DirectX.Direct3D.Usage.WriteOnly,
 				Microsoft.DirectX.Direct3D.VertexFormats.None,
 				Microsoft.DirectX.Direct3D.Pool.Default);
+			InitState();
 		}
 
 		/// <summary>
