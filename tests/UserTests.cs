@@ -85,7 +85,7 @@ namespace Fortius.Tests
 				Assert.Equal(48, loaded.heart_rest);
 				Assert.Equal(168, loaded.heart_omslag);
 
-				// removing another rider or another team keeps the current rider
+				// removing another rider or another team keeps the current rider, also at the next start
 				manager.add_user(make_user("Bob"));
 				User abe = make_user("Abe");
 				abe.team_name = "Velo";
@@ -93,6 +93,8 @@ namespace Fortius.Tests
 				manager.remove_user("Bob");
 				Assert.Equal("Zoe", manager.current_user.name);
 				manager.remove_team_at(manager.teams.IndexOf(manager.get_team("Velo")));
+				Assert.Equal("Zoe", manager.current_user.name);
+				manager = next_start();
 				Assert.Equal("Zoe", manager.current_user.name);
 
 				// a read-only rider stays; the other goes with his files

@@ -257,7 +257,7 @@ namespace Fortius.core.user
 					my_users.Remove(user);
 					// The current user stays current; when he is the one removed, the first user is.
 					my_current_user_index = my_users.IndexOf(current);
-					validate_current_user();
+					save_current_user();
 					return;
 				}
 			}
