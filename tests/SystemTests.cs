@@ -232,5 +232,45 @@ namespace Fortius.Tests
 			Assert.Equal(code == BrarelioUsbDllWrapper.TACXUSB_CALCODE.TACXUSB_CALSTAT_SUCCESS, field(typeof(ScreenCalibration), calibration, "my_calibration_was_success"));
 			call(calibration, "on_ok");
 		}
+
+		// Started from another folder, as a shortcut starts it, the program fixes the registry and
+		// patches the velodrome from the VR program's folder beside it.
+		[Fact]
+		public void Start_from_another_folder_uses_the_program_folder()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "fortius_test_" + Guid.NewGuid().ToString("N"));
+			string track = Path.Combine(dir, "soldetro", "data", "track", "track_collision.cmc");
+			string values = Path.Combine(dir, "registry", "LocalMachine", "software", "brarelio", "fortius", "globalsettings", "values.xml");
+			Directory.CreateDirectory(Path.GetDirectoryName(track));
+			Directory.CreateDirectory(Path.Combine(dir, "elsewhere"));
+			File.WriteAllText(track, "");
+			string built = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
+			foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
+			{
+				string copy = dir + file.Substring(built.Length);
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(dir, "Fortius.exe") + "\"");
+			start.UseShellExecute = false;
+			start.WorkingDirectory = Path.Combine(dir, "elsewhere");
+			start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(dir, "registry");
+			start.EnvironmentVariables["TMPDIR"] = dir;
+			System.Diagnostics.Process program = System.Diagnostics.Process.Start(start);
+			try
+			{
+				for (int i = 0; i < 200 && (File.Exists(track) || !File.Exists(values) || !File.ReadAllText(values).Contains("SoldetroPath")); i++)
+					Thread.Sleep(100);
+				Assert.False(File.Exists(track));
+				Assert.Contains(Path.Combine(dir, "soldetro"), File.Exists(values) ? File.ReadAllText(values) : "");
+			}
+			finally
+			{
+				if (!program.HasExited)
+					program.Kill();
+				program.WaitForExit();
+				Directory.Delete(dir, true);
+			}
+		}
 	}
 }

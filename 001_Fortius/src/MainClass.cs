@@ -22,14 +22,14 @@ public class MainClass
 			// culture is kept in MenuApp.system_culture first so it can still be used.
 			Thread.CurrentThread.CurrentCulture= new CultureInfo(1033,false);
 			
-			fix_registry();
-			patch_for_winme();
-			patch_velodrome();
-			
 			string ch = System.Reflection.Assembly.GetEntryAssembly().Location;
 			// Relative paths below (log.txt, data folders) resolve against the executable's
 			// folder, not the launch folder.
 			Directory.SetCurrentDirectory( Path.GetDirectoryName(ch) );
+			
+			fix_registry();
+			patch_for_winme();
+			patch_velodrome();
 
 			try 
 			{
