@@ -213,6 +213,31 @@ namespace Fortius.Tests
 			}
 		}
 
+		// The video program's screen opened with no video installed, as the start with "rlv" opens
+		// it: it shows and draws, and Start, Opponents and Select video open nothing.
+		[Fact]
+		public void The_video_screen_opens_with_no_video_installed()
+		{
+			MenuApp m = TestFolders.start_program();
+			string dir = TestFolders.make_run_folder();
+			MainScreen screen = m.my_screenmanager.my_video_screen;
+			try
+			{
+				Assert.Empty(RealLifeVideo.instance().get_videos());
+				screen.Init();
+				m.to_screen(screen);
+				screen.draw(MenuApp.GetDevice());
+				foreach (string button in new string[] { "my_start_button", "my_opponents_button", "my_selection_button" })
+					((PushButton)TestFolders.field(typeof(MainScreen), screen, button)).activate(true);
+				Assert.Same(screen, m.my_screenmanager.get_active_screen());
+			}
+			finally
+			{
+				m.set_screen(m.my_screenmanager.my_main_screen);
+				TestFolders.leave_run_folder(dir);
+			}
+		}
+
 		// On the video multisession, with Insert or Remove armed, moving through a table changes
 		// nothing; the Enter that inserts a section adds it once, and Remove takes the row chosen.
 		[Fact]

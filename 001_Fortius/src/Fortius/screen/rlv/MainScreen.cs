@@ -99,8 +99,8 @@ namespace Fortius.screen.rlv
 			base.restart();
 
 			// Reads the current selection from the shared player each time the screen is shown, so
-			// picks made on the selection screen appear here.
-			my_parcours = RealLifeVideo.instance().selected_video;
+			// picks made on the selection screen appear here; none when no video is installed.
+			my_parcours = RealLifeVideo.instance().videos.Count > 0 ? RealLifeVideo.instance().selected_video : null;
 
 			if (my_parcours != null)
 			{
@@ -162,7 +162,8 @@ namespace Fortius.screen.rlv
 			else
 			{
 				// With no video selected, an empty single route keeps the height map drawable and
-				// the info lines stay blank.
+				// the info lines stay blank; there are no opponents to choose.
+				my_opponents_button.enable(false);
 				my_heightsmap.set_program(new SingleRoute(TrainRoute.Type.NORMAL, TrainRoute.LengthType.DISTANCE));
 
 				my_parcours_info.clear_text();
@@ -270,7 +271,7 @@ namespace Fortius.screen.rlv
 		/// </summary>
 		protected void on_video_draw()
 		{
-			if (File.Exists(RealLifeVideo.instance().selected_video.video_path))
+			if (my_parcours != null && File.Exists(RealLifeVideo.instance().selected_video.video_path))
 			{
 				my_font.set_size(1);
 				my_font.draw_center("Loading...", 1163, 304, Color.FromArgb(255, 255, 255));
@@ -301,10 +302,12 @@ namespace Fortius.screen.rlv
 		
 		/// <summary>
 		/// Returning the current parcours as the selected video lets the selection screen start
-		/// from it.
+		/// from it. With no video installed there is nothing to select.
 		/// </summary>
 		protected void on_selectie()
 		{
+			if (RealLifeVideo.instance().videos.Count == 0)
+				return;
 			if (my_parcours != null)
 				RealLifeVideo.instance().selected_video = my_parcours;
 			else RealLifeVideo.instance().set_selected_video(0);
@@ -340,7 +343,7 @@ namespace Fortius.screen.rlv
 			// present; this is checked on every frame.
 			if (MenuApp.instance().get_fortius_device().brake_is_connected() ||  MenuApp.instance().get_fortius_device().sensorset_is_connected())
 			{
-				if (File.Exists(RealLifeVideo.instance().selected_video.video_path))
+				if (my_parcours != null && File.Exists(RealLifeVideo.instance().selected_video.video_path))
 				{
 					my_start_button.enable(true);
 				}
