@@ -170,7 +170,8 @@ namespace Fortius.Tests
 
 		// On the video selection, with Remove armed, moving through the videos or routes asks
 		// nothing; the video chosen is the one asked about. Remove left with Escape is not armed on
-		// the return, and can be pressed again.
+		// the return, and can be pressed again. With Remove or Change armed, the Enter on a route
+		// only asks about its removal or opens its multisession; it does not leave the screen.
 		[Fact]
 		public void Video_remove_asks_about_the_row_chosen_not_passed()
 		{
@@ -205,6 +206,24 @@ namespace Fortius.Tests
 				m.to_screen(select);
 				Assert.Null(TestFolders.dialog_text(select));
 				Assert.True(((PushButton)TestFolders.field(typeof(SelectScreen), select, "my_remove_button")).is_selectable());
+
+				rlv.set_selected_video("FR_Alpe");
+				MultiRoute duo = new MultiRoute();
+				duo.partroute += (PartRoute)rlv.get_selected_video().get_route("Climb");
+				duo.set_name("Duo");
+				rlv.get_selected_video().add_route(duo);
+				m.set_screen(m.my_screenmanager.my_video_screen);
+				TestFolders.call(m.my_screenmanager.my_video_screen, "on_selectie");
+				TestFolders.call(select, "on_remove");
+				routes.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				routes.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Equal(Language.get_text("janeedialoog.dialoog.5"), TestFolders.dialog_text(select));
+				Assert.Same(select, m.my_screenmanager.get_active_screen());
+				TestFolders.call(select, "on_remove_route_cancel");
+				TestFolders.call(select, "on_change");
+				routes.handle_key_event(new KeyEventArgs(Keys.Down), true);
+				routes.handle_key_event(new KeyEventArgs(Keys.Enter), true);
+				Assert.Same(m.my_screenmanager.my_rlv_multi_screen, m.my_screenmanager.get_active_screen());
 			}
 			finally
 			{

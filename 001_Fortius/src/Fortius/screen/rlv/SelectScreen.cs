@@ -46,6 +46,11 @@ namespace Fortius.screen.rlv
         /// resets this to NONE.
         /// </summary>
         protected Action my_action = Action.NONE;
+        /// <summary>
+        /// True when the last route choice ran an armed change or remove, so the activation of the
+        /// same Enter does not close the screen.
+        /// </summary>
+        protected bool my_acted = false;
         protected double my_thread_param;
         /// <summary>
         /// True while no percentage edit is open. The first value change of an edit clears it, and
@@ -278,6 +283,7 @@ namespace Fortius.screen.rlv
         
         protected void on_parcours_change(int i)
         {
+            my_acted = my_action != Action.NONE;
             switch (my_action)
             {
                 case Action.NONE:
@@ -404,11 +410,13 @@ namespace Fortius.screen.rlv
         }
 
         /// <summary>
-        /// Activating a route picks it and leaves the screen.
+        /// Activating a route picks it and leaves the screen, unless the same Enter ran an armed
+        /// change or remove.
         /// </summary>
         protected void on_parcours_activate()
         {
-            on_close();
+            if (!my_acted)
+                on_close();
         }
 
         protected void on_percentage_change(int i)
