@@ -53,7 +53,6 @@ namespace Fortius.Tests
 			Directory.CreateDirectory("catalyst\\programs");
 			Directory.CreateDirectory("catalyst\\video\\" + name);
 			Directory.CreateDirectory("catalyst\\multisession");
-			Directory.CreateDirectory("catalyst\\runs");
 			CatalystProgram pgm = new CatalystProgram();
 			pgm.header = new CatalystProgram.FsPrgRouteHeader();
 			pgm.header.programName = name;

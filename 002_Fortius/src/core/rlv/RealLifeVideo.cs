@@ -133,7 +133,8 @@ namespace Fortius.core.rlv
 				video.get_catalyst_programma().clear_opponents();
 
 			DirectoryInfo runs_dir = new DirectoryInfo("catalyst\\runs\\");
-			foreach (FileInfo file in runs_dir.GetFiles("*.caf"))
+			// Before the first ride is saved there is no runs folder, and so no opponents.
+			foreach (FileInfo file in runs_dir.Exists ? runs_dir.GetFiles("*.caf") : new FileInfo[0])
 			{
 				try
 				{
