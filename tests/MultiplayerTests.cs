@@ -202,7 +202,7 @@ namespace Fortius.Tests
 
 		// More info on the join screen: a race whose route is not here is refused, full or not; the
 		// race chosen goes with a change of application; a race of a multi-route catalyst program
-		// opens without a profile.
+		// opens without a profile. Join by IP gives up on a host that never answers.
 		[Fact]
 		public void More_info_opens_only_a_race_of_the_chosen_application_with_its_route_here()
 		{
@@ -218,6 +218,7 @@ namespace Fortius.Tests
 				server.current_riders = riders; server.max_riders = 8; server.opponents = new ArrayList(); server.more_info = server.ride_length = "";
 				return server;
 			}
+			System.Net.Sockets.TcpListener silent = null;
 			try
 			{
 				mp.set_game_mode(MultiPlayCore.GAME_MODE.VR);
@@ -233,9 +234,29 @@ namespace Fortius.Tests
 				m.to_screen(m.my_screenmanager.multi_server_screen);
 				foreach (string map in new string[] { "my_heightsmap", "cl_heightsmap" })
 					Assert.False(((HeightsMap)TestFolders.field(typeof(ScreenServer), m.my_screenmanager.multi_server_screen, map)).is_visible());
+
+				// Join by IP to a host that takes the connection but never sends its data: after a
+				// while the warning that no server is found, and the shared lock is free again.
+				mp.ShutDown();
+				mp.init();
+				m.to_screen(join);
+				int port = TestFolders.free_port();
+				silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port + 1);
+				silent.Start();
+				TestFolders.call(join, "on_join_byip");
+				((EditButton)TestFolders.field(typeof(ScreenJoinServer), join, "my_ip_input")).set_value("127.0.0.1");
+				((EditButton)TestFolders.field(typeof(ScreenJoinServer), join, "my_port_input")).set_value("" + port);
+				System.Threading.Thread ok = new System.Threading.Thread(() => TestFolders.call(join, "on_ip_dialog_ok"));
+				ok.IsBackground = true;
+				ok.Start();
+				Assert.True(ok.Join(30000));
+				Assert.Equal(Language.get_text("joinserver.info.1"), TestFolders.dialog_text(join));
+				Assert.Equal(0, typeof(MultiPlayCore).GetField("usingResource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
 			}
 			finally
 			{
+				if (silent != null)
+					silent.Stop();
 				mp.current_app_combine = apps;
 				mp.remote_servers.Clear();
 			}

@@ -963,10 +963,17 @@ namespace Fortius
 			}
 			m_Client.ClearRemoteServers();
 			CFortiusReceive.GetInstance().Send_GetOfflineData();
-			while( m_Client.GetRemoteServersCount() == 0 )
+			// About ten seconds for the server's data; a host that never sends it is not reached.
+			int tries = 0;
+			while( m_Client.GetRemoteServersCount() == 0 && tries++ < 33 )
 			{
 				m_Client.UpdateRoute(0.3f);
 				System.Threading.Thread.Sleep(10);
+			}
+			if( m_Client.GetRemoteServersCount() == 0 )
+			{
+				System.Threading.Interlocked.Exchange(ref usingResource, 0);
+				return -1;
 			}
 
 
