@@ -264,12 +264,13 @@ namespace Fortius.Tests
 
 		// A server started from its screen: the settings entered are kept where the training program
 		// reads them, and the program chosen there is started as the server through the executor,
-		// with the way back into the menu.
+		// with the way back into the menu; the routes of a terrain with laps are listed by laps.
 		[Fact]
 		public void Start_server_keeps_its_settings_and_starts_the_program_as_server()
 		{
 			MenuApp m = TestFolders.start_program();
 			string dir = TestFolders.make_training_folder("Hills");
+			bool miles = Fortius.core.CoreSettings.instance().my_system_options.my_is_in_miles;
 			try
 			{
 				MultiPlayCore.instance().set_game_mode(MultiPlayCore.GAME_MODE.CL);
@@ -289,9 +290,25 @@ namespace Fortius.Tests
 				Assert.Equal("secret", TestFolders.setting("MultiPlayer", "Password"));
 				Assert.Equal(600, TestFolders.setting("MultiPlayer", "StartTime"));
 				Assert.Equal("Hills", TestFolders.setting("Catalyst", "currentprog"));
+
+				// a VR route on a terrain with laps lists its laps, also with distances in miles
+				Directory.CreateDirectory("fortius\\terrains");
+				File.WriteAllText("fortius\\terrains\\ring.xml", "<Terrain><my_name>Ring</my_name><my_day_map>ring</my_day_map><my_night_map></my_night_map>" +
+					"<my_lap_distance>2500</my_lap_distance><my_startpoints></my_startpoints></Terrain>");
+				Directory.CreateDirectory("soldetro\\data\\terrains");
+				File.WriteAllText("soldetro\\data\\terrains\\ring.xml", "<map/>");
+				Directory.CreateDirectory(Fortius.core.vr.VirtualReality.ROUTE_DIR);
+				VrRouteFileWriter.write(Fortius.core.vr.VirtualReality.ROUTE_DIR + "circuit.imf", "circuit", "ring", 7500, 3, 3, 1);
+				VrStart.fresh();
+				MultiPlayCore.instance().set_game_mode(MultiPlayCore.GAME_MODE.VR);
+				Fortius.core.CoreSettings.instance().my_system_options.my_is_in_miles = true;
+				TestFolders.call(screen, "update_parcours");
+				ArrayList row = (ArrayList)((Table)TestFolders.field(typeof(ScreenStartServer), screen, "my_parcours")).get_rows()[0];
+				Assert.Equal("3 (" + StringFormatter.format_mi_from_meters(7500) + " mi)", row[1]);
 			}
 			finally
 			{
+				Fortius.core.CoreSettings.instance().my_system_options.my_is_in_miles = miles;
 				TestFolders.leave_training_folder(dir);
 			}
 		}

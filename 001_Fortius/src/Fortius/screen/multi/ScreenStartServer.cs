@@ -865,7 +865,7 @@ namespace Fortius.screen.multi {
             }
             else {
               if (core.CoreSettings.instance().my_system_options.my_is_in_miles) {
-                list.Add(ralsavik.gui.StringFormatter.format_mi_from_meters(vr.VirtualReality.instance().get_laps_of_route(i)) + " ("
+                list.Add(vr.VirtualReality.instance().get_laps_of_route(i) + " ("
                          + ralsavik.gui.StringFormatter.format_mi_from_meters(vr.VirtualReality.instance().get_lenght_of_route(i)) + " mi)");
               }
               else {
